@@ -1,0 +1,10 @@
+namespace Cylerio.ASE.DataModel
+{
+    public enum AlertStatus
+    {
+        Unknown,
+        Running,
+        Completed,
+        Failed
+    }
+}

@@ -1,0 +1,7 @@
+namespace Cylerio.ASE.DataModel.Alerts
+{
+    public interface IMessageBodyItem
+    {
+        bool AddImage(int id, string imageSource);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Cylerio.ASE.DataModel.Alerts
+{
+    public interface IMessageList
+    {
+        bool AddMessage(IMessage newIMessage);
+    }
+}

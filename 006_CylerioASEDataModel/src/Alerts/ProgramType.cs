@@ -1,0 +1,10 @@
+namespace Cylerio.ASE.DataModel.Alerts
+{
+    public enum ProgramType
+    {
+        All,
+        AS,
+        MS,
+        MS_AS
+    }
+}

@@ -1,0 +1,8 @@
+namespace Cylerio.ASE.DataModel.Alerts
+{
+    public enum TaskType
+    {
+        Primary,
+        Backup
+    }
+}

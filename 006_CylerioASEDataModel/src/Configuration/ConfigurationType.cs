@@ -1,0 +1,8 @@
+namespace Cylerio.ASE.DataModel.Configuration
+{
+    public enum ConfigurationType
+    {
+        All,
+        File
+    }
+}

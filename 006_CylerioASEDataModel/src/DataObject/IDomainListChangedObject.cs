@@ -1,0 +1,7 @@
+namespace Cylerio.ASE.DataModel.DataObject
+{
+    public interface IDomainListChangedObject
+    {
+        bool AddDomain(int id, string name);
+    }
+}

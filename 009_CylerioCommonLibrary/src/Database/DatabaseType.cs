@@ -1,0 +1,13 @@
+namespace Cylerio.CommonLibrary.Database
+{
+    /// <summary>
+    /// Declaration order fixes the values 0 to 3; reordering renumbers them.
+    /// </summary>
+    public enum DatabaseType
+    {
+        Access,
+        Access2007,
+        MsSql,
+        MySql
+    }
+}
