@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Installs what the build and the tests need, builds BackEnd.sln and runs the tests.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+packages=()
+command -v mono >/dev/null || packages+=(mono-complete)
+command -v xvfb-run >/dev/null || packages+=(xvfb)
+if [ ${#packages[@]} -gt 0 ]; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${packages[@]}" >/dev/null
+fi
+
+dotnet build BackEnd.sln -nologo -v quiet
+dotnet test BackEnd.sln --no-build -nologo
