@@ -1,5 +1,6 @@
 using System;
 using Cylerio.ASE.CommonLibrary;
+using Cylerio.ASE.DataModel.Alerts.Output;
 using Cylerio.CommonLibrary.Logging;
 using Newtonsoft.Json;
 

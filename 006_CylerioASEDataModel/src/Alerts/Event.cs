@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Cylerio.ASE.DataModel.Interfaces;
-using Cylerio.CommonLibrary.DateTimeHelper;
 using Cylerio.CommonLibrary.Logging;
 
 namespace Cylerio.ASE.DataModel.Alerts

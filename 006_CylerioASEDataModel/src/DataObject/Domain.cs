@@ -1,5 +1,4 @@
 using Cylerio.ASE.CommonLibrary;
-using Cylerio.CommonLibrary.General;
 using Cylerio.CommonLibrary.Logging;
 using System;
 using System.Collections.Generic;

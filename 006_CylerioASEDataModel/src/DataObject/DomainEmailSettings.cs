@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Cylerio.ASE.CommonLibrary;
-using Cylerio.CommonLibrary.General;
 using Cylerio.CommonLibrary.Logging;
 
 namespace Cylerio.ASE.DataModel.DataObject

@@ -129,11 +129,11 @@ namespace Cylerio.ASE.DataModel.DataObject
                     {
                         if (dataElement.Name == "SiteId")
                         {
-                            siteId = XmlSerializerHelper.DeserializeObject<int>(element);
+                            siteId = XmlSerializerHelper.DeserializeObject(dataElement);
                         }
                         if (dataElement.Name == "DomainId")
                         {
-                            domainId = XmlSerializerHelper.DeserializeObject<int>(element);
+                            domainId = XmlSerializerHelper.DeserializeObject(dataElement);
                         }
                         if (dataElement.Name == "Name")
                         {

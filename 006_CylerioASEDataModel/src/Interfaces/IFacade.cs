@@ -8,6 +8,7 @@ using Cylerio.ASE.DataModel.Smartphones;
 using Cylerio.ASE.DataModel.Sms;
 using Cylerio.ASE.DataModel.SocialMedia;
 using Cylerio.CommonLibrary.Database;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace Cylerio.ASE.DataModel.Interfaces
 {
