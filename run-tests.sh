@@ -6,6 +6,7 @@ cd "$(dirname "$0")"
 packages=()
 command -v mono >/dev/null || packages+=(mono-complete)
 command -v xvfb-run >/dev/null || packages+=(xvfb)
+/usr/bin/python3 -c "import aiosmtpd" 2>/dev/null || packages+=(python3-aiosmtpd)
 if [ ${#packages[@]} -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${packages[@]}" >/dev/null
