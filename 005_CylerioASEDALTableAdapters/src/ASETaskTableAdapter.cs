@@ -372,7 +372,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     // database kind uses ALTER. Any failure is logged and reported as false rather
                     // than thrown.
                     var alertTableQuery = queryBuilder.AlterTableColumnQuery(tableName, column,
-                        databaseType == DatabaseType.AccessDatabase ? AlterTableType.ADD_COLUMN_WITHOUT_COLUMN : AlterTableType.ALTER);
+                        databaseType == DatabaseType.Access ? AlterTableType.Add : AlterTableType.Alter);
                     
 					updateCommand.CommandText = alertTableQuery;
                     updateCommand.ExecuteNonQuery();
@@ -423,7 +423,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             {
                 // Only SQL databases widen the connection column. Other kinds make no change and
                 // still report success.
-                if (databaseType == DatabaseType.SqlDatabase)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     DbCommand updateCommand = dbConnection.CreateCommand();
                     // varchar(max) removes the length limit on stored connection text.
@@ -446,7 +446,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         public override bool CreateTable(DbConnection dbConnection)
         {
             String preConstraintName = null;
-            if (databaseType == DatabaseType.SqlDatabase)
+            if (databaseType == DatabaseType.MsSql)
             {
                 preConstraintName = "ASETask_";
             }

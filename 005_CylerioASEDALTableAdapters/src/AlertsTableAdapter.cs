@@ -8,6 +8,7 @@ using System.Xml;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
+using Cylerio.ASE.DataModel.Alerts.Output;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
 
@@ -93,9 +94,9 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int? InsertAndReturnIdQuery(AlertMessageBase alertMessageBase)
         {
-            // Only EAS and RiskCenter alerts may be stored; any other program throws before a
+            // Only AS and MS alerts may be stored; any other program throws before a
             // connection is opened.
-            if (alertMessageBase.Program != ProgramType.EAS && alertMessageBase.Program != ProgramType.RiskCenter)
+            if (alertMessageBase.Program != ProgramType.AS && alertMessageBase.Program != ProgramType.MS)
             {
                 throw new ArgumentException(alertMessageBase.Program + " is not valid.");
             }
@@ -421,7 +422,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 var command = dbConnection.CreateCommand();
                 var whereCondition = queryBuilder.CreateEqualsConditionWithParameter(_messageIdColumnName);
                 // Any output type other than SMS reads the email column.
-                var column = outputType == OutputType.SMS ? _outputSmsColumnName : _outputEmailColumnName;
+                var column = outputType == OutputType.Sms ? _outputSmsColumnName : _outputEmailColumnName;
 
                 var query = queryBuilder.CreateSelectQuery(new[]{column}, tableName, whereCondition);
 
@@ -437,7 +438,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    if (outputType == OutputType.SMS)
+                    if (outputType == OutputType.Sms)
                     {
                         return row[_outputSmsColumnName] as string;
                     }
@@ -608,22 +609,22 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     }
                     command = dbConnection.CreateCommand();
                     command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, _dateTimeStartColumnName,
-                        AlterTableType.RemoveColumn);
+                        AlterTableType.Drop);
                     command.ExecuteNonQuery();
                     
                     command = dbConnection.CreateCommand();
                     command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, _dateTimeStopColumnName,
-                        AlterTableType.RemoveColumn);
+                        AlterTableType.Drop);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     var column = queryBuilder.CreateColumn(alertsDataTable.Date_Time_StartColumn);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = queryBuilder.CreateColumn(alertsDataTable.Date_Time_StopColumn);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     foreach (DataRow row in resultAlertsDataTable.Rows)
@@ -691,37 +692,37 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
                     command = dbConnection.CreateCommand();
                     column = string.Format(" {0} int", NumberOfTotalSmartphonesColumnName);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = string.Format(" {0} int", NumberOfErrorSmartphonesColumnName);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = string.Format(" {0} int", NumberOfSendSmartphonesColumnName);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = queryBuilder.CreateColumn(alertsDataTable.OutputSmartphoneColumn);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = queryBuilder.CreateColumn(alertsDataTable.GisInformationColumn);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = queryBuilder.CreateColumn(alertsDataTable.SmsAccountIdColumn);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
 
                     command = dbConnection.CreateCommand();
                     column = queryBuilder.CreateColumn(alertsDataTable.SmsAccountFromColumn);
-                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                    command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                     command.ExecuteNonQuery();
                 }
                 return true;
@@ -939,7 +940,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // Added as a nullable string column; the -1 is passed as the size argument to
                 // CreateColumn.
                 var column = queryBuilder.CreateColumn(DbType.String, _numberOfDevicesColumnName, true, -1);
-                command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+                command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
                 command.ExecuteNonQuery();
 
                 var dataTable = new DataTable();
@@ -1075,7 +1076,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             var command = dbConnection.CreateCommand();
             var column = queryBuilder.CreateColumn(type, name, isNullable);
-            command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.AddColumn);
+            command.CommandText = queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Add);
             command.ExecuteNonQuery();
         }
 

@@ -1,4 +1,4 @@
-using DataSetAseB;
+using static Cylerio.ASE.DAL.DataSetAseB;
 using Cylerio.ASE.DataModel.Alerts.Location;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
@@ -162,7 +162,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             {
                 // Only SQL Server gets the ALTER to varchar(max). Other database types return true
                 // unchanged.
-                if (databaseType == DatabaseType.MSSQL)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     var cmd = dbConnection.CreateCommand();
                     cmd.CommandText = string.Format("ALTER TABLE {0} ALTER COLUMN {1} varchar(max)", tableName, _gisInformationColumnName);

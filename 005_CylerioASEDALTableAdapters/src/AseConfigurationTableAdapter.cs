@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using DataSetEAS;
+using static Cylerio.ASE.DAL.DataSetEAS;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
@@ -158,7 +158,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             using (var dbConnection = CreateNewConnection(true))
             {
                 DbCommand cmd = dbConnection.CreateCommand();
-                if (databaseType == DatabaseType.MySQL)
+                if (databaseType == DatabaseType.MySql)
                 {
                     cmd.CommandText = "SHOW STATUS;";
                     var dt = new DataTable();
@@ -189,7 +189,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         public override bool CreateTable(DbConnection dbConnection)
         {
             string prefix = null;
-            if (databaseType == DatabaseType.MSSQL)
+            if (databaseType == DatabaseType.MsSql)
             {
                 prefix = "ASEConfiguration_";
             }
@@ -418,7 +418,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
                 //change from varchar(255) to varchar(max)
                 string modifiedColumn = queryBuilder.CreateColumn(dtOld.ConfigValueColumn);
-                if (databaseType == DatabaseType.MySQL)
+                if (databaseType == DatabaseType.MySql)
                 {
                     cmd.CommandText = queryBuilder.AlterTableColumnQuery(tableName, modifiedColumn, AlterTableType.Modify);
                 }
@@ -505,7 +505,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             try
             {
-                if (databaseType == DatabaseType.MySQL)
+                if (databaseType == DatabaseType.MySql)
                 {
                     DbCommand cmd = dbConnection.CreateCommand();
                     ASEConfigurationDataTable dt = new ASEConfigurationDataTable();

@@ -7,7 +7,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.OleDb;
 using System.Linq;
-using DataSetEAS;
+using static Cylerio.ASE.DAL.DataSetEAS;
 namespace Cylerio.ASE.DAL.TableAdapters {
     /// <summary>
     /// Adapter for the registered servers table: name, IP address and port, keyed by Id.

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.OleDb;
 using System.Linq;
-using DataSetEAS;
+using static Cylerio.ASE.DAL.DataSetEAS;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.ASE.DataModel;
 namespace Cylerio.ASE.DAL.TableAdapters {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using Cylerio.ASE.DAL.DataSources;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
@@ -88,7 +87,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
 			// when table is created for MS Access data base the table name must be extended by the
 			// data table name because otherwise an error is raised by the Access DBMS (reserved word)
-			if (databaseType == DatabaseType.MsAccess)
+			if (databaseType == DatabaseType.Access)
 			{
 				// On Access the constraint name also carries the table name, so the name differs
 				// from the one used on the other databases.

@@ -340,7 +340,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 string programTypeColumnName = groupsTable.TableName + "." + programTypeCN;
                 string condition = "";
                 // The extra filter is added only for All and Mobile_web. It keeps groups whose
-                // program type is Email or the requested type. Any other program type gets no
+                // program type is MS or the requested type. Any other program type gets no
                 // group filter.
                 if (programType == ProgramType.All || programType == ProgramType.Mobile_web)
                 {
@@ -372,7 +372,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // the parameter count always matches the SQL.
                 if (!String.IsNullOrEmpty(condition))
                 {
-                    CreateParameter(dbCommand, ProgramTypeConvertor.ToString(ProgramType.Email), "@" + programTypeCN + "1");
+                    CreateParameter(dbCommand, ProgramTypeConvertor.ToString(ProgramType.MS), "@" + programTypeCN + "1");
                     CreateParameter(dbCommand, ProgramTypeConvertor.ToString(programType), "@" + programTypeCN + "2");
                 }
 
@@ -639,7 +639,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     try
                     {
                         dbCommand = dbConnection.CreateCommand();
-                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName1, AlterTableType.Delete);
+                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName1, AlterTableType.Drop);
                         dbCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)
@@ -651,7 +651,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     try
                     {
                         dbCommand = dbConnection.CreateCommand();
-                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName2, AlterTableType.Delete);
+                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName2, AlterTableType.Drop);
                         dbCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)
@@ -663,7 +663,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     try
                     {
                         dbCommand = dbConnection.CreateCommand();
-                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName3, AlterTableType.Delete);
+                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName3, AlterTableType.Drop);
                         dbCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)
@@ -675,7 +675,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     try
                     {
                         dbCommand = dbConnection.CreateCommand();
-                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName4, AlterTableType.Delete);
+                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName4, AlterTableType.Drop);
                         dbCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)
@@ -687,7 +687,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     try
                     {
                         dbCommand = dbConnection.CreateCommand();
-                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName5, AlterTableType.Delete);
+                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName5, AlterTableType.Drop);
                         dbCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)
@@ -699,7 +699,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     try
                     {
                         dbCommand = dbConnection.CreateCommand();
-                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName6, AlterTableType.Delete);
+                        dbCommand.CommandText = queryBuilder.AlterTableColumnQuery(tableName, oldColumnName6, AlterTableType.Drop);
                         dbCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)

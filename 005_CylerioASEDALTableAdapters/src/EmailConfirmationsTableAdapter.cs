@@ -130,7 +130,7 @@ namespace Cylerio.ASE.DAL.TableAdapters {
         public override bool CreateTable(DbConnection dbConnection) {
             string uniquePrefix = null;
 
-            if (databaseType == DatabaseType.MSSQL) {
+            if (databaseType == DatabaseType.MsSql) {
                 // On MSSQL constraint names are schema-wide, so the table prefix keeps this name
                 // distinct from constraints on other tables.
                 uniquePrefix = "EmailConfirmations_";
@@ -211,7 +211,7 @@ namespace Cylerio.ASE.DAL.TableAdapters {
         public bool UpgradeTableTo3_13_0_0(DbConnection dbConnection) {
             try
             {
-                if (databaseType == DatabaseType.MSSQL)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     DbCommand dbCommand = dbConnection.CreateCommand();
                     dbCommand.CommandText = string.Format("ALTER TABLE {0} ALTER COLUMN {1} varchar(max)", tableName,

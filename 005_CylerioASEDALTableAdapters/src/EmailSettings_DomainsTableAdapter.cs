@@ -59,7 +59,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             // MSSQL and MySql run one single-row INSERT per settings id. Any other database type
             // gets one multi-row INSERT with parameters suffixed by row index.
-            if (this.databaseType == DatabaseType.MSSQL || this.databaseType == DatabaseType.MySql)
+            if (this.databaseType == DatabaseType.MsSql || this.databaseType == DatabaseType.MySql)
             {
                 int newId = 0;
 

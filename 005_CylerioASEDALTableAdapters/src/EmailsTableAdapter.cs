@@ -131,7 +131,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         public int Insert(Email[] emails)
         {
             // For Access database       
-            if (databaseType == DatabaseType.Access || databaseType == DatabaseType.CE4)
+            if (databaseType == DatabaseType.Access || databaseType == DatabaseType.MsSqlCe)
             {
                 int rowsAffected = 0;
                 using (DbConnection connection = CreateNewConnection(true))
@@ -732,7 +732,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         public override bool CreateTable(DbConnection dbConnection)
         {
             string prefix = null;
-            if (databaseType == DatabaseType.SqlServer)
+            if (databaseType == DatabaseType.MsSql)
             {
                 prefix = "Emails_";
             }
@@ -835,7 +835,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             try
             {
-                if (databaseType == DatabaseType.SqlServer)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     DbCommand command = dbConnection.CreateCommand();
                     command.CommandText = String.Format("ALTER TABLE {0} ALTER COLUMN {1} varchar(max)", tableName, _descriptionColumnName);

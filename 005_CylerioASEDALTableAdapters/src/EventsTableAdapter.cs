@@ -157,12 +157,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
       // The row lock depends on the engine: MySQL uses FOR UPDATE and MSSQL uses UPDLOCK,ROWLOCK,
       // both held until the caller's transaction ends. Other engines read without a lock, so two
       // callers can see the same row at once.
-      if (databaseType == DatabaseType.MySQL)
+      if (databaseType == DatabaseType.MySql)
       {
         cmdText = $"SELECT * FROM {tableName} WHERE {_alertIdColumnName}=@{_alertIdColumnName} AND" +
                   $" {_kindColumnName}=@{_kindColumnName} FOR UPDATE";
       }
-      else if (databaseType == DatabaseType.MSSQL)
+      else if (databaseType == DatabaseType.MsSql)
       {
         cmdText = $"SELECT * FROM {tableName} WITH (UPDLOCK,ROWLOCK) WHERE {_alertIdColumnName}=@{_alertIdColumnName} AND" +
                   $" {_kindColumnName}=@{_kindColumnName}";
@@ -290,7 +290,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
       {
         // Only MSSQL needs the description widened to varchar(max); other engines return true
         // without any change.
-        if (databaseType == DatabaseType.MSSQL)
+        if (databaseType == DatabaseType.MsSql)
         {
           var command = dbConnection.CreateCommand();
           command.CommandText = $"ALTER TABLE {tableName} ALTER COLUMN {_descriptionColumnName} varchar(max)";

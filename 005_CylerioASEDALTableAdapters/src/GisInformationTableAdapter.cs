@@ -63,7 +63,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 			{
 				// MySQL and MariaDB get one INSERT per object; other databases get one multi-row
 				// INSERT with all objects in a single command.
-				if (databaseType == DatabaseType.MySql || databaseType == DatabaseType.MariaDB)
+				if (databaseType == DatabaseType.MySql || databaseType == DatabaseType.MySql)
 				{
 					int rowsAffected = 0;
 					foreach (GisInformationObject gisInformationObject in gisInformationObjects)

@@ -7,7 +7,6 @@ using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
-using DataSetEAS = Cylerio.ASE.DataModel.DataSet.DataSetEAS;
 
 namespace Cylerio.ASE.DAL.TableAdapters
 {
@@ -232,7 +231,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // value on the others, so an unboxing cast has to match the provider's type.
                 // Convert.ToInt32 narrows the 64-bit value and throws if it exceeds
                 // Int32.MaxValue.
-                if (databaseType == DatabaseType.MSAccess || databaseType == DatabaseType.MSSqlCe || databaseType == DatabaseType.MSSqlServer)
+                if (databaseType == DatabaseType.Access || databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
                 {
                     emailCount = (int)row[0];
                 }
@@ -245,7 +244,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 if (table.Rows.Count > 1)
                 {
                     row = table.Rows[1];
-                    if (databaseType == DatabaseType.MSAccess || databaseType == DatabaseType.MSSqlCe || databaseType == DatabaseType.MSSqlServer)
+                    if (databaseType == DatabaseType.Access || databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
                     {
                         smsCount = (int)row[0];
                     }
@@ -259,7 +258,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 if (table.Rows.Count > 2)
                 {
                     row = table.Rows[2];
-                    if (databaseType == DatabaseType.MSAccess || databaseType == DatabaseType.MSSqlCe || databaseType == DatabaseType.MSSqlServer)
+                    if (databaseType == DatabaseType.Access || databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
                     {
                         smartphoneCount = (int)row[0];
                     }
@@ -273,7 +272,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 if (table.Rows.Count > 3)
                 {
                     row = table.Rows[3];
-                    if (databaseType == DatabaseType.MSAccess || databaseType == DatabaseType.MSSqlCe || databaseType == DatabaseType.MSSqlServer)
+                    if (databaseType == DatabaseType.Access || databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
                     {
                         socialMediaAccountsCount = (int)row[0];
                     }
@@ -344,23 +343,23 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 string domainIdCondition = CreateConditionWithInWithParametersFromIdList(command, domainsTable.TableName, domainsTable.MsgServerDomainIdColumn.ColumnName, idList);
                 List<ProgramType> enabledPrograms = new List<ProgramType>();
                 // Widens the requested type into the stored values that match it: a request for
-                // Email also accepts groups stored as Both, and a request for Both accepts every
+                // MS also accepts groups stored as MS_AS, and a request for MS_AS accepts every
                 // type. Any other value leaves the list empty.
-                if (programType == ProgramType.Both)
+                if (programType == ProgramType.MS_AS)
                 {
-                    enabledPrograms.Add(ProgramType.Both);
-                    enabledPrograms.Add(ProgramType.Email);
-                    enabledPrograms.Add(ProgramType.SocialMedia);
+                    enabledPrograms.Add(ProgramType.MS_AS);
+                    enabledPrograms.Add(ProgramType.MS);
+                    enabledPrograms.Add(ProgramType.AS);
                 }
-                else if (programType == ProgramType.Email)
+                else if (programType == ProgramType.MS)
                 {
-                    enabledPrograms.Add(ProgramType.Both);
-                    enabledPrograms.Add(ProgramType.Email);
+                    enabledPrograms.Add(ProgramType.MS_AS);
+                    enabledPrograms.Add(ProgramType.MS);
                 }
-                else if (programType == ProgramType.SocialMedia)
+                else if (programType == ProgramType.AS)
                 {
-                    enabledPrograms.Add(ProgramType.Both);
-                    enabledPrograms.Add(ProgramType.SocialMedia);
+                    enabledPrograms.Add(ProgramType.MS_AS);
+                    enabledPrograms.Add(ProgramType.AS);
                 }
                 string programTypeConsition = GetProgramTypeCondition(command, enabledPrograms);
 
@@ -519,29 +518,29 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // The subselect restricts the result to groups linked to one of the given sites.
                 // The conditions that follow drop rows where the joined site names this group as
                 // any of its three defaults.
-                query += queryBuilder.CreateConditionWithIn(String.Format("{0}.{1}", this.tableName, IdColumnName), subSelect, true, true);
-                query += String.Format(" AND (({0}.{1} IS NULL) OR ({0}.{1} <> {2}.{3}))", sitesTable.TableName, sitesTable.DefaultGroupIdColumn.ColumnName, this.tableName, this.IdColumnName);
-                query += String.Format(" AND (({0}.{1} IS NULL) OR ({0}.{1} <> {2}.{3}))", sitesTable.TableName, sitesTable.DefaultGroupMsIdColumn.ColumnName, this.tableName, this.IdColumnName);
-                query += String.Format(" AND (({0}.{1} IS NULL) OR ({0}.{1} <> {2}.{3}))", sitesTable.TableName, sitesTable.DefaultGroupAsIdColumn.ColumnName, this.tableName, this.IdColumnName);
+                query += queryBuilder.CreateConditionWithIn(String.Format("{0}.{1}", tableName, IdColumnName), subSelect, true, true);
+                query += String.Format(" AND (({0}.{1} IS NULL) OR ({0}.{1} <> {2}.{3}))", sitesTable.TableName, sitesTable.DefaultGroupIdColumn.ColumnName, tableName, this.IdColumnName);
+                query += String.Format(" AND (({0}.{1} IS NULL) OR ({0}.{1} <> {2}.{3}))", sitesTable.TableName, sitesTable.DefaultGroupMsIdColumn.ColumnName, tableName, this.IdColumnName);
+                query += String.Format(" AND (({0}.{1} IS NULL) OR ({0}.{1} <> {2}.{3}))", sitesTable.TableName, sitesTable.DefaultGroupAsIdColumn.ColumnName, tableName, this.IdColumnName);
 
-                // Same widening as in GetGroupsByMsDomainIds: Both matches every stored type, and
-                // Email or SocialMedia also match groups stored as Both.
+                // Same widening as in GetGroupsByMsDomainIds: MS_AS matches every stored type, and
+                // MS or AS also match groups stored as MS_AS.
                 List<ProgramType> enabledPrograms = new List<ProgramType>();
-                if (programType == ProgramType.Both)
+                if (programType == ProgramType.MS_AS)
                 {
-                    enabledPrograms.Add(ProgramType.Both);
-                    enabledPrograms.Add(ProgramType.Email);
-                    enabledPrograms.Add(ProgramType.SocialMedia);
+                    enabledPrograms.Add(ProgramType.MS_AS);
+                    enabledPrograms.Add(ProgramType.MS);
+                    enabledPrograms.Add(ProgramType.AS);
                 }
-                else if (programType == ProgramType.Email)
+                else if (programType == ProgramType.MS)
                 {
-                    enabledPrograms.Add(ProgramType.Both);
-                    enabledPrograms.Add(ProgramType.Email);
+                    enabledPrograms.Add(ProgramType.MS_AS);
+                    enabledPrograms.Add(ProgramType.MS);
                 }
-                else if (programType == ProgramType.SocialMedia)
+                else if (programType == ProgramType.AS)
                 {
-                    enabledPrograms.Add(ProgramType.Both);
-                    enabledPrograms.Add(ProgramType.SocialMedia);
+                    enabledPrograms.Add(ProgramType.MS_AS);
+                    enabledPrograms.Add(ProgramType.AS);
                 }
                 string programTypeConsition = GetProgramTypeCondition(command, enabledPrograms);
                 if (!string.IsNullOrEmpty(programTypeConsition))
@@ -549,7 +548,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     query += " AND (" + programTypeConsition + ")";
                 }
                 
-                query += String.Format(" ORDER BY {0}.{1}, {2}.{3};", this.tableName, IdColumnName, groupsTable.TableName, groupsTable.SiteIdColumn.ColumnName);
+                query += String.Format(" ORDER BY {0}.{1}, {2}.{3};", tableName, IdColumnName, groupsTable.TableName, groupsTable.SiteIdColumn.ColumnName);
                 command.CommandText = query;
 
                 using (DbDataAdapter adapter = CreateDataAdapter())
@@ -612,7 +611,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             string uniqueConstraintQuery = null;
             // Every provider except SQL Server gets a unique constraint on the alias column here.
             // For SQL Server a null entry is passed in the constraint list instead.
-            if (databaseType != DatabaseType.MSSqlServer)
+            if (databaseType != DatabaseType.MsSql)
             {
                 string constraintName = "uc_" + this.AliasColumnName;
                 uniqueConstraintQuery = queryBuilder.CreateUniqueConstraintQuery(constraintName, AliasColumnName);
@@ -640,13 +639,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     DbCommand command1 = connection.CreateCommand();
                     DataSetEAS.GroupsDataTable groupsTable = new DataSetEAS.GroupsDataTable();
                     string newColumn1 = this.queryBuilder.CreateColumn(groupsTable.DomainIdColumn);
-                    command1.CommandText = queryBuilder.AlterTableColumnQuery(this.tableName, newColumn1, AlterTableType.Add);
+                    command1.CommandText = queryBuilder.AlterTableColumnQuery(tableName, newColumn1, AlterTableType.Add);
                     command1.ExecuteNonQuery();
 
                     DbCommand command2 = connection.CreateCommand();
                     groupsTable = new DataSetEAS.GroupsDataTable();
                     string newColumn2 = this.queryBuilder.CreateColumn(groupsTable.ProgramTypeColumn);
-                    command2.CommandText = queryBuilder.AlterTableColumnQuery(this.tableName, newColumn2, AlterTableType.Add);
+                    command2.CommandText = queryBuilder.AlterTableColumnQuery(tableName, newColumn2, AlterTableType.Add);
                     command2.ExecuteNonQuery();
                     return true;
                 }
@@ -667,7 +666,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             try
             {
-                if (databaseType == DatabaseType.MSSqlServer)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     var command1 = dbConnection.CreateCommand();
                     command1.CommandText = String.Format("ALTER TABLE {0} ALTER COLUMN {1} varchar(max)", tableName, this.DescriptionColumnName);
@@ -736,7 +735,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 if(i > 0)
                     programTypeValues += ",";
                 programTypeValues += "@" + ProgramTypeColumnName + i;
-                if(programType == ProgramType.Both)
+                if(programType == ProgramType.MS_AS)
                     conditionTrue = " OR " + programTypeColName + " IS NULL";
             }
             string programTypeCondition = String.Format("{0} IN ({1})", programTypeColName, programTypeValues);
@@ -816,9 +815,9 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 {
                     virtualDomainId = (int)row[DomainsTableAdapter.MsDomainIdColumnName];
                 }
-                // A null program type in the database is read as Both, matching the IS NULL branch
+                // A null program type in the database is read as MS_AS, matching the IS NULL branch
                 // in GetProgramTypeCondition.
-                ProgramType programType = ProgramType.Both;
+                ProgramType programType = ProgramType.MS_AS;
                 if (!row.IsNull(ProgramTypeColumnName))
                 {
                     programType = ProgramTypeConvertor.ToEnum(row[ProgramTypeColumnName] as string);

@@ -278,7 +278,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             try
             {
-                if (databaseType == DatabaseType.MySQL)
+                if (databaseType == DatabaseType.MySql)
                 {
                     DbCommand command = dbConnection.CreateCommand();
                     // Runs on the caller's connection inside the migration. This command does not

@@ -255,7 +255,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
       string tableNameStr = null;
       // On MySQL the table name goes into the constraint name, giving uc_Sites_MsgServerSiteId;
       // other databases get uc_MsgServerSiteId.
-      if (databaseType == DatabaseType.MySQL)
+      if (databaseType == DatabaseType.MySql)
       {
         tableNameStr = "Sites_";
       }
@@ -279,17 +279,17 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
           DbCommand command = dbConnection.CreateCommand();
           string column = queryBuilder.CreateColumn(System.Data.DbType.Boolean, "Smartphone", true);
-          command.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.ADD);
+          command.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.Add);
           command.ExecuteNonQuery();
 
           DbCommand command2 = dbConnection.CreateCommand();
           // The old dataset supplies the column names that existed before this version.
           var sitesOld = new Cylerio.ASE.DAL.DataSetEAS_2_3.SitesDataTable();
-          command2.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, sitesOld.SmsAccountIdColumn.ColumnName, AlterTableType.RENAME);
+          command2.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, sitesOld.SmsAccountIdColumn.ColumnName, AlterTableType.Rename);
           command2.ExecuteNonQuery();
 
           DbCommand command3 = dbConnection.CreateCommand();
-          command3.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, sitesOld.KeywordColumn.ColumnName, AlterTableType.RENAME);
+          command3.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, sitesOld.KeywordColumn.ColumnName, AlterTableType.Rename);
           command3.ExecuteNonQuery();
         }
       }
@@ -308,11 +308,11 @@ namespace Cylerio.ASE.DAL.TableAdapters
           DbCommand command = dbConnection.CreateCommand();
           var tmp = new SitesDataTable();
           string column = queryBuilder.CreateColumn(tmp.DefaultGroupMsIdColumn);
-          command.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.ADD);
+          command.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.Add);
           command.ExecuteNonQuery();
           DbCommand command2 = dbConnection.CreateCommand();
           column = queryBuilder.CreateColumn(tmp.DefaultGroupAsIdColumn);
-          command2.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.ADD);
+          command2.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.Add);
           command2.ExecuteNonQuery();
         }
       }
@@ -330,7 +330,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
           var command = dbConnection.CreateCommand();
           string column = queryBuilder.CreateColumn(System.Data.DbType.Boolean, "EnableSocialMedia", true);
-          command.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.ADD);
+          command.CommandText = queryBuilder.AlterTableColumnQuery(DataTableAdapter<SitesDataTable>.tableName, column, AlterTableType.Add);
           command.ExecuteNonQuery();
         }
       }

@@ -369,7 +369,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                                 command.CommandText =
                                     String.Format(
                                         "UPDATE {0} SET {1}=@{1}, {2}=@{2} WHERE {3}=@{3};",
-                                        this.tableName,
+                                        tableName,
                                         _iPhoneCertificateColumnName,
                                         _iPhoneCertificateNameColumnName,
                                         _idColumnName);

@@ -1,4 +1,4 @@
-using DataSetEAS;
+using static Cylerio.ASE.DAL.DataSetEAS;
 using Cylerio.ASE.DataModel.Alerts.Location;
 using Cylerio.ASE.DataModel.Smartphones;
 using Cylerio.CommonLibrary.Database;

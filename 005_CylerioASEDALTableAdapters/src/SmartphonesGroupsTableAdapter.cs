@@ -43,7 +43,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
       // SQL Server Compact and SQL Server 2005 get one INSERT per row. Every other database type
       // gets a single multi-row INSERT. Either way the result is the total number of rows
       // affected.
-      if (databaseType == DatabaseType.SqlServerCompact || databaseType == DatabaseType.SqlServer2005)
+      if (databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
       {
         int num = 0;
         foreach (int smartphoneId in smartphoneIdList)
@@ -87,7 +87,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
     {
       if (groupIdSmartphoneIdListToInsert.Count == 0)
         return 0;
-      if (databaseType == DatabaseType.SqlServerCompact || databaseType == DatabaseType.SqlServer2005)
+      if (databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
       {
         int num = 0;
         foreach (KeyValuePair<int, int> toInsert in groupIdSmartphoneIdListToInsert)
@@ -341,7 +341,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
       string commandText;
       if (startIndex.HasValue && count.HasValue)
       {
-        if (databaseType == DatabaseType.MySQL56)
+        if (databaseType == DatabaseType.MySql)
         {
           // MySQL pages on the server. LIMIT takes the offset first, then the row count. Both are
           // ints formatted straight into the SQL text, not passed as parameters.
@@ -458,7 +458,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         using (DbConnection dbConnection = CreateNewConnection(true))
         {
           DbCommand command = dbConnection.CreateCommand();
-          if (databaseType == DatabaseType.MySQL56)
+          if (databaseType == DatabaseType.MySql)
             command.CommandText = string.Format("ALTER TABLE {0} ADD INDEX {1} ({2})", tableName, "SmartphoneId_Index", SmartphoneIdColumnName);
           else
             command.CommandText = string.Format("CREATE INDEX {0} ON {1} ({2});", "SmartphoneId_Index", tableName, SmartphoneIdColumnName);
@@ -502,7 +502,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         public override bool CreateTable(DbConnection dbConnection)
     {
       string str = string.Format("CONSTRAINT UC_SmartphoneId_GroupId UNIQUE ({0}, {1})", SmartphoneIdColumnName, GroupIdColumnName);
-      if (databaseType == DatabaseType.MySQL56)
+      if (databaseType == DatabaseType.MySql)
       {
         // MySQL accepts the index as part of the table definition, so it is created in the same
         // statement.

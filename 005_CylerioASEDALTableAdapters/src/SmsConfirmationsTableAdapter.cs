@@ -117,7 +117,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 			// The prefix is only set for SqlDatabase; for other types it stays null and string
 			// concatenation treats it as empty.
 			string sqLiteExtension = null;
-			if (this.databaseType == DatabaseType.SqlDatabase)
+			if (this.databaseType == DatabaseType.MsSql)
 			{
 				sqLiteExtension = "SmsConfirmations_";
 			}
@@ -206,7 +206,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		{
 			try
 			{
-				if (this.databaseType == DatabaseType.SqlDatabase)
+				if (this.databaseType == DatabaseType.MsSql)
 				{
 					var command = dbConnection.CreateCommand();
 					// Table and column names are inserted straight into the SQL text, not passed

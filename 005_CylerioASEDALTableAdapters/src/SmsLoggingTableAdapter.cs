@@ -141,7 +141,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		{
 			try
 			{
-				if (this.databaseType == DatabaseType.SqlDatabase)
+				if (this.databaseType == DatabaseType.MsSql)
 				{
 					var command = dbConnection.CreateCommand();
 					command.CommandText = string.Format("ALTER TABLE {0} ALTER COLUMN {1} varchar(max)", tableName, _urlInfoColumnName);

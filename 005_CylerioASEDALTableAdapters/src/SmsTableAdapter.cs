@@ -419,8 +419,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 CreateParameter(command, sms.Description, "@" + this._descriptionColumnName);
                 CreateParameter(command, latitude, "@" + this._latitudeColumnName);
                 CreateParameter(command, longitude, "@" + this._longitudeColumnName);
-                this.CreateParameter(command, sms.CountryCode, "@" + _countryCodeColumnName);
-                this.CreateParameter(command, sms.LanguageCode, "@" + _languageCodeColumnName);
+                CreateParameter(command, sms.CountryCode, "@" + _countryCodeColumnName);
+                CreateParameter(command, sms.LanguageCode, "@" + _languageCodeColumnName);
                 CreateParameter(command, sms.Edpr, "@" + _edprColumnName);
 
                 // The key parameters are added last, after the SET values. Engines that bind by
@@ -465,8 +465,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 CreateParameter(command, sms.Description, "@" + _descriptionColumnName, DbType.String);
                 CreateParameter(command, latitude, "@" + _latitudeColumnName);
                 CreateParameter(command, longitude, "@" + _longitudeColumnName);
-                this.CreateParameter(command, sms.CountryCode, "@" + _countryCodeColumnName);
-                this.CreateParameter(command, sms.LanguageCode, "@" + _languageCodeColumnName);
+                CreateParameter(command, sms.CountryCode, "@" + _countryCodeColumnName);
+                CreateParameter(command, sms.LanguageCode, "@" + _languageCodeColumnName);
                 CreateParameter(command, sms.Edpr, "@" + _edprColumnName);
 
                 // The ID parameter comes after the SET parameters, matching the order of the
@@ -504,9 +504,9 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 CreateParameter(command, sms.Description, "@" + _descriptionColumnName);
                 CreateParameter(command, latitude, "@" + _latitudeColumnName);
                 CreateParameter(command, longitude, "@" + _longitudeColumnName);
-                this.CreateParameter(command, sms.GroupId, "@" + _groupIdColumnName);
-                this.CreateParameter(command, sms.CountryCode, "@" + _countryCodeColumnName);
-                this.CreateParameter(command, sms.LanguageCode, "@" + _languageCodeColumnName);
+                CreateParameter(command, sms.GroupId, "@" + _groupIdColumnName);
+                CreateParameter(command, sms.CountryCode, "@" + _countryCodeColumnName);
+                CreateParameter(command, sms.LanguageCode, "@" + _languageCodeColumnName);
                 CreateParameter(command, sms.Edpr, "@" + _edprColumnName);
 
                 CreateParameter(command, sms.UniqueIdentifier, "@" + _uniqueIdentifierColumnName);
@@ -832,9 +832,9 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
                 DbCommand command = dbConnection.CreateCommand();
                 CreateParameter(command, alertId, "@" + ActiveOutputTableAdapter.AlertIdColumnName);                
-                // Kind is compared with the string form of OutputType.SMS, so it must use the same
+                // Kind is compared with the string form of OutputType.Sms, so it must use the same
                 // converter that writes ActiveOutput rows.
-                CreateParameter(command, CommonLibraryAseCommonLibraryOutputTypeConverter.OutputTypeToString(CommonLibraryAseCommonLibrary.SMS), "@" + ActiveOutputTableAdapter.KindColumnName);
+                CreateParameter(command, CommonLibraryAseCommonLibraryOutputTypeConverter.OutputTypeToString(CommonLibraryAseCommonLibrary.Sms), "@" + ActiveOutputTableAdapter.KindColumnName);
                 if (aseId != null)
                 {
                     CreateParameter(command, aseId.Value, "@" + ActiveOutputTableAdapter.AseIdColumnName);
@@ -886,7 +886,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             string prefix = null;
             // On SQL Server, constraint names must be unique within a schema, not just within a
             // table, so the Sms_ prefix keeps this name apart from constraints on other tables.
-            if (databaseType == DatabaseType.SQLServer)
+            if (databaseType == DatabaseType.MsSql)
             {
                 prefix = "Sms_";
             }
@@ -999,7 +999,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             try
             {
-                if (databaseType == DatabaseType.SQLServer)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     // Change Description size to varchar(max)
                     DbCommand command = dbConnection.CreateCommand();

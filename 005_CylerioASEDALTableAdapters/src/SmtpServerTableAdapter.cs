@@ -125,7 +125,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 var condition = queryBuilder.CreateConditionWithIn(_idColumnName, conditionId.ToArray());
 
                 // create the query
-                var deleteSql = queryBuilder.CreateDeleteQuery(this.tableName, condition);
+                var deleteSql = queryBuilder.CreateDeleteQuery(tableName, condition);
                 cmd.CommandText = deleteSql;
 
                 return cmd.ExecuteNonQuery();

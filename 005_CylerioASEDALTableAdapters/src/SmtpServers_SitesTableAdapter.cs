@@ -248,7 +248,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             // The server condition is built without a parsed value and without appending a
             // parameter name, which differs from the domain condition; the parameter order (domain
             // first, then server) has to match the combined condition.
-            var serverCondition = queryBuilder.CreateEqualsConditionWithParameter(smtpServerIdColumnName, null, parseValue: false, appendParameterName: false);
+            var serverCondition = queryBuilder.CreateEqualsConditionWithParameter(smtpServerIdColumnName, null, false, false);
 
             var condition = queryBuilder.CombineConditions(new List<string>
                                                                        {
@@ -277,7 +277,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             // condition
             var domainCondition = queryBuilder.CreateEqualsConditionWithParameter(domainIdColumnName, null);
-            var serverCondition = queryBuilder.CreateEqualsConditionWithParameter(smtpServerIdColumnName, null, parseValue: false, appendParameterName: false);
+            var serverCondition = queryBuilder.CreateEqualsConditionWithParameter(smtpServerIdColumnName, null, false, false);
 
             var condition = queryBuilder.CombineConditions(new List<string>
                                                                        {

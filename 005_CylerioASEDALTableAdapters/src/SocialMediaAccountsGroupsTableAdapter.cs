@@ -367,7 +367,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
       // On MySQL and SQLite each account is inserted with its own statement, reusing the
       // unsuffixed parameter names. Other databases take the single multi-row statement below.
-      if (databaseType == DatabaseType.MySql || databaseType == DatabaseType.SqlLite)
+      if (databaseType == DatabaseType.MySql || databaseType == DatabaseType.SQLite)
       {
         int rowsAffected = 0;
         foreach (int id in socialMediaAccountIdList)

@@ -5,8 +5,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
     using System.Data;
     using System.Data.Common;
     using System.Linq;
-    using CommonLibrary.Database;
-    using CommonLibrary.Logging;
+    using Cylerio.CommonLibrary.Database;
+    using Cylerio.CommonLibrary.Logging;
     using DataModel.Configuration;
 
     /// <summary>
@@ -226,7 +226,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             // cannot sort on a max-length text column directly, so the column is cast to
             // NVARCHAR(4000) before ordering; other database types sort on the column as it is.
             var commandText = $"SELECT * FROM {tableName} WHERE {IdColumnName} IN (SELECT {templateTable.TemplateIdColumn.ColumnName} FROM {templateTable.TableName} WHERE {templateTable.ServerNameIdColumn.ColumnName}=@{templateTable.ServerNameIdColumn.ColumnName})";
-            if (databaseType == DatabaseType.MSSQL)
+            if (databaseType == DatabaseType.MsSql)
                 commandText += " ORDER BY CAST(" + KindColumnName + " AS NVARCHAR(4000));";
             else
                 commandText += " ORDER BY " + KindColumnName + ";";
@@ -304,7 +304,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             try
             {
-                if (databaseType == DatabaseType.MSSQL)
+                if (databaseType == DatabaseType.MsSql)
                 {
                     var command1 = dbConnection.CreateCommand();
                     command1.CommandText = $"ALTER TABLE {tableName} ALTER COLUMN {PathColumnName} varchar(max)";

@@ -5,6 +5,7 @@ namespace Cylerio.ASE.DataModel.Alerts
         All,
         AS,
         MS,
-        MS_AS
+        MS_AS,
+        Mobile_web
     }
 }

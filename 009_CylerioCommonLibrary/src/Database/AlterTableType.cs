@@ -9,6 +9,7 @@ namespace Cylerio.CommonLibrary.Database
         Drop,
         Alter,
         Modify,
-        Change
+        Change,
+        Rename
     }
 }

@@ -9,11 +9,11 @@ namespace Cylerio.CommonLibrary.Database
     {
         int MaxNumberOfTries { get; set; }
 
-        DbConnection Connection { get; set; }
+        string ConnectionString { get; set; }
 
-        bool CreateTable();
+        bool CreateTable(DbConnection connection);
 
-        bool DeleteTable();
+        bool DeleteTable(DbConnection connection);
 
         void PrintToXml(string folderName);
     }

@@ -105,7 +105,7 @@ namespace Cylerio.ASE.DAL
     /// <summary>
     /// The table adapter ASETask.
     /// </summary>
-    public ASETaskTableAdapter AseTaskTableAdapter { get { return _dbStatus == DbStatus.Running ? _aseTaskTableAdapter : null; } }
+    public ASETaskTableAdapter AseTaskTableAdapter { get { return _dbStatus == DbStatus.Ready ? _aseTaskTableAdapter : null; } }
     /// <summary>
     /// The table adapter for ActiveOutput.
     /// </summary>
@@ -153,31 +153,31 @@ namespace Cylerio.ASE.DAL
     /// <summary>
     /// The table adapter for SocialMediaApps.
     /// </summary>
-    public SocialMediaAppsTableAdapter SocialMediaAppsTableAdapter { get { return _dbStatus == DbStatus.Running ? _socialMediaAppsTableAdapter : null; } }
+    public SocialMediaAppsTableAdapter SocialMediaAppsTableAdapter { get { return _dbStatus == DbStatus.Ready ? _socialMediaAppsTableAdapter : null; } }
     /// <summary>
     /// The table adapter for SocialMediaAccounts.
     /// </summary>
-    public SocialMediaAccountsTableAdapter SocialMediaAccountsTableAdapter { get { return _dbStatus == DbStatus.Running ? _socialMediaAccountsTableAdapter : null; } }
+    public SocialMediaAccountsTableAdapter SocialMediaAccountsTableAdapter { get { return _dbStatus == DbStatus.Ready ? _socialMediaAccountsTableAdapter : null; } }
     /// <summary>
     /// The table adapter for SocialMediaAccountsGroups.
     /// </summary>
-    public SocialMediaAccountsGroupsTableAdapter SocialMediaAccountsGroupsTableAdapter { get { return _dbStatus == DbStatus.Running ? _socialMediaAccountsGroupsTableAdapter : null; } }
+    public SocialMediaAccountsGroupsTableAdapter SocialMediaAccountsGroupsTableAdapter { get { return _dbStatus == DbStatus.Ready ? _socialMediaAccountsGroupsTableAdapter : null; } }
     /// <summary>
     /// The table adapter for GisInformation table.
     /// </summary>
-    public GisInformationTableAdapter GisInformationTableAdapter { get { return _dbStatus == DbStatus.Running ? _gisInformationTableAdapter : null; } }
+    public GisInformationTableAdapter GisInformationTableAdapter { get { return _dbStatus == DbStatus.Ready ? _gisInformationTableAdapter : null; } }
     /// <summary>
     /// The table adapter for EmailSettings_Domains table.
     /// </summary>
-    public EmailSettings_DomainsTableAdapter EmailSettingsDomainsTableAdapter { get { return _dbStatus == DbStatus.Running ? _emailSettingsDomainsTableAdapter : null; } }
+    public EmailSettings_DomainsTableAdapter EmailSettingsDomainsTableAdapter { get { return _dbStatus == DbStatus.Ready ? _emailSettingsDomainsTableAdapter : null; } }
     /// <summary>
     /// The table adapter for DomainEmailSettings table.
     /// </summary>
-    public DomainEmailSettingsTableAdapter DomainEmailSettingsTableAdapter { get { return _dbStatus == DbStatus.Running ? _domainEmailSettingsTableAdapter : null; } }
+    public DomainEmailSettingsTableAdapter DomainEmailSettingsTableAdapter { get { return _dbStatus == DbStatus.Ready ? _domainEmailSettingsTableAdapter : null; } }
     /// <summary>
     /// The table adapter for Alerts_GisInformation table.
     /// </summary>
-    public Alerts_GisInformationTableAdapter Alerts_GisInformationTableAdapter { get { return _dbStatus == DbStatus.Running ? _alerts_GisInformationTableAdapter : null; } }
+    public Alerts_GisInformationTableAdapter Alerts_GisInformationTableAdapter { get { return _dbStatus == DbStatus.Ready ? _alerts_GisInformationTableAdapter : null; } }
     /// <summary>
     /// The table adapter for QueueRules table.
     /// </summary>
@@ -254,7 +254,7 @@ namespace Cylerio.ASE.DAL
       _connectionString = connectionString;
       _databaseType = databaseType;
       _dataTableAdapters = new List<IDataTableAdapter>();
-      _dbStatus = DbStatus.NotInitialized;
+      _dbStatus = DbStatus.NotConnected;
     }
     /// <summary>
     /// Terminates the use of the DatabaseManager class.
@@ -295,14 +295,14 @@ namespace Cylerio.ASE.DAL
         // CreateNewConnection. On failure the message is kept in ErrorInfo.
         using (CreateNewConnection(true))
         {
-          _dbStatus = DbStatus.Running;
+          _dbStatus = DbStatus.Ready;
           _errorInfo = null;
           successful = true;
         }
       }
       catch (Exception ex)
       {
-        _dbStatus = DbStatus.NotInitialized;
+        _dbStatus = DbStatus.NotConnected;
         _errorInfo = ex.Message;
       }
       return successful;
@@ -317,7 +317,7 @@ namespace Cylerio.ASE.DAL
       bool didUpgrade;
       // The status stays Initilisation while tables are created and upgraded. If CreateTables
       // throws, the exception reaches the caller and the status stays Initilisation.
-      _dbStatus = DbStatus.Initilisation;
+      _dbStatus = DbStatus.Busy;
       _errorInfo = null;
       didUpgrade = true;
       CreateTables();
@@ -326,7 +326,7 @@ namespace Cylerio.ASE.DAL
         // With performUpgrade set to false the method always returns true.
         didUpgrade = UpgradeDatabase();
       }
-      _dbStatus = DbStatus.Running;
+      _dbStatus = DbStatus.Ready;
       _errorInfo = null;
       return didUpgrade;
     }
@@ -340,9 +340,9 @@ namespace Cylerio.ASE.DAL
         // Tables are rebuilt only after a successful TestDbConnection, ValidateDatabase or similar
         // has moved the status away from NotInitialized. Otherwise nothing happens. All existing
         // data is dropped.
-        if (_dbStatus != DbStatus.NotInitialized)
+        if (_dbStatus != DbStatus.NotConnected)
         {
-          _dbStatus = DbStatus.Initilisation;
+          _dbStatus = DbStatus.Busy;
           _errorInfo = null;
           //drop all tables if they exist
           DeleteAllTables(cn);
@@ -350,7 +350,7 @@ namespace Cylerio.ASE.DAL
           // The Version row is written right after the tables are created, so a later
           // ValidateDatabase finds the current version and runs no upgrade steps.
           _aseConfigurationTableAdapter.InsertQuery("Version", Constants.CurrentVersion.ToString(), "GlobalSettings", cn);
-          _dbStatus = DbStatus.Running;
+          _dbStatus = DbStatus.Ready;
         }
       }
     }
@@ -1061,7 +1061,7 @@ namespace Cylerio.ASE.DAL
                 // when an insert returned an id.
                 if (site.DefaultGroupMsId <= 0)
                 {
-                  int? newSid = this.GroupsTableAdapter.InsertAndReturnId("Default Group Ms Of " + site.Name, "Default Group Ms For Site " + site.Name, null, null, ProgramType.MessagingSystem);
+                  int? newSid = this.GroupsTableAdapter.InsertAndReturnId("Default Group Ms Of " + site.Name, "Default Group Ms For Site " + site.Name, null, null, ProgramType.MS);
                   if (newSid.HasValue)
                   {
                     is_changed = true;
@@ -1071,7 +1071,7 @@ namespace Cylerio.ASE.DAL
                 }
                 if (site.DefaultGroupAsId <= 0)
                 {
-                  int? newSid = this.GroupsTableAdapter.InsertAndReturnId("Default Group As Of " + site.Name, "Default Group As For Site " + site.Name, null, null, ProgramType.AlertSurveillance);
+                  int? newSid = this.GroupsTableAdapter.InsertAndReturnId("Default Group As Of " + site.Name, "Default Group As For Site " + site.Name, null, null, ProgramType.AS);
                   if (newSid.HasValue)
                   {
                     is_changed = true;
@@ -1143,7 +1143,7 @@ namespace Cylerio.ASE.DAL
               {
 
                 List<Site> sites;
-                sites = SitesTableAdapter.GetSites(cn);
+                sites = SitesTableAdapter.GetSites(cn, null);
                 foreach (var site in sites)
                 {
                   // The three default groups of each site take over the site's domain.
