@@ -12,5 +12,7 @@ if [ ${#packages[@]} -gt 0 ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${packages[@]}" >/dev/null
 fi
 
+./start-mariadb.sh
+
 dotnet build BackEnd.sln -nologo -v quiet
 dotnet test BackEnd.sln --no-build -nologo
