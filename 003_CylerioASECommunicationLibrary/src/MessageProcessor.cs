@@ -302,8 +302,11 @@ namespace Cylerio.ASE.CommunicationLibrary
         {
             threadStopped = false;
             string strBuffer = null;
-            UTF8Encoding encoding = new UTF8Encoding();
+            // One decoder for the whole stream keeps a UTF-8 character that is split across two
+            // reads whole.
+            Decoder decoder = new UTF8Encoding().GetDecoder();
             byte[] buffer = new byte[4096];
+            char[] chars = new char[4096 + 1];
             bool waitForNewMessages = true;
             int timeWaitedForMessages = 0;
 
@@ -322,16 +325,14 @@ namespace Cylerio.ASE.CommunicationLibrary
 
                         for (int i = 0; i < 4096; ++i) buffer[i] = 0;
                         int bytesRead = stream.Read(buffer, 0, buffer.Length);
-                        // Bytes are decoded per read, so a multi-byte UTF-8 character split across
-                        // reads decodes wrongly.
-                        strBuffer += encoding.GetString(buffer, 0, bytesRead);
+                        strBuffer += new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 
                         while (stream.DataAvailable)
                         {
                             bytesRead = stream.Read(buffer, 0, buffer.Length);
                             if (bytesRead > 0)
                             {
-                                strBuffer += encoding.GetString(buffer, 0, bytesRead);
+                                strBuffer += new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
                             }
                         }
                     }

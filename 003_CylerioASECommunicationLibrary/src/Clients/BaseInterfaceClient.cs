@@ -1,6 +1,5 @@
 using Cylerio.ASE.CommunicationLibrary.Outgoing;
 using Cylerio.CommonLibrary.EventArgsCollection;
-using Cylerio.CommonLibrary.ExtensionMethods;
 using Cylerio.CommonLibrary.Logging;
 using System;
 using System.Linq;

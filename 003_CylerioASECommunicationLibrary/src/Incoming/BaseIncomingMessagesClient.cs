@@ -32,13 +32,13 @@ namespace Cylerio.ASE.CommunicationLibrary.Incoming
 
         #region events GroupChanged
 
-        public event EventHandler<ListChangedEventArgs<Group>> GroupListChanged;
+        public event EventHandler<DataModel.EventArgs.ListChangedEventArgs<Group>> GroupListChanged;
 
         #endregion
 
         #region events TemplateListChanged
 
-        public event EventHandler<ListChangedEventArgs<Template>> TemplateListChanged;
+        public event EventHandler<DataModel.EventArgs.ListChangedEventArgs<Template>> TemplateListChanged;
 
         #endregion
 
@@ -80,7 +80,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Incoming
 
         #region private ProcessMessage
 
-        private void OnTemplateListChanged(ListChangedEventArgs<Template> args)
+        private void OnTemplateListChanged(DataModel.EventArgs.ListChangedEventArgs<Template> args)
         {
             // With no subscribers the parsed list is simply discarded.
             if (TemplateListChanged != null)
@@ -114,7 +114,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Incoming
                     // The acknowledgement goes out before the payload is read. If reading the
                     // template data throws, the sender has still been answered, but listeners are
                     // never notified and the exception is only logged.
-                    case MessageTypes.TemplateListChanged:
+                    case TemplateMessageLibrary.TemplateListChangedTag:
                         {
                             Message answer = TemplateMessageLibrary.CreateTemplateListChangedAnswer(_serverId, messageId);
                             _messageProcessor.Send(answer);
@@ -124,7 +124,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Incoming
                             // event carries exactly what the server sent, with no merging against
                             // any earlier list.
                             TemplateMessageLibrary.GetTemplateListChangedData(message.GetMessageElement(), out list, out listChangedType);
-                            OnTemplateListChanged(new ListChangedEventArgs<Template>(list, listChangedType));
+                            OnTemplateListChanged(new DataModel.EventArgs.ListChangedEventArgs<Template>(list, listChangedType));
                             break;
                         }
                     #endregion
@@ -138,7 +138,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Incoming
                     case null:
                     // Every type listed here is accepted without any action or reply. Removing a
                     // type from this list makes it fall through to default, which then sends the
-                    // sender an unknown-message answer. MessageTypes.TemplateListChanged must stay
+                    // sender an unknown-message answer. TemplateMessageLibrary.TemplateListChangedTag must stay
                     // distinct from these strings, because duplicate case labels do not compile.
                     case "StatusRequest":
                     case "Alert":

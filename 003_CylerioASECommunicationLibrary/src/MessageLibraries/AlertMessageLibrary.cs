@@ -280,7 +280,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             // is added to the caller's list, so errorList must not be null when alert is null.
             if (alert == null)
             {
-                answerResult = AnswerResult.Error;
+                answerResult = AnswerResult.NOk;
                 errorList.Add("Alert not found in database");
             }
 

@@ -86,7 +86,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
         public static Message CreateAddMsServersToAseServerMessage(string serverId, string messageId, int serverNameId, IDictionary<int, int> msServerIndexList)
         {
-            var element = Message.CreateMessageElement(serverId, messageId, UpdateAseMsServersIndexesTag);
+            var element = Message.CreateMessageElement(serverId, messageId, AddMsServersToAseServerTag);
             var xmlDocument = element.OwnerDocument;
 
             // ServerNameId is written only when there is at least one pair. An empty or null
@@ -471,7 +471,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
             // Unlike the plain update message, this answer carries a success result before the
             // server elements, so a reader of the answer sees both.
-            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Success, null);
+            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Ok, null);
 
             if (aseServers != null && aseServers.Count > 0)
             {

@@ -312,7 +312,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         {
             // This default is returned when no ConfigurationType element is present or when every
             // value under it fails to convert.
-            configurationType = ConfigurationType.ConfigurationType;
+            configurationType = ConfigurationType.All;
             try
             {
                 string tag = null;
@@ -947,7 +947,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         /// <param name="serverId">The sender ID.</param>
         /// <param name="messageId">The message ID.</param>
         /// <param name="answerResult">The result of the operation.</param>
-        /// <param name="errorList">The errors which result in a AnswerResult.Error or AnswerResult.FatalError.</param>
+        /// <param name="errorList">The errors which result in a AnswerResult.NOk or AnswerResult.FatalError.</param>
         /// <param name="statuses">The ASE mechanisms statuses.</param>
         /// <returns>A message that comply with the "GetAseStatuses" answer.</returns>
         public static Message CreateGetAseStatusesAnswer(string serverId, string messageId, AnswerResult answerResult, List<string> errorList, string statuses)

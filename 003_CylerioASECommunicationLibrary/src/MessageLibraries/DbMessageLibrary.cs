@@ -54,7 +54,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
             // The answer always reports success; a failure is only visible through DbStatus and
             // the optional ErrorInfo element appended after it.
-            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Succeeded, null);
+            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Ok, null);
 
             XmlElement dbStatusElement = xmlDocument.CreateElement(DbStatusTag);
             // Written as the enum member name so the reader can turn it back with Enum.Parse.
@@ -80,7 +80,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         public static void GetGetDbStatusData(XmlElement element, out DbStatus dbStatus, out string errorInfo)
         {
             // NoConnection is what the caller gets when the answer has no DbStatus element.
-            dbStatus = DbStatus.NoConnection;
+            dbStatus = DbStatus.NotConnected;
             errorInfo = null;
             foreach (XmlElement child in element)
             {

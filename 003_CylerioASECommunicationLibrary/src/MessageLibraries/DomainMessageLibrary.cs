@@ -9,6 +9,7 @@ using Cylerio.ASE.CommunicationLibrary.MessageLibraries.Domains;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Alerts.Location;
 using Cylerio.ASE.DataModel.Communication;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 using Cylerio.ASE.DataModel.DataObject;
 
 namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
@@ -211,7 +212,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         /// </summary>
         private static Domain GetDomain(XmlElement xmlElement)
         {
-            int domainId = Constants.DefaultDomainId;
+            int domainId = CommonLibrary.Constants.DefaultDomainId;
             string name = null;
 
             foreach (XmlElement item in xmlElement)

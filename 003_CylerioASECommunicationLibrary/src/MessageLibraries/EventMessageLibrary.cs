@@ -3,6 +3,7 @@ using System.Xml;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Communication;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 
 namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 {

@@ -6,6 +6,7 @@ using Microsoft.Xml.Serialization.GeneratedAssembly;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Communication;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 using Cylerio.ASE.DataModel.DataObject;
 
 namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
@@ -92,9 +93,9 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 		/// </summary>
 		public static void GetGetGroupsData(XmlElement element, out List<int> idList, out ProgramType programType)
 		{
-			// News is the default when no ProgramType element is present, matching the writer's
+			// MS is the default when no ProgramType element is present, matching the writer's
 			// default.
-			programType = ProgramType.News;
+			programType = ProgramType.MS;
 			idList = new List<int>();
 			foreach (XmlElement currentElement in element)
 			{
@@ -263,7 +264,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 		public static void GetGetAvailableGroupsData(XmlElement element, out int siteId, out ProgramType programType)
 		{
 			siteId = 0;
-			programType = ProgramType.News;
+			programType = ProgramType.MS;
 			foreach (XmlElement currentElement in element)
 			{
 				switch (currentElement.Name)
@@ -378,7 +379,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 		/// <summary>
 		/// ProgramType is always written, even when the id list is null.
 		/// </summary>
-		private static Message CreateGetGroupsMessage(string serverId, string messageId, string messageName, string idName, IEnumerable<int> groupIdList, ProgramType programType = ProgramType.News)
+		private static Message CreateGetGroupsMessage(string serverId, string messageId, string messageName, string idName, IEnumerable<int> groupIdList, ProgramType programType = ProgramType.MS)
 		{
 			XmlElement stuffElement = Message.CreateMessageElement(serverId, messageId, messageName);
 			// ReSharper disable once PossibleNullReferenceException !! OK. We just created Message...

@@ -77,7 +77,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
             // The answer carries a success error-info block before the payload, matching the
             // layout of the other answers in this library.
-            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Succeeded, null);
+            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Ok, null);
 
             // Unlike the request builder, this appends without a null check, so the serialized
             // element must not be null here.
@@ -465,7 +465,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             XmlElement element = Message.CreateMessageElement(serverId, messageId, messageName);
             XmlDocument xmlDocument = element.OwnerDocument;
 
-            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Succeeded, null);
+            StandardAnswerMessage.AddErrorInfo(element, AnswerResult.Ok, null);
 
             // Null or empty input yields a succeeded answer with no server elements.
             if (list != null && list.Count > 0)

@@ -292,7 +292,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             }
           }
 
-          var site = new Site(0, siteId, name, 0, 0, 0, Constants.DefaultDomainId);
+          var site = new Site(0, siteId, name, 0, 0, 0, CommonLibrary.Constants.DefaultDomainId);
 
           siteList.Add(site);
         }
@@ -312,13 +312,13 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
       foreach (XmlElement dataElement in parentElement)
       {
-        int domainId = Constants.DefaultDomainId;
-        string domainName = Constants.DefaultDomainName;
+        int domainId = CommonLibrary.Constants.DefaultDomainId;
+        string domainName = CommonLibrary.Constants.DefaultDomainName;
 
         string domainIdString = dataElement.GetAttribute("Id");
         if (!string.IsNullOrEmpty(domainIdString) && !int.TryParse(domainIdString, out domainId))
         {
-          domainId = Constants.DefaultDomainId;
+          domainId = CommonLibrary.Constants.DefaultDomainId;
         }
 
         string domainNameString = dataElement.GetAttribute("Name");
@@ -629,7 +629,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
     private static Site GetSite(XmlElement xmlElement)
     {
       int siteId = -1;
-      int domainId = Constants.DefaultDomainId;
+      int domainId = CommonLibrary.Constants.DefaultDomainId;
       string name = null;
 
       foreach (XmlElement element in xmlElement)

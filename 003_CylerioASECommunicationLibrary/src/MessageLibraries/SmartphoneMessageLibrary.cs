@@ -8,6 +8,7 @@ using Cylerio.ASE.CommunicationLibrary.MessageLibraries.Smartphones;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Communication;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Smartphones;
 using Cylerio.CommonLibrary.Logging;
@@ -678,10 +679,10 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
                                     if (lastTag == TagLibrary.GisInformationTag)
                                     {
-                                        // Every deserialized location is marked as Smile output,
+                                        // Every deserialized location is marked as Smartphone output,
                                         // whatever kind the sender had set.
                                         var gisInformationObject = GisInformationObject.Deserialize(xmlReader.ReadSubtree());
-                                        gisInformationObject.Kind = OutputType.Smile;
+                                        gisInformationObject.Kind = OutputType.Smartphone;
                                         locationList.GisInformationObjects.Add(gisInformationObject);
                                     }
                                     break;
@@ -791,7 +792,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             string lastTag = null;
             startIndex = null;
             count = null;
-            smartphoneSortType = SmartphoneSortType.LastUpdate;
+            smartphoneSortType = SmartphoneSortType.LastTimeUpdated;
             isAscending = true;
 
             while (reader.Read())

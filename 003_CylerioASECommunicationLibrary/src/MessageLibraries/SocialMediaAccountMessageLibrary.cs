@@ -5,6 +5,7 @@ using System.Xml;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Communication;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.SocialMedia;
 using Cylerio.CommonLibrary.Logging;
@@ -362,9 +363,9 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             socialMediaAccount = null;
             msSiteIdList = new SiteList();
             // These values are not reset after a Site is added. A Site with no MSSiteId or no
-            // ProgramType gets the value of the previous site, or 0 and Normal for the first one.
+            // ProgramType gets the value of the previous site, or 0 and All for the first one.
             var msSiteId = 0;
-            var programType = ProgramType.Normal;
+            var programType = ProgramType.All;
 
             try
             {

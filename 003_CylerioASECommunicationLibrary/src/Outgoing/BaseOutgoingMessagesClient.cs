@@ -17,6 +17,7 @@ using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.ASE.DataModel.Alerts.Location;
 using Message = Cylerio.ASE.DataModel.Communication.Message;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 
 namespace Cylerio.ASE.CommunicationLibrary.Outgoing
@@ -1662,10 +1663,10 @@ namespace Cylerio.ASE.CommunicationLibrary.Outgoing
                 }
                 else
                 {
-                    // A local answer is built with UnExpectedError, so callers parse the same
+                    // A local answer is built with NOk, so callers parse the same
                     // answer XML format whether or not the server was contacted. Its message id is
                     // newly generated and not tied to any request.
-                    return AlertMessageLibrary.CreateMessageAnswer(_serverId, Message.GenerateMessageId(), null, AnswerResult.UnExpectedError,
+                    return AlertMessageLibrary.CreateMessageAnswer(_serverId, Message.GenerateMessageId(), null, AnswerResult.NOk,
                             new List<string>
                             {
                                     "No messages defined"
@@ -1742,7 +1743,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Outgoing
                         outputType = OutputType.Email;
                         break;
                     case "sms":
-                        outputType = OutputType.SMS;
+                        outputType = OutputType.Sms;
                         break;
                     default:
                         throw new ArgumentException(string.Format("Kind is invalid: {0}", kind));

@@ -93,6 +93,14 @@ namespace Cylerio.ASE.DataModel.Communication
         }
 
         /// <summary>
+        /// An answer that succeeded: Result Ok and no error list.
+        /// </summary>
+        public static void AddErrorInfo(XmlElement messageElement)
+        {
+            AddErrorInfo(messageElement, AnswerResult.Ok, null);
+        }
+
+        /// <summary>
         /// Leaves the root and message elements open. CloseMessageHeader must be called after the
         /// body is written.
         /// </summary>

@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Errors;
 using Cylerio.ASE.DataModel.EventArgs;
+using Cylerio.ASE.DataModel.Interfaces;
 using Cylerio.CommonLibrary.Logging;
 
 namespace Cylerio.ASE.DataModel.Emails
@@ -18,7 +19,7 @@ namespace Cylerio.ASE.DataModel.Emails
     /// The e-mail twin of SmsAccount. A job is always finished: failed recipients are retried until
     /// the job's tries run out, and after too many SMTP errors in a row the rest fail.
     /// </summary>
-    public class SmtpServer : Id_Alias_Object, ISmtpServer
+    public class SmtpServer : Id_Alias_Object, ISmtpServer, IIsXmlSerializable
     {
         public event EventHandler<ItemChangedEventArgs<ISmtpServer>> SmtpServerFinishedEvent;
 

@@ -7,6 +7,7 @@ namespace Cylerio.ASE.CommonLibrary
     {
         NotConnected,
         Busy,
-        Ready
+        Ready,
+        Error
     }
 }

@@ -1,7 +1,7 @@
 namespace Cylerio.ASE.CommonLibrary
 {
 	/// <summary>
-	/// Members take the values 0 to 7 in the order they are declared. Inserting or reordering
+	/// Members take the values 0 to 8 in the order they are declared. Inserting or reordering
 	/// members changes those numbers.
 	/// </summary>
 	public enum OutputType
@@ -13,7 +13,8 @@ namespace Cylerio.ASE.CommonLibrary
 		Iphone,
 		Android,
         Twitter,
-        Facebook
+        Facebook,
+        Kommune
 	}
 
     public class OutputTypeConverter
