@@ -155,7 +155,7 @@ namespace Cylerio.ASE.ServerCode
             try
             {
                 var body = args.Body;
-                string message = Encoding.UTF8.GetString(body);
+                string message = Encoding.UTF8.GetString(body.ToArray());
 
                 // Handle message
                 this.ProcessMessage(message);
@@ -676,10 +676,10 @@ namespace Cylerio.ASE.ServerCode
         {
             if(conditionString.ToLower().Contains("or"))
             {
-                return ConditionOperator.Or;
+                return ConditionOperator.OR;
             }
 
-            return ConditionOperator.And;
+            return ConditionOperator.AND;
         }
         
         /// <summary>

@@ -23,6 +23,11 @@ namespace Cylerio.ASE.DataModel.Alerts
 
         public MessageType Kind { get; set; }
 
+        /// <summary>
+        /// A preview is sent under the message id "preview" (BaseOutgoingMessagesClient.GetPreview).
+        /// </summary>
+        public bool IsPreview => MessageId == "preview";
+
         public Message()
         {
             Program = ProgramType.MS;

@@ -2,6 +2,6 @@ namespace Cylerio.ASE.DataModel.Alerts
 {
     public enum MessageType
     {
-        Email, Newsletter, Sms, Smartphone, EmailWithBody, SocialMedia
+        Email, Newsletter, Sms, Smartphone, EmailWithBody, SocialMedia, GIS
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Cylerio.ASE.DataModel.Configuration;
+using ConfigurationSettings = Cylerio.ASE.DataModel.Configuration.ConfigurationSettings;
 using Cylerio.ASE.ServerCode.Server;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.CommonLibrary.Database;
@@ -160,8 +161,8 @@ namespace Cylerio.ASE.ServerCode.Data
                     foreach (var smsTemplate in settingsToConvert.SmsConfigSettings.SmsTemplateList)
                     {
                         // Templates from the old format have no kind recorded, so every one is
-                        // given Ace2.
-                        smsTemplate.Kind = TemplateType.Ace2;
+                        // given Sms.
+                        smsTemplate.Kind = TemplateType.Sms;
                     }
 
                 }

@@ -6,8 +6,6 @@ using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Alerts.Location;
 using Cylerio.ASE.DataModel.SocialMedia;
 using Cylerio.ASE.DAL;
-using Cylerio.ASE.DAL.DataSetEAS;
-using TwitterUser = LinqToTwitter.User;
 
 
 using Cylerio.CommonLibrary.Logging;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using Cylerio.ASE.CommonLibrary.Diagnostics;
-using Cylerio.ASE.CommonLibrary.Exceptions;
 using Cylerio.ASE.DAL;
 using Cylerio.ASE.DAL.TableAdapters;
 using Cylerio.ASE.DataModel.Configuration;

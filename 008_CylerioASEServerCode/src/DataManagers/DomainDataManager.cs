@@ -12,6 +12,7 @@ using Cylerio.ASE.DataModel.Emails;
 using Cylerio.ASE.DataModel.Sms;
 using Cylerio.ASE.DataModel.SocialMedia;
 using Cylerio.ASE.ServerCode.Redundancy;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace Cylerio.ASE.ServerCode.DataManagers
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Cylerio.ASE.DAL;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.DataObject;
-using Cylerio.ASE.CommonLibrary.Exceptions;
 
 namespace Cylerio.ASE.ServerCode.DataManagers
 {

@@ -4,8 +4,6 @@ using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.EventArgs;
 using Cylerio.ASE.DataModel.DataObject;
-using Cylerio.ASE.CommonLibrary.Diagnostics;
-using Cylerio.ASE.CommonLibrary.Exceptions;
 using System.Collections.Generic;
 
 namespace Cylerio.ASE.ServerCode.DataManagers

@@ -10,8 +10,6 @@ using Cylerio.ASE.DAL.TableAdapters;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.EventArgs;
-using Cylerio.ASE.CommonLibrary.Diagnostics;
-using Cylerio.ASE.CommonLibrary.Exceptions;
 
 
 namespace Cylerio.ASE.ServerCode.DataManagers

@@ -372,7 +372,7 @@ namespace Cylerio.ASE.ServerCode.DataManagers
         /// <param name="smartphoneSortType">The <see cref="SmartphoneSortType"/> to use when filling the list. Default is None.</param>
         /// <param name="isAscending">True if sorted accessending, false if desccending. Default is true.</param>
         /// <returns>List of smartphones.</returns>
-        public List<Smartphone> GetSmartphoneListByGroupIdList(List<int> groupIdList, int? startIndex = null, int? count = null, SmartphoneSortType smartphoneSortType = SmartphoneSortType.None, bool isAscending = true)
+        public List<Smartphone> GetSmartphoneListByGroupIdList(List<int> groupIdList, int? startIndex = null, int? count = null, SmartphoneSortType smartphoneSortType = SmartphoneSortType.NoSort, bool isAscending = true)
         {
             if (_dataBaseManager.SmartphoneTableAdapter == null)
                 return null;

@@ -49,7 +49,7 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                 {
                     // The event carries a new Template built from the id and basic fields, without
                     // the AseServers list.
-                    var newTemplate = new Template(templateId.Value, template.Identifier, template.Path, template.Kind);
+                    var newTemplate = new Template(templateId.Value, template.Identifier, template.Path, template.Kind, template.CountryCode, template.LanguageCode);
                     OnTemplateListChanged(new ListChangedEventArgs<Template>(new List<Template> { newTemplate }, ListChangedType.ItemAdded));
                 }
 

@@ -20,6 +20,8 @@ using Cylerio.ASE.ServerCode.DataManagers;
 using Cylerio.ASE.ServerCode.Smartphones;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.ASE.DataModel.SocialMedia;
+using Cylerio.ASE.DataModel.Alerts.Output;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace Cylerio.ASE.ServerCode.Redundancy
 {
@@ -75,7 +77,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             {
                 switch (alertMessageBase.Program)
                 {
-                    case ProgramType.Alert:
+                    case ProgramType.AS:
 
                         Alert currentAlert = alertMessageBase as Alert;
                         if (currentAlert is not null)
@@ -103,7 +105,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                                         List<int> groupIds = currentSite.GroupList;
                                         if (groupIds != null && groupIds.Count > 0)
                                         {
-                                            IEnumerable<int> groupsWithProgramType = FilterGroupIds(groupIds, ProgramType.Alert, globalDataManager);
+                                            IEnumerable<int> groupsWithProgramType = FilterGroupIds(groupIds, ProgramType.AS, globalDataManager);
                                             // The groups are reduced to those whose ProgramType is
                                             // Alert or All.
                                             currentSite.GroupList.Clear();
@@ -148,7 +150,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                         }
 
                         break;
-                    case ProgramType.Message:
+                    case ProgramType.MS:
                         var message = alertMessageBase as Message;
                         if (message is not null)
                         {
@@ -158,7 +160,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                                 List<int> groupIds = currentSite.GroupList;
                                 if (groupIds != null && groupIds.Count > 0)
                                 {
-                                    IEnumerable<int> groupsWithProgramType = FilterGroupIds(groupIds, ProgramType.Message, globalDataManager);
+                                    IEnumerable<int> groupsWithProgramType = FilterGroupIds(groupIds, ProgramType.MS, globalDataManager);
                                     currentSite.GroupList.Clear();
                                     if (groupsWithProgramType != null && groupsWithProgramType.Count() > 0)
                                     {
@@ -178,7 +180,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                                         smsSiteList.Add(currentSite);
                                         break;
                                     case MessageType.Email:
-                                    case MessageType.MsOutlook:
+                                    case MessageType.Newsletter:
                                         emailSiteList.Add(currentSite);
                                         break;
                                     case MessageType.Smartphone:
@@ -416,7 +418,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                 {
                     switch(smartphone.Kind)
                     {
-                        case SmartphoneKind.Ios:
+                        case SmartphoneKind.Iphone:
                             smartphoneIosList.Add(smartphone);
                             break;
                         case SmartphoneKind.Android:
@@ -441,9 +443,9 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     Logger.LogError(error.FullMessage);
                 }
 
-                if (alert.HasSmartphoneOutput(SmartphoneKind.Ios))
+                if (alert.HasSmartphoneOutput(SmartphoneKind.Iphone))
                 {
-                    FilterSmartphoneList(smartphoneIosList, smartphoneApps, SmartphoneKind.Ios, globalDataManager, configurationSettings, gisItem, alert);
+                    FilterSmartphoneList(smartphoneIosList, smartphoneApps, SmartphoneKind.Iphone, globalDataManager, configurationSettings, gisItem, alert);
                 }
                 else
                 {
@@ -473,7 +475,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             
             // This must happen after every output row has been written, because Running signals
             // that the recorded outputs are complete.
-            primaryAseTask.Status = AseTaskStatus.InitiateDone;
+            primaryAseTask.Status = AseTaskStatus.Running;
             globalDataManager.AlertDataManager.ChangeFromInitiateToRunning(alert, primaryAseTask);
 
             // The temporary area records are deleted only after the alert has absorbed their areas
@@ -524,7 +526,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     {
                         gisEnabled = currentSmartphoneApp.GisEnabledAndroid;
                     }
-                    if (kind == SmartphoneKind.Ios)
+                    if (kind == SmartphoneKind.Iphone)
                     {
                         gisEnabled = currentSmartphoneApp.GisEnabledIos;
                     }
@@ -553,14 +555,14 @@ namespace Cylerio.ASE.ServerCode.Redundancy
 
             if (kind == SmartphoneKind.Android)
             {
-                ActiveOutputHelper.FillActiveOutputTable(globalDataManager, smartphoneListNoGis, alert.Id, OutputType.SmartphoneAndroid);
+                ActiveOutputHelper.FillActiveOutputTable(globalDataManager, smartphoneListNoGis, alert.Id, OutputType.Android);
                 alert.AlertInfo.AllOutputs.CountOfAndroids.Total += smartphoneListNoGis.Count;
             }
 
 
-            if (kind == SmartphoneKind.Ios)
+            if (kind == SmartphoneKind.Iphone)
             {
-                ActiveOutputHelper.FillActiveOutputTable(globalDataManager, smartphoneListNoGis, alert.Id, OutputType.SmartphoneIos);
+                ActiveOutputHelper.FillActiveOutputTable(globalDataManager, smartphoneListNoGis, alert.Id, OutputType.Iphone);
                 alert.AlertInfo.AllOutputs.CountOfIphones.Total += smartphoneListNoGis.Count;
             }
         }
@@ -990,7 +992,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
 
                 switch (kind)
                 {
-                    case SmartphoneKind.Ios:
+                    case SmartphoneKind.Iphone:
                         alert.AlertInfo.AllOutputs.CountOfIphones.Failed += ismsList.Count;
                         break;
                     case SmartphoneKind.Android:

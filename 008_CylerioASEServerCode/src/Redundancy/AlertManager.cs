@@ -63,7 +63,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
         /// <param name="socialMediaManager">The social media manager</param>
         /// <param name="smartphoneManager"></param>
         public AlertManager(AlertMessageBase alert, Social_Media.SocialMediaManager socialMediaManager, Smartphones.SmartphoneManager smartphoneManager)
-            : base(alert, socialMediaManager, smartphoneManager)
+            : base(alert, socialMediaManager)
         {
             _backupServerManager = new BackupServerManager(_facade);
             _mainServer = new MainServer(_configurationSettings.GlobalSettings.ServerName, _configurationSettings.RedundancySettings.AnswerTimeOut, null);            
@@ -249,7 +249,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     // Start or Error means sending never began or failed. Leftover active outputs
                     // are deleted and the batch is rebuilt from scratch. Running keeps the
                     // remaining rows and continues from them.
-                    if (aseTask.Status == AseTaskStatus.Error || aseTask.Status == AseTaskStatus.Start)
+                    if (aseTask.Status == AseTaskStatus.InitiateExtend || aseTask.Status == AseTaskStatus.Initiate)
                     {
                         globalDataManager.ActiveOutputDataManager.DeleteActiveOutputsByAlertId(_alert.Id);
                         InitiateAlert();
@@ -323,7 +323,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     primaryAseTask =
                         globalDataManager.AseTaskDataManager.CreateAseTask(
                                 new ASETask(0, alert.Id, configurationSettings.GlobalSettings.ServerName,
-                                    GetConnection(), TaskType.Primary, AseTaskStatus.Start));
+                                    GetConnection(), TaskType.Primary, AseTaskStatus.Initiate));
                     finalizeAlert = false;
 
                     lock (_syncObject)
@@ -338,9 +338,9 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     if (extendedAreaInfos != null)
                     {
                         // Reset the status of the task
-                        primaryAseTask.Status = AseTaskStatus.Error;
+                        primaryAseTask.Status = AseTaskStatus.InitiateExtend;
 
-                        alert.Status = AlertStatus.Finished;
+                        alert.Status = AlertStatus.Completed;
                         globalDataManager.AlertDataManager.UpdateStatusQuery(alert);
                     }
 
@@ -500,17 +500,15 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                 }
 
 
-                var androidList = globalDataManager.SmartphoneDataManager.GetSmartphoneListByActiveOutputIdList(_alert.Id, OutputType.SmartphoneAndroidApp);
-                var iphoneQueue = globalDataManager.SmartphoneDataManager.GetSmartphoneListByActiveOutputIdList(_alert.Id, OutputType.SmartphoneIPhoneApp);
-                var windowsAppQueue = globalDataManager.SmartphoneDataManager.GetSmartphoneListByActiveOutputIdList(_alert.Id, OutputType.SmartphoneWindowsApp);
-                var windowsPhoneQueue = globalDataManager.SmartphoneDataManager.GetSmartphoneListByActiveOutputIdList(_alert.Id, OutputType.SmartphoneWindowsPhone);
+                var androidList = globalDataManager.SmartphoneDataManager.GetSmartphoneListByActiveOutputIdList(_alert.Id, OutputType.Android);
+                var iphoneQueue = globalDataManager.SmartphoneDataManager.GetSmartphoneListByActiveOutputIdList(_alert.Id, OutputType.Iphone);
 
-                if (androidList.Count > 0 || iphoneQueue.Count > 0 || windowsAppQueue.Count > 0 || windowsPhoneQueue.Count > 0)
+                if (androidList.Count > 0 || iphoneQueue.Count > 0)
                 {
                     alert.BuildSmartphoneMessages(configurationSettings.SmartphoneConfigSettings);
                 }
 
-                var socialMediaAccountQueue = globalDataManager.SocialMediaAccountsDataManager.GetSocialMediaAccountListByActiveOutputIdList(_alert.Id);
+                var socialMediaAccountQueue = globalDataManager.SocialMediaAccountsDataManager.GetSocialMediaAccountListByActiveOutputIdList(_alert.Id, OutputType.Twitter);
 
                 // Activate removal
                 lock (_syncObject)
@@ -524,7 +522,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                 }
 
                 // With all queues empty the loop is skipped and the alert completes at once.
-                var areQueuesFinished = (emailQueue.Count + smsQueue.Count + socialMediaAccountQueue.Count + androidList.Count + iphoneQueue.Count + windowsAppQueue.Count + windowsPhoneQueue.Count) == 0;
+                var areQueuesFinished = (emailQueue.Count + smsQueue.Count + socialMediaAccountQueue.Count + androidList.Count + iphoneQueue.Count) == 0;
                 while (!areQueuesFinished)
                 {
                     // Take a batch of the queue
@@ -545,39 +543,21 @@ namespace Cylerio.ASE.ServerCode.Redundancy
 
                     var androidJobs = new List<SmartphoneJob>();
                     var iphoneJobs = new List<SmartphoneJob>();
-                    var windowsAppJobs = new List<SmartphoneJob>();
-                    var windowsPhoneJobs = new List<SmartphoneJob>();
                     List<Smartphone> androidBatch;
                     List<Smartphone> iphoneBatch;
-                    List<Smartphone> windowsAppBatch;
-                    List<Smartphone> windowsPhoneBatch;
 
                     // Android
-                    var androidJobList = CreateSmartphoneJob(androidList, configurationSettings, globalDataManager, alert, SmartphoneKind.SmartphoneAndroidApp, out androidBatch);
+                    var androidJobList = CreateSmartphoneJob(androidList, configurationSettings, globalDataManager, alert, SmartphoneKind.Android, out androidBatch);
                     if (androidJobList != null)
                     {
                         androidJobs.AddRange(androidJobList);
                     }
 
                     // iPhone
-                    var iphoneJobList = CreateSmartphoneJob(iphoneQueue, configurationSettings, globalDataManager, alert, SmartphoneKind.SmartphoneiPhoneApp, out iphoneBatch);
+                    var iphoneJobList = CreateSmartphoneJob(iphoneQueue, configurationSettings, globalDataManager, alert, SmartphoneKind.Iphone, out iphoneBatch);
                     if (iphoneJobList != null)
                     {
                         iphoneJobs.AddRange(iphoneJobList);
-                    }
-
-                    // WindowsApp
-                    var windowsAppJobList = CreateSmartphoneJob(windowsAppQueue, configurationSettings, globalDataManager, alert, SmartphoneKind.SmartphoneWindowsApp, out windowsAppBatch);
-                    if (windowsAppJobList != null)
-                    {
-                        windowsAppJobs.AddRange(windowsAppJobList);
-                    }
-
-                    // WindowsPhone
-                    var windowsPhoneJobList = CreateSmartphoneJob(windowsPhoneQueue, configurationSettings, globalDataManager, alert, SmartphoneKind.SmartphoneWindowsPhone, out windowsPhoneBatch);
-                    if (windowsPhoneJobList != null)
-                    {
-                        windowsPhoneJobs.AddRange(windowsPhoneJobList);
                     }
 
                     // SocialMedia
@@ -596,7 +576,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                             var socialMediaAccount = socialMediaAccountQueue[i];
                             if (socialMediaAccount.SocialMediaAppName == socialMediaAppName)
                             {
-                                if (socialMediaAccount.Kind == SocialMediaKind.TwitterAccount)
+                                if (socialMediaAccount.Kind == SocialMediaKind.Twitter)
                                 {
                                     socialMediaAccounts.Add(socialMediaAccount);
                                 }                                
@@ -613,7 +593,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                         // because only the sent accounts are listed for deletion below.
                         socialMediaAccountQueue.RemoveRange(0, numberOfAccountsWithSameSocialMediaApp);
                         var socialMediaApp = AlertHelper.GetSocialMediaApp(socialMediaAppName, globalDataManager, alert);
-                        var socialMediaJobList = AlertHelper.SendSocialMedia(socialMediaAccounts, socialMediaApp, SocialMediaKind.TwitterAccount, configurationSettings, SocialMediaManager, alert);
+                        var socialMediaJobList = SocialMediaHelper.SendSocialMedia(socialMediaAccounts, socialMediaApp, SocialMediaKind.Twitter, configurationSettings, SocialMediaManager, alert);
                         if (socialMediaJobList != null)
                         {
                             socialMediaAccountJobs.AddRange(socialMediaJobList);
@@ -623,8 +603,6 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     var areSmartphoneAndSocialMediaJobsFinished = true;
                     areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(androidJobs);
                     areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(iphoneJobs);
-                    areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(windowsAppJobs);
-                    areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(windowsPhoneJobs);
                     foreach (var socialMediaAccountJob in socialMediaAccountJobs)
                     {
                         if (!socialMediaAccountJob.IsJobDone)
@@ -645,8 +623,6 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                         areSmartphoneAndSocialMediaJobsFinished = true;
                         areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(androidJobs);
                         areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(iphoneJobs);
-                        areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(windowsAppJobs);
-                        areSmartphoneAndSocialMediaJobsFinished &= GetAreSmartphoneJobsDone(windowsPhoneJobs);
                         foreach (var socialMediaAccountJob in socialMediaAccountJobs)
                         {
                             if (!socialMediaAccountJob.IsJobDone)
@@ -666,14 +642,6 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     {
                         AlertHelper.FinishSmartphoneJob(alert, iphoneJob, globalDataManager);
                     }
-                    foreach (var windowsAppJob in windowsAppJobs)
-                    {
-                        AlertHelper.FinishSmartphoneJob(alert, windowsAppJob, globalDataManager);
-                    }
-                    foreach (var windowsPhoneJob in windowsPhoneJobs)
-                    {
-                        AlertHelper.FinishSmartphoneJob(alert, windowsPhoneJob, globalDataManager);
-                    }
                     foreach (var socialMediaAccountJob in socialMediaAccountJobs)
                     {
                         alert.AddSocialMediaJob(socialMediaAccountJob);
@@ -682,11 +650,9 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     // Update the counters
                     alert.UpdateCountAndErrorsEmails();
                     alert.UpdateCountAndErrorsSmses();
-                    AlertHelper.UpdateCountAndErrors(androidJobs.Cast<IJob>().ToList(), alert.CountOfAndroids);
-                    AlertHelper.UpdateCountAndErrors(iphoneJobs.Cast<IJob>().ToList(), alert.CountOfIphones);
-                    AlertHelper.UpdateCountAndErrors(windowsAppJobs.Cast<IJob>().ToList(), alert.CountOfWindowsApps);
-                    AlertHelper.UpdateCountAndErrors(windowsPhoneJobs.Cast<IJob>().ToList(), alert.CountOfWindowsPhones);
-                    AlertHelper.UpdateCountAndErrors(socialMediaAccountJobs.Cast<IJob>().ToList(), alert.CountOfSocialMedia);
+                    AlertHelper.UpdateCountAndErrors(androidJobs.Cast<IJob>().ToList(), alert.AlertInfo.AllOutputs.CountOfAndroids);
+                    AlertHelper.UpdateCountAndErrors(iphoneJobs.Cast<IJob>().ToList(), alert.AlertInfo.AllOutputs.CountOfIphones);
+                    AlertHelper.UpdateCountAndErrors(socialMediaAccountJobs.Cast<IJob>().ToList(), alert.AlertInfo.AllOutputs.CountOfTwitter);
                     globalDataManager.AlertDataManager.UpdateAlert(alert);
 
                     // Delete the active output from the batch
@@ -699,29 +665,21 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     activeOutputIds.Clear();
 
                     activeOutputIds = androidBatch.Select(smartphone => smartphone.Id).ToList();
-                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.SmartphoneAndroidApp, activeOutputIds);
+                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.Android, activeOutputIds);
                     activeOutputIds.Clear();
 
                     activeOutputIds = iphoneBatch.Select(smartphone => smartphone.Id).ToList();
-                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.SmartphoneIPhoneApp, activeOutputIds);
-                    activeOutputIds.Clear();
-
-                    activeOutputIds = windowsAppBatch.Select(smartphone => smartphone.Id).ToList();
-                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.SmartphoneWindowsApp, activeOutputIds);
-                    activeOutputIds.Clear();
-
-                    activeOutputIds = windowsPhoneBatch.Select(smartphone => smartphone.Id).ToList();
-                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.SmartphoneWindowsPhone, activeOutputIds);
+                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.Iphone, activeOutputIds);
                     activeOutputIds.Clear();
 
                     activeOutputIds = socialMediaAccounts.Select(socialMediaAccount => socialMediaAccount.Id).ToList();
-                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.SocialMedia, activeOutputIds);
+                    globalDataManager.ActiveOutputDataManager.DeleteActiveOutputs(_alert.Id, OutputType.Twitter, activeOutputIds);
                     activeOutputIds.Clear();
 
                     // The queues are checked again after each batch. This server stops if it is no
                     // longer the main server for the alert, so it never sends alongside a server
                     // that took over.
-                    areQueuesFinished = (emailQueue.Count + smsQueue.Count + androidList.Count + iphoneQueue.Count + windowsAppQueue.Count + windowsPhoneQueue.Count + socialMediaAccountQueue.Count) == 0;
+                    areQueuesFinished = (emailQueue.Count + smsQueue.Count + androidList.Count + iphoneQueue.Count + socialMediaAccountQueue.Count) == 0;
                     if (!areQueuesFinished)
                     {
                         isMainServer = IsMainServer();
@@ -1068,7 +1026,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                         if (primaryAseTask != null)
                         {
                             // start check if the server runs and a card is shown
-                            if (primaryAseTask.Status == AseTaskStatus.Start || primaryAseTask.Status == AseTaskStatus.Error)
+                            if (primaryAseTask.Status == AseTaskStatus.Initiate || primaryAseTask.Status == AseTaskStatus.InitiateExtend)
                             {
                                 numberOfTriesCheckTask++;
                                 if (numberOfTriesCheckTask >= redundancySettings.MaxNumberOfTriesCheckTaskStatus)
@@ -1132,7 +1090,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                                 }
                             }
                             // Check if the alert has finished, and everything is ok
-                            else if (primaryAseTask.Status == AseTaskStatus.Finished)
+                            else if (primaryAseTask.Status == AseTaskStatus.Complete)
                             {
                                 // finish
                                 isWhileCheckStatusRunning = false;
@@ -1140,7 +1098,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
 
                                 // Set This Task as finished
                                 var backupAseTask = aseTaskDataManager.GetTask(_alert.Id, TaskType.Backup);
-                                backupAseTask.Status = AseTaskStatus.Finished;
+                                backupAseTask.Status = AseTaskStatus.Complete;
                                 _globalDataManager.AseTaskDataManager.UpdateAseTask(backupAseTask);
                             }
                         }
@@ -1317,7 +1275,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                     }
 
                     // Start or Continue The Alert
-                    if (primaryAseTask.Status == AseTaskStatus.Start || primaryAseTask.Status == AseTaskStatus.Error)
+                    if (primaryAseTask.Status == AseTaskStatus.Initiate || primaryAseTask.Status == AseTaskStatus.InitiateExtend)
                     {
                         // The same choice as in StartExistingAlert: restart from scratch for Start
                         // or Error, and continue the remaining rows for Running.
@@ -1360,27 +1318,27 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             globalDataManager.AlertDataManager.FinishAlert(alert);
 
             var eventMessage = string.Format("Alert Finished: Emails: {0}  Sms: {1}  Smartphone: {2}  Social Media: {3}"
-                , alert.CountOfEmails, alert.CountOfSms, alert.CountOfIphones, alert.CountOfSocialMedia);
+                , alert.AlertInfo.AllOutputs.CountOfEmails, alert.AlertInfo.AllOutputs.CountOfSms, alert.AlertInfo.AllOutputs.CountOfIphones, alert.AlertInfo.AllOutputs.CountOfTwitter);
             globalDataManager.EventDataManager.CreateEvent(new Event(0, alert.MessageId, "Global", eventMessage));            
 
             if (primaryAseTask != null)
             {
                 // Update the aseTask status to finished
-                primaryAseTask.Status = AseTaskStatus.Finished;
+                primaryAseTask.Status = AseTaskStatus.Complete;
                 globalDataManager.AseTaskDataManager.UpdateAseTask(primaryAseTask);
             }
 
             if (backupAseTask != null)
             {
                 // Update the aseTask status to finished
-                backupAseTask.Status = AseTaskStatus.Finished;
+                backupAseTask.Status = AseTaskStatus.Complete;
                 globalDataManager.AseTaskDataManager.UpdateAseTask(backupAseTask);
             }
             else
             {
                 // Create the aseTask as Finished
                 backupAseTask = globalDataManager.AseTaskDataManager.CreateAseTask(
-                    new ASETask(0, _alert.Id, "", "", TaskType.Backup, AseTaskStatus.Finished));
+                    new ASETask(0, _alert.Id, "", "", TaskType.Backup, AseTaskStatus.Complete));
                 lock (_syncObject)
                 {
                     _backupAseTask = backupAseTask;

@@ -48,7 +48,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             // so the later configuration load from the database uses a ready connection.
             _facade.GlobalDataManager.InitializeDb();
             _globalDataManager = _facade.GlobalDataManager;
-            _configurationSettings = _facade.GetConfigurationSettings(ConfigurationType.Db);
+            _configurationSettings = _facade.GetConfigurationSettings(ConfigurationType.All);
 
             SocialMediaManager = socialMediaManager;
 

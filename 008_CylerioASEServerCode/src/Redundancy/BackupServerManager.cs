@@ -10,6 +10,8 @@ using Cylerio.ASE.DataModel.Emails;
 using Cylerio.ASE.DataModel.Sms;
 using Cylerio.ASE.ServerCode.DataManagers;
 using Cylerio.CommonLibrary.Logging;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 
 namespace Cylerio.ASE.ServerCode.Redundancy
 {
@@ -219,7 +221,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
         {
             int counting = 0;
             bool doRun = true;
-            var configSettings = _facade.GetConfigurationSettings(ConfigurationType.GlobalSettings);
+            var configSettings = _facade.GetConfigurationSettings(ConfigurationType.All);
             var serverId = configSettings.GlobalSettings.ServerName;
             var maxNumberOfTries = configSettings.RedundancySettings.MaxNumberOfTriesCheckBackupResponse;
             var timeIntervalCheckBackupResponse = configSettings.RedundancySettings.TimeIntervalCheckBackupResponse;
@@ -310,7 +312,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             {
                 var smtpServerDataManager = _facade.GlobalDataManager.SmtpServerDataManager;
                 var smsAccountDataManager = _facade.GlobalDataManager.SmsAccountDataManager;
-                var allSettings = _facade.GetConfigurationSettings(ConfigurationType.GlobalSettings);
+                var allSettings = _facade.GetConfigurationSettings(ConfigurationType.All);
                 var redunancySettings = allSettings.RedundancySettings;
                 var emailConfigurationSettings = allSettings.EmailConfigSettings;
                 var smsConfigurationSettings = allSettings.SmsConfigSettings;

@@ -4,35 +4,19 @@ using System.Linq;
 using System.Runtime.Serialization.Json;
 using System.Timers;
 using Cylerio.ASE.DataModel.Configuration;
-using Cylerio.CommonLibrary.Serialization;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.CommonLibrary.Logging;
-using Cylerio.ASE.ServerCode.MessagingCommunication;
-using Cylerio.ASE.CommunicationLibrary.Message.MessageBody;
-using Cylerio.ASE.CommunicationLibrary.Message;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Alerts.Location;
-using Cylerio.ASE.CommunicationLibrary.Message.MessageHeader;
 using Cylerio.ASE.DataModel.Errors;
 using Cylerio.ASE.ServerCode.DataManagers;
-using Cylerio.ASE.ServerCode.Networking;
-using Cylerio.ASE.CommonLibrary.CommunicationParameters;
-using Cylerio.ASE.ServerCode.DataManagers.DataProviders;
 using Cylerio.ASE.ServerCode.Social_Media;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.SocialMedia;
-using Cylerio.ASE.DataModel.Banners;
-using Cylerio.ASE.DataModel.Apps;
-using Cylerio.ASE.DataModel.Statuses;
 using System.Collections.Concurrent;
-using Cylerio.ASE.DataModel.ApplicationSettings;
 using System.Xml.Serialization;
-using Cylerio.ASE.DataModel.Configuration.MessagingConfiguration.Redundancy;
-using Cylerio.ASE.CommonLibrary.Enums;
-using Cylerio.ASE.DataModel.Redundancy;
 using Cylerio.ASE.DataModel.Interfaces;
 using System.Data;
-using Cylerio.ASE.DAL.MasterDb.Repositories;
 
 
 namespace Cylerio.ASE.ServerCode.Redundancy
@@ -76,8 +60,8 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                 }
                 // Both kinds filter the same list by Kind, so one shared cleaned list serves each
                 // call.
-                FillActiveOutput2(globalDataManager, configurationSettings, alert, gisItem, socialMediaAccounts, SocialMediaKind.TWITTER);
-                FillActiveOutput2(globalDataManager, configurationSettings, alert, gisItem, socialMediaAccounts, SocialMediaKind.FACEBOOK);
+                FillActiveOutput2(globalDataManager, configurationSettings, alert, gisItem, socialMediaAccounts, SocialMediaKind.Twitter);
+                FillActiveOutput2(globalDataManager, configurationSettings, alert, gisItem, socialMediaAccounts, SocialMediaKind.Facebook);
             }
         }
 
@@ -204,12 +188,12 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                 // language.
                 koList = koList.OrderBy(item => item.CountryCode).ThenBy(item => item.LanguageCode).ToList();
                 OutputType outputType = OutputType.Twitter;
-                if (kind == SocialMediaKind.FACEBOOK)
+                if (kind == SocialMediaKind.Facebook)
                 {
                     outputType = OutputType.Facebook;
                 }
                 ActiveOutputHelper.FillActiveOutputTable(globalDataManager, koList, alert.Id, outputType);
-                if (kind == SocialMediaKind.FACEBOOK)
+                if (kind == SocialMediaKind.Facebook)
                 {
                     // Adds to the running total, so repeated calls for the same alert keep
                     // accumulating.

@@ -20,6 +20,7 @@ using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.EventArgsCollection;
 using Cylerio.CommonLibrary.Logging;
 using Message = Cylerio.ASE.DataModel.Communication.Message;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace Cylerio.ASE.ServerCode.Server
 {
@@ -34,7 +35,7 @@ namespace Cylerio.ASE.ServerCode.Server
         public BaseIncomingMessagesServer(MessageProcessor messageProcessor, Facade facade)
         {
             _facade = facade;
-            _serverId = facade.GetConfigurationSettings(ConfigurationType.DatabaseSpecific).GlobalSettings.ServerName;
+            _serverId = facade.GetConfigurationSettings(ConfigurationType.All).GlobalSettings.ServerName;
 
             _messageProcessor = messageProcessor;
             _messageProcessor.MessageReceived += TcpServer_MessageReceived;
@@ -67,7 +68,7 @@ namespace Cylerio.ASE.ServerCode.Server
             var incomingMessageId = incomingMessage.MessageId;
             Message outgoingMessage = null;
             var reconfigureServer = true;
-            var answerResult = AnswerResult.Success;
+            var answerResult = AnswerResult.Ok;
             List<string> answerText = null;
 
             try
@@ -123,7 +124,7 @@ namespace Cylerio.ASE.ServerCode.Server
 
                             if (alert.DomainId == 0)
                             {
-                                answerResult = AnswerResult.Fail;
+                                answerResult = AnswerResult.NOk;
                                 answerText.Add($"Could not find domain for alert {alert.Id}");
                                 Logger.LogError($"Could not find domain for alert {alert.Id}");
                             }
@@ -169,7 +170,7 @@ namespace Cylerio.ASE.ServerCode.Server
                                 }
                                 else
                                 {
-                                    answerResult = AnswerResult.Fail;
+                                    answerResult = AnswerResult.NOk;
                                     answerText.Add($"Could not find domain for MsDomainId {message.MsDomainId}");
                                     Logger.LogError($"Could not find domain for MsDomainId {message.MsDomainId}");
                                 }
@@ -219,7 +220,7 @@ namespace Cylerio.ASE.ServerCode.Server
 
                             if (emailMessage.DomainId == 0)
                             {
-                                answerResult = AnswerResult.Fail;
+                                answerResult = AnswerResult.NOk;
                                 answerText.Add($"Could not find domain for alert {emailMessage.Id}");
                                 Logger.LogError($"Could not find domain for alert {emailMessage.Id}");
                             }
@@ -356,7 +357,7 @@ namespace Cylerio.ASE.ServerCode.Server
 
                             var siteDeviceCounts = _facade.GetNumberOfDevicesByGisInformation(domainId, gis, programType);
 
-                            outgoingMessage = DomainMessageLibrary.CreateGetNumberOfDevicesByGisInformationAnswer(_serverId, incomingMessageId, AnswerResult.Success, answerText, siteDeviceCounts);
+                            outgoingMessage = DomainMessageLibrary.CreateGetNumberOfDevicesByGisInformationAnswer(_serverId, incomingMessageId, AnswerResult.Ok, answerText, siteDeviceCounts);
                         }
                         break;
 
@@ -1452,7 +1453,7 @@ namespace Cylerio.ASE.ServerCode.Server
 
                     case "GetASEVersion":
                         {
-                            var configuration = _facade.GetConfigurationSettings(ConfigurationType.DatabaseSpecific);
+                            var configuration = _facade.GetConfigurationSettings(ConfigurationType.All);
 
                             if (configuration != null && configuration.GlobalSettings != null &&
                                 configuration.GlobalSettings.Version != null)
@@ -1468,7 +1469,7 @@ namespace Cylerio.ASE.ServerCode.Server
                     case "GetAseStatuses":
                         {
                             var statusInfo = _facade.GetAseStatus(true);
-                            outgoingMessage = ConfigurationMessageLibrary.CreateGetAseStatusesAnswer(_serverId, incomingMessageId, AnswerResult.Success, null, statusInfo);
+                            outgoingMessage = ConfigurationMessageLibrary.CreateGetAseStatusesAnswer(_serverId, incomingMessageId, AnswerResult.Ok, null, statusInfo);
                         }
                         break;
 
@@ -1840,7 +1841,7 @@ namespace Cylerio.ASE.ServerCode.Server
                             outgoingMessage = SmartphoneMessageLibrary.CreateGetSmartphoneListByGroupIdListAnswer(
                                 _serverId,
                                 incomingMessageId,
-                                AnswerResult.Success,
+                                AnswerResult.Ok,
                                 null,
                                 smartphoneList);
                         }
@@ -1952,7 +1953,7 @@ namespace Cylerio.ASE.ServerCode.Server
                         var smartphoneApps = _facade.GetSmartphoneApps(ids);
 
                         outgoingMessage = SmartphoneAppMessageLibrary.CreateGetSmartphoneAppListAnswer(
-                            _serverId, incomingMessageId, AnswerResult.Success, null, smartphoneApps);
+                            _serverId, incomingMessageId, AnswerResult.Ok, null, smartphoneApps);
                     }
                     break;
 
@@ -2128,7 +2129,7 @@ namespace Cylerio.ASE.ServerCode.Server
                             SocialMediaAccountMessageLibrary.CreateGetSocialMediaAccountListByGroupIdListAnswer(
                                 _serverId,
                                 incomingMessageId,
-                                AnswerResult.Success,
+                                AnswerResult.Ok,
                                 null,
                                 socialMediaAccounts);
                     }
@@ -2218,7 +2219,7 @@ namespace Cylerio.ASE.ServerCode.Server
 
                         outgoingMessage =
                             DomainEmailSettingsMessageLibrary.CreateGetDomainEmailSettingsListAnswer(
-                                _serverId, incomingMessageId, AnswerResult.Success, null, emailSettingsList);
+                                _serverId, incomingMessageId, AnswerResult.Ok, null, emailSettingsList);
                     }
                     break;
 
@@ -2252,7 +2253,7 @@ namespace Cylerio.ASE.ServerCode.Server
             }
             catch (Exception e)
             {
-                answerResult = AnswerResult.Fail;
+                answerResult = AnswerResult.NOk;
 
                 if (answerText == null)
                 {

@@ -2,24 +2,15 @@
 using System;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.ASE.CommunicationLibrary;
-using Cylerio.ASE.CommunicationLibrary.DataObjects;
 using Cylerio.ASE.CommunicationLibrary.MessageLibraries;
-using Cylerio.ASE.CommunicationLibrary.MessageLibraries.ObjectCreators;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
-using Cylerio.ASE.DataModel.Alerts.Delivery;
 using Cylerio.ASE.DataModel.Alerts.Location;
-using Cylerio.ASE.DataModel.Bases;
 using Cylerio.ASE.DataModel.Communication;
-using Cylerio.ASE.DataModel.Core;
-using Cylerio.ASE.DataModel.Core.LocalGov;
 using Cylerio.ASE.DataModel.DataObject;
-using Cylerio.ASE.DataModel.Exceptions;
-using Cylerio.ASE.DataModel.ReportingUnits;
-using Cylerio.ASE.DataModel.Service;
-using Cylerio.ASE.DataModel.SituationView;
 using Cylerio.ASE.DataModel.Smartphones;
 using Cylerio.CommonLibrary.Logging;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 
 namespace Cylerio.ASE.ServerCode.Server {
   /// <summary>

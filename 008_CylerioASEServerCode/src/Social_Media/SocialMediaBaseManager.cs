@@ -6,7 +6,6 @@ using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Errors;
 using Cylerio.ASE.DataModel.SocialMedia;
 using Cylerio.ASE.DataModel.Smartphones;
-using Cylerio.ASE.ServerCode.Emails;
 using Cylerio.ASE.ServerCode.Smartphones;
 using Cylerio.CommonLibrary.Logging;
 

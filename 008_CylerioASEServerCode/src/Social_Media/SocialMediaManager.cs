@@ -5,7 +5,6 @@ using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Errors;
 using Cylerio.ASE.DataModel.SocialMedia;
-using Cylerio.ASE.ServerCode.Emails;
 using Cylerio.ASE.ServerCode.Smartphones;
 using Cylerio.CommonLibrary.Logging;
 

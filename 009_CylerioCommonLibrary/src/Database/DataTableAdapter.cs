@@ -208,6 +208,18 @@ namespace Cylerio.CommonLibrary.Database
             return true;
         }
 
+        /// <summary>
+        /// Empties the table; gives the number of rows deleted.
+        /// </summary>
+        public int DeleteAllRows(DbConnection connection)
+        {
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = queryBuilder.CreateDeleteQuery(tableName, null);
+                return command.ExecuteNonQuery();
+            }
+        }
+
         protected void DropColumn(DbConnection connection, string column)
         {
             Execute(connection, queryBuilder.AlterTableColumnQuery(tableName, column, AlterTableType.Drop));
