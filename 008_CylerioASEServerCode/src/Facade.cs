@@ -834,6 +834,7 @@ namespace Cylerio.ASE.ServerCode
             }
 
             locationList.SetKind(OutputType.Smartphone);
+            locationList.GisInformationObjects.ForEach(gisInformationObject => gisInformationObject.KindId = smartphone.Id);
             return GlobalDataManager.GisInformationDataManager.UpdateGisInformation(OutputType.Smartphone, smartphone.Id, locationList.GisInformationObjects);
         }
 

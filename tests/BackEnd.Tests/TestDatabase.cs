@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.ASE.DAL;
 using Cylerio.CommonLibrary.Database;
@@ -38,6 +39,47 @@ namespace BackEnd.Tests
             var databaseManager = Start(Settings());
             databaseManager.CreateDb();
             return databaseManager;
+        }
+
+        /// <summary>
+        /// A work folder whose config.xml names the test database, made the program's work folder.
+        /// </summary>
+        public static string CreateWorkFolder(string serverName = "ase-test")
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ase-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Cylerio.ASE.CommonLibrary.Constants.WorkFolderPath = folder;
+            var settings = new Cylerio.ASE.DataModel.Configuration.ConfigurationSettings { DatabaseConnectionSettings = Settings() };
+            settings.GlobalSettings.ServerName = serverName;
+            settings.GlobalSettings.Version = Cylerio.ASE.CommonLibrary.Constants.CurrentVersion;
+            using (var writer = new StreamWriter(Path.Combine(folder, "config.xml")))
+                new System.Xml.Serialization.XmlSerializer(settings.GetType()).Serialize(writer, settings);
+            return folder;
+        }
+
+        /// <summary>A Facade as the server makes it, on an empty database.</summary>
+        public static Cylerio.ASE.ServerCode.Facade CreateFacade()
+        {
+            DropTables();
+            CreateWorkFolder();
+            var facade = new Cylerio.ASE.ServerCode.Facade();
+            facade.GlobalDataManager.InitializeDb();
+            return facade;
+        }
+
+        public static void DropTables()
+        {
+            var databaseManager = Start(Settings());
+            using (var connection = databaseManager.CreateNewConnection())
+            {
+                var tables = connection.GetSchema("Tables", new[] { null, connection.Database }).Rows.Cast<System.Data.DataRow>().Select(row => (string)row["TABLE_NAME"]).ToList();
+                foreach (var table in tables)
+                    using (var command = connection.CreateCommand())
+                    {
+                        command.CommandText = "DROP TABLE `" + table + "`";
+                        command.ExecuteNonQuery();
+                    }
+            }
         }
 
         public static DatabaseManager Start(DatabaseConnectionSettings settings)
