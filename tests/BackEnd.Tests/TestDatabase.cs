@@ -44,7 +44,7 @@ namespace BackEnd.Tests
         /// <summary>
         /// A work folder whose config.xml names the test database, made the program's work folder.
         /// </summary>
-        public static string CreateWorkFolder(string serverName = "ase-test")
+        public static string CreateWorkFolder(string serverName = "ase-test", Action<Cylerio.ASE.DataModel.Configuration.GlobalSettings> configure = null)
         {
             var folder = Path.Combine(Path.GetTempPath(), "ase-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -52,6 +52,7 @@ namespace BackEnd.Tests
             var settings = new Cylerio.ASE.DataModel.Configuration.ConfigurationSettings { DatabaseConnectionSettings = Settings() };
             settings.GlobalSettings.ServerName = serverName;
             settings.GlobalSettings.Version = Cylerio.ASE.CommonLibrary.Constants.CurrentVersion;
+            configure?.Invoke(settings.GlobalSettings);
             using (var writer = new StreamWriter(Path.Combine(folder, "config.xml")))
                 new System.Xml.Serialization.XmlSerializer(settings.GetType()).Serialize(writer, settings);
             return folder;

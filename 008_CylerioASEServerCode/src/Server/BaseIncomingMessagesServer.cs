@@ -271,10 +271,10 @@ namespace Cylerio.ASE.ServerCode.Server
                             SiteMessageLibrary.GetASSiteListChangedData(
                                 incomingMessage.GetMessageElement(),
                                 out addSites,
-                                out updateSites,
-                                out deleteSites);
+                                out deleteSites,
+                                out updateSites);
 
-                            _facade.HandleAsSiteListChanged(addSites, updateSites, deleteSites);
+                            _facade.HandleAsSiteListChanged(addSites, deleteSites, updateSites);
                         }
                         break;
 
@@ -336,10 +336,10 @@ namespace Cylerio.ASE.ServerCode.Server
                             DomainMessageLibrary.GetAsDomainListChangedData(
                                 incomingMessage.GetMessageElement(),
                                 out addDomains,
-                                out updateDomains,
-                                out deleteDomains);
+                                out deleteDomains,
+                                out updateDomains);
 
-                            _facade.HandleAsDomainListChanged(addDomains, updateDomains, deleteDomains);
+                            _facade.HandleAsDomainListChanged(addDomains, deleteDomains, updateDomains);
                         }
                         break;
 
