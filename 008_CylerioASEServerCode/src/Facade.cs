@@ -111,13 +111,7 @@ namespace Cylerio.ASE.ServerCode
                 _alertManagers.Add(alertManager);
             }
 
-            alertManager.AlertManagerIsFinished += (sender, e) =>
-            {
-                lock (_syncObject)
-                {
-                    _alertManagers.Remove(alertManager);
-                }
-            };
+            alertManager.AlertManagerIsFinished += (sender, e) => Finish(alertManager);
             alertManager.StartNewAlert();
         }
 
@@ -982,6 +976,24 @@ namespace Cylerio.ASE.ServerCode
         #endregion
 
         #region Private
+
+        /// <summary>
+        /// Forgets a finished alert manager and disposes it, which ends its push managers; its
+        /// Dispose raises the finished event again, which then finds nothing to do.
+        /// </summary>
+        private void Finish(AlertManagerBase alertManager)
+        {
+            bool removed;
+            lock (_syncObject)
+            {
+                removed = _alertManagers.Remove(alertManager);
+            }
+
+            if (removed)
+            {
+                alertManager.Dispose();
+            }
+        }
 
         private int CreateDefaultGroup(string prefix, Site site, ProgramType programType)
         {

@@ -185,13 +185,7 @@ namespace Cylerio.ASE.ServerCode
                     _alertManagers.Add(alertManager);
                 }
 
-                alertManager.AlertManagerIsFinished += (sender, e) =>
-                {
-                    lock (_syncObject)
-                    {
-                        _alertManagers.Remove(alertManager);
-                    }
-                };
+                alertManager.AlertManagerIsFinished += (sender, e) => Finish(alertManager);
                 alertManager.StartExistingAlert(task, areas.Count > 0 ? areas : null);
             }
         }
@@ -227,6 +221,24 @@ namespace Cylerio.ASE.ServerCode
                     var job = new SmartphoneJob(DataManagers.AlertDataManager.GetUniqueJobId(), appSmartphones, maxNumOfTries, kind) { Message = payload };
                     _smartphoneManager.AddSmartphoneJob(job, app);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Forgets a finished alert manager and disposes it, which ends its push managers; its
+        /// Dispose raises the finished event again, which then finds nothing to do.
+        /// </summary>
+        private void Finish(AlertManagerBase alertManager)
+        {
+            bool removed;
+            lock (_syncObject)
+            {
+                removed = _alertManagers.Remove(alertManager);
+            }
+
+            if (removed)
+            {
+                alertManager.Dispose();
             }
         }
 

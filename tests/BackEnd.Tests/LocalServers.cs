@@ -65,6 +65,34 @@ namespace BackEnd.Tests
         }
     }
 
+    /// <summary>A stand-in server of stubs/ (a Python script given a port and a log file).</summary>
+    internal sealed class StandInServer : IDisposable
+    {
+        private readonly Process _process;
+        public int Port { get; } = LocalServers.FreePort();
+        public string Log { get; } = Path.GetTempFileName();
+        public string Url => $"http://127.0.0.1:{Port}";
+
+        public StandInServer(string script, params string[] arguments)
+        {
+            var root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
+            _process = Process.Start(new ProcessStartInfo("python3",
+                $"{Path.Combine(root, "stubs", script)} {Port} {Log} {string.Join(" ", arguments)}") { UseShellExecute = false });
+            LocalServers.WaitFor(() =>
+            {
+                try { using (new TcpClient("127.0.0.1", Port)) return true; }
+                catch (SocketException) { return false; }
+            });
+        }
+
+        public List<string> Lines() => new List<string>(File.ReadAllLines(Log));
+
+        public void Dispose()
+        {
+            try { _process.Kill(); } catch (InvalidOperationException) { }
+        }
+    }
+
     /// <summary>An HTTP listener that keeps each request body and answers with the given reply.</summary>
     internal sealed class HttpTestServer : IDisposable
     {

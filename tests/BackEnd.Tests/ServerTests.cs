@@ -183,14 +183,14 @@ namespace BackEnd.Tests
         public void SmartphoneManagerRoutesAJobToTheManagerTheAppNames(SmartphoneKind kind, bool useFcmIos, bool http2Enabled, string managerKind)
         {
             var app = new SmartphoneApp(1, null, "App", useFcmIos, new byte[] { 1 }, "c.p12", null, "topic", false, null, true, "app", true, true, null, "not encrypted");
-            var phone = new Smartphone(1, null, null, null, null, "NL", "nl", kind, "uid", null, null, null, null, new string('a', 64),
+            var phone = new Smartphone(1, null, null, null, null, "NL", "nl", kind, "uid", null, null, null, null, new string('z', 64),
                 DateTime.MinValue, DateTime.MinValue, DateTime.MinValue, 0, "app", null);
             var job = new SmartphoneJob(1, new[] { phone }, 1, kind) { Message = "{\"data\":{\"body\":\"x\"}}" };
             var manager = new SmartphoneManager { SmartphoneConfigSettings = new SmartphoneConfigSettings { Http2Enabled = http2Enabled } };
 
             manager.AddSmartphoneJob(job, app);
 
-            Assert.True(LocalServers.WaitFor(() => job.IsJobDone));
+            Assert.True(LocalServers.WaitFor(() => job.IsJobDone && job.ErrorList.Count > 0));
             Assert.Equal(1, job.DoneWithErrorListCount);
             Assert.Equal(managerKind, job.ErrorList.First().Kind);
             manager.Dispose();
