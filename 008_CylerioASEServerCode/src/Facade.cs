@@ -194,6 +194,13 @@ namespace Cylerio.ASE.ServerCode
         public void HandleAsSiteListChanged(List<Site> addedSites, List<Site> removedSites, List<Site> changedSites)
         {
             var siteDataManager = GlobalDataManager.SiteDataManager;
+            // The AS names its own (MS) domain id; a site stores the id of that domain here.
+            foreach (var site in (addedSites ?? new List<Site>()).Concat(changedSites ?? new List<Site>()))
+            {
+                var domain = GlobalDataManager.DomainDataManager.GetDomainByMsDomainId(site.DomainId);
+                site.DomainId = domain?.Id ?? site.DomainId;
+            }
+
             foreach (var site in addedSites ?? new List<Site>())
             {
                 if (site.MSSiteId != null && siteDataManager.GetSiteByMsSiteId(site.MSSiteId.Value) != null)

@@ -76,7 +76,7 @@ namespace BackEnd.Tests
             var facade = TestDatabase.CreateFacade();
             facade.HandleAsDomainListChanged(new List<Domain> { new Domain(0, "Gemeente", 70) }, null, null);
             var domain = facade.GetDomainByMsDomainId(70);
-            facade.HandleAsSiteListChanged(new List<Site> { new Site(0, 501, "Haven", 0, 0, 0, domain.Id) }, null, null);
+            facade.HandleAsSiteListChanged(new List<Site> { new Site(0, 501, "Haven", 0, 0, 0, 70) }, null, null);
             var group = facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single().DefaultGroupAsId;
 
             var settings = facade.GetConfigurationSettings(ConfigurationType.All);

@@ -100,6 +100,12 @@ namespace BackEnd.Tests
             AssertAccount(account, accounts.Single());
             SmsAccountMessageLibrary.GetSmsAccountData(SmsAccountMessageLibrary.CreateGetSmsAccountsAnswer("s", "4", new List<SmsAccount> { account }).GetXmlReader(), out accounts);
             AssertAccount(account, accounts.Single());
+
+            var settings = new DomainEmailSettings(2, "nl", "NL", "nl", new EmailSettings { Template = "/t/alert.html", SubjectPrefix = "[Alarm]" }, new EmailSettings(), new EmailSettings { Template = "/t/mail.html" });
+            List<DomainEmailSettings> readSettings;
+            DomainEmailSettingsMessageLibrary.GetUpdateDomainEmailSettingsData(DomainEmailSettingsMessageLibrary.CreateUpdateDomainEmailSettingsMessage("c", "5", new List<DomainEmailSettings> { settings }).GetXmlReader(), out readSettings);
+            var read2 = readSettings.Single();
+            Assert.Equal("/t/alert.html [Alarm] /t/mail.html", $"{read2.AlertEmailSettings.Template} {read2.AlertEmailSettings.SubjectPrefix} {read2.MailEmailSettings.Template}");
         }
 
         [Fact]

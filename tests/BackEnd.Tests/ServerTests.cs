@@ -25,8 +25,7 @@ namespace BackEnd.Tests
         {
             var facade = TestDatabase.CreateFacade();
             facade.HandleAsDomainListChanged(new List<Domain> { new Domain(0, "Gemeente", 70) }, null, null);
-            var domain = facade.GetDomainByMsDomainId(70);
-            facade.HandleAsSiteListChanged(new List<Site> { new Site(0, 501, "Haven", 0, 0, 0, domain.Id) }, null, null);
+            facade.HandleAsSiteListChanged(new List<Site> { new Site(0, 501, "Haven", 0, 0, 0, 70) }, null, null);
             site = facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single();
             return facade;
         }
@@ -39,6 +38,7 @@ namespace BackEnd.Tests
             Assert.True(facade.GetDbStatus(out var status, out var error));
             Assert.Equal(DbStatus.Ready, status);
             Assert.Equal(3, site.GroupList.Count);
+            Assert.Equal(facade.GetDomainByMsDomainId(70).Id, site.DomainId);
             var group = facade.CreateGroup(new Group(0, "Bewoners", "haven", 12, ProgramType.AS), 501);
             Assert.Contains(group.Id, facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single().GroupList);
             Assert.Contains(facade.GetGroupsByMsSiteIds(new List<int> { 501 }, ProgramType.AS), g => g.Id == group.Id);
@@ -50,7 +50,7 @@ namespace BackEnd.Tests
             facade.DeleteGroups(new List<int> { group.Id });
             Assert.DoesNotContain(facade.GetGroups(null), g => g.Id == group.Id);
 
-            facade.HandleAsSiteListChanged(null, null, new List<Site> { new Site(0, 501, "Haven Oost", 0, 0, 0, site.DomainId) });
+            facade.HandleAsSiteListChanged(null, null, new List<Site> { new Site(0, 501, "Haven Oost", 0, 0, 0, 70) });
             Assert.Equal("Haven Oost", facade.GetSites(new List<int> { site.Id }).Single().Name);
             facade.HandleAsSiteListChanged(null, new List<Site> { new Site(0, 501, null, 0, 0, 0, 0) }, null);
             Assert.Empty(facade.GetSiteListByMsSiteIdList(new List<int> { 501 }));

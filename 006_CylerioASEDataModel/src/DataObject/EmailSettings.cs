@@ -49,8 +49,10 @@ namespace Cylerio.ASE.DataModel.DataObject
                         case XmlNodeType.Element:
                             tagName = xmlReader.Name;
                             break;
-                        case XmlNodeType.Text:
                         case XmlNodeType.EndElement:
+                            tagName = null;
+                            break;
+                        case XmlNodeType.Text:
                             if (tagName != null)
                             {
                                 switch (tagName)
