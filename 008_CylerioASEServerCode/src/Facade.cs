@@ -100,19 +100,39 @@ namespace Cylerio.ASE.ServerCode
         public void TriggerAlertMessageBase(AlertMessageBase alert)
         {
             var storedAlert = GlobalDataManager.AlertDataManager.CreateOrGetAlert(alert);
-            if (SocialMediaManager == null)
-            {
-                SocialMediaManager = new SocialMediaManager { SocialMediaConfigSettings = ConfigurationSettings.SocialMediaConfigSettings };
-            }
-
-            var alertManager = new AlertManager(storedAlert ?? alert, SocialMediaManager, null);
+            AlertManager alertManager;
             lock (_syncObject)
             {
-                _alertManagers.Add(alertManager);
+                alertManager = AddAlertManager(storedAlert ?? alert);
             }
 
-            alertManager.AlertManagerIsFinished += (sender, e) => Finish(alertManager);
             alertManager.StartNewAlert();
+        }
+
+        /// <summary>
+        /// On a backup server: watches the alert whose status its primary reported, and takes it
+        /// over when the primary stops; an alert that this server already runs or watches is left.
+        /// </summary>
+        public void StartBackupTask(string messageId)
+        {
+            var alert = GlobalDataManager.AlertDataManager.GetAlertByMessageId(messageId);
+            if (alert == null)
+            {
+                return;
+            }
+
+            AlertManager alertManager;
+            lock (_syncObject)
+            {
+                if (_alertManagers.Any(manager => manager.AlertId == alert.Id))
+                {
+                    return;
+                }
+
+                alertManager = AddAlertManager(alert);
+            }
+
+            alertManager.StartBackupTask();
         }
 
         /// <summary>
@@ -983,6 +1003,22 @@ namespace Cylerio.ASE.ServerCode
         #endregion
 
         #region Private
+
+        /// <summary>
+        /// A new alert manager for the alert, kept until it finishes; called under the lock.
+        /// </summary>
+        private AlertManager AddAlertManager(AlertMessageBase alert)
+        {
+            if (SocialMediaManager == null)
+            {
+                SocialMediaManager = new SocialMediaManager { SocialMediaConfigSettings = ConfigurationSettings.SocialMediaConfigSettings };
+            }
+
+            var alertManager = new AlertManager(alert, SocialMediaManager, null);
+            _alertManagers.Add(alertManager);
+            alertManager.AlertManagerIsFinished += (sender, e) => Finish(alertManager);
+            return alertManager;
+        }
 
         /// <summary>
         /// Forgets a finished alert manager and disposes it, which ends its push managers; its

@@ -84,6 +84,16 @@ namespace Cylerio.ASE.ServerCode.Server
                     case "StatusRequest":
                         break;
 
+                    case "AlertStatusChanged":
+                        {
+                            string alertId;
+                            string status;
+                            MainServerBackupMessageLibrary.GetMonitorAlertData(incomingMessage.GetMessageElement(), out alertId, out status);
+                            _facade.StartBackupTask(alertId);
+                            outgoingMessage = MainServerBackupMessageLibrary.CreateMonitorAlertMessage(_serverId, incomingMessageId, alertId, status);
+                        }
+                        break;
+
 
 
                     #region Messages
