@@ -13,6 +13,7 @@ if [ ${#packages[@]} -gt 0 ]; then
 fi
 
 ./start-mariadb.sh
+./start-rabbitmq.sh
 
 dotnet build BackEnd.sln -nologo -v quiet
 dotnet test BackEnd.sln --no-build -nologo

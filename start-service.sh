@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds the service, starts MariaDB (with the database and user of its config.xml) and the stand-ins
+# Builds the service, starts MariaDB (with the database and user of its config.xml), RabbitMQ and the stand-ins
 # of the outside services on 127.0.0.1 (see README), and runs ASEService.exe under mono-service in the
 # foreground; SIGTERM stops it through OnStop.
 set -euo pipefail
@@ -13,6 +13,7 @@ if [ ${#packages[@]} -gt 0 ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${packages[@]}" >/dev/null
 fi
 ASE_DB_NAME=ase ASE_DB_USER=ase ASE_DB_PASSWORD=ase ./start-mariadb.sh
+./start-rabbitmq.sh
 dotnet build 001_CylerioASEService/ASEService.csproj -nologo -v quiet
 
 service_dir="$PWD/001_CylerioASEService/bin/Debug/net48"

@@ -1,4 +1,4 @@
-// The README's example, run by example/alert.sh with Mono's csharp: through the communication
+// The README's example, run by example/run.sh alert with Mono's csharp: through the communication
 // library's client it gives the service started by start-service.sh a domain and site (as an AS does),
 // an SMTP server, the e-mail settings of two languages, an SMS account, two e-mail addresses, two
 // phone numbers, an Android phone, an iPhone and a Twitter account in the site's group, then sends an alert to the AS port and

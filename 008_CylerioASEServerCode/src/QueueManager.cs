@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using RabbitMQ.Client;
@@ -209,9 +210,7 @@ namespace Cylerio.ASE.ServerCode
                     stringValue = this.GetStringValue(jsonObject, mappingDictionary, QueueConstants.LocationdatetimeTag);
                     if(!String.IsNullOrWhiteSpace(stringValue))
                     {
-                        // DateTime.Parse uses the current culture of the process, so the accepted
-                        // date formats depend on the server settings.
-                        smartphone.LocationDateTime = DateTime.Parse(stringValue);
+                        smartphone.LocationDateTime = DateTime.Parse(stringValue, CultureInfo.InvariantCulture);
                     }
 
                     smartphone.Latitude = this.GetDouble(jsonObject, mappingDictionary, QueueConstants.LatitudeTag);
@@ -236,13 +235,12 @@ namespace Cylerio.ASE.ServerCode
                     foreach(KeyValuePair<string, string> parameter in parameterDictionary)
                     {
                         // Rule parameters override the values read from the message, but only when
-                        // the parameter is non-blank. double.Parse here follows the current
-                        // culture, unlike GetDouble.
+                        // the parameter is non-blank.
                         if(parameter.Key.ToLower() == QueueConstants.RadiusTag)
                         {
                             if(!String.IsNullOrWhiteSpace(parameter.Value))
                             {
-                                smartphone.Radius = double.Parse(parameter.Value);
+                                smartphone.Radius = double.Parse(parameter.Value, CultureInfo.InvariantCulture);
                             }
                         }
                         else if(parameter.Key.ToLower() == QueueConstants.EdprTag)
@@ -312,7 +310,7 @@ namespace Cylerio.ASE.ServerCode
                             string stringValue = parameter.Value;
                             if(!String.IsNullOrWhiteSpace(stringValue))
                             {
-                                radius = Double.Parse(stringValue);
+                                radius = Double.Parse(stringValue, CultureInfo.InvariantCulture);
                             }
                         }
                     }
