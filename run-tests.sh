@@ -16,4 +16,5 @@ fi
 ./start-rabbitmq.sh
 
 dotnet build BackEnd.sln -nologo -v quiet
-dotnet test BackEnd.sln --no-build -nologo
+# The WinForms tests need a display: Xvfb gives one.
+xvfb-run -a dotnet test BackEnd.sln --no-build -nologo

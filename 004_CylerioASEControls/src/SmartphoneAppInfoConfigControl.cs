@@ -178,7 +178,7 @@ namespace Cylerio.ASE.Controls
                             dict.TryGetValue(SmartphoneKind.Android.ToString(), out string value1);
                             textBoxAndroidPayload.Text = value1;
 
-                            dict.TryGetValue(SmartphoneKind.Ios.ToString(), out string value2);
+                            dict.TryGetValue(SmartphoneKind.Iphone.ToString(), out string value2);
                             textBoxIosPayload.Text = value2;
                         }
                         else
@@ -325,7 +325,7 @@ namespace Cylerio.ASE.Controls
 
                     if (!string.IsNullOrWhiteSpace(textBoxIosPayload.Text))
                     {
-                        smartphonePayloads[SmartphoneKind.Ios.ToString()] = textBoxIosPayload.Text;
+                        smartphonePayloads[SmartphoneKind.Iphone.ToString()] = textBoxIosPayload.Text;
                     }
 
                     string smartphonesPayloadStringConverted =

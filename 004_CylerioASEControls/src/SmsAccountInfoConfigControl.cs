@@ -307,8 +307,8 @@ namespace Cylerio.ASE.Controls
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     string filename = saveFileDialog.FileName;
-                    // Stays None when no provider is selected.
-                    ProviderType type = ProviderType.None;
+                    // Stays Unknown when no provider is selected.
+                    ProviderType type = ProviderType.Unknown;
                     if (comboBoxInterface.SelectedItem != null)
                     {
                         try
@@ -374,7 +374,7 @@ namespace Cylerio.ASE.Controls
                 // user replaces the Parameters text with that gateway's defaults.
                 if (blockSelectedIndexChanged) return;
 
-                ProviderType type = ProviderType.None;
+                ProviderType type = ProviderType.Unknown;
                 if (comboBoxInterface.SelectedItem != null)
                 {
                     try
