@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Security.Principal;
 using Cylerio.ASE.CommonLibrary;
-using Cylerio.ASE.DataModel.Components;
 using System.IO;
 using System.Windows.Forms;
 using Cylerio.Controls;

@@ -13,6 +13,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ISite = Cylerio.ASE.DataModel.Interfaces.ISite;
 
 namespace Cylerio.ASE.Manager.UI
 {

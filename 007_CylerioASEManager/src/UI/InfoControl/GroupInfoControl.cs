@@ -14,6 +14,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
     using Cylerio.ASE.DataModel.Smartphones;
     using Cylerio.ASE.DataModel.SocialMedia;
     using Cylerio.CommonLibrary.Logging;
+    using ISite = Cylerio.ASE.DataModel.Interfaces.ISite;
 
     /// <summary>
     /// Shows one group's details with an Edit/OK button. It hosts one overview control per

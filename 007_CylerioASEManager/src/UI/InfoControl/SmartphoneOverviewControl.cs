@@ -6,16 +6,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Cylerio.ASE.CommonLibrary;
-using Cylerio.ASE.CommunicationLibrary.DataObjects;
-using Cylerio.ASE.CommunicationLibrary.IAct;
-using Cylerio.ASE.DataModel.Customers;
 using Cylerio.ASE.DataModel.DataObject;
-using Cylerio.ASE.DataModel.Outputs;
 using Cylerio.ASE.DataModel.Smartphones;
 using Cylerio.ASE.Manager.UI.Dialogs;
 using Cylerio.CommonLibrary.EventArgsCollection;
 using Cylerio.CommonLibrary.Logging;
-using Cylerio.CommonLibrary.WindowsFunctions;
 using Cylerio.Controls;
 
 namespace Cylerio.ASE.Manager.UI.InfoControl

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Cylerio.ASE.Controls.Dialogs;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Sms;
 using Cylerio.CommonLibrary.EventArgsCollection;

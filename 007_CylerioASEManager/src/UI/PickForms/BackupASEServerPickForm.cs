@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.Interfaces;
-using Cylerio.ASE.DataModel.Schedule;
 using Cylerio.CommonLibrary.Logging;
 
 namespace Cylerio.ASE.Manager.UI.PickForms

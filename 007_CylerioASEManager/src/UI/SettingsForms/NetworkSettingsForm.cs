@@ -1,8 +1,4 @@
-using Cylerio.ASE.Controls.Binding;
-using Cylerio.ASE.CustomValidator;
 using Cylerio.ASE.DataModel.Configuration;
-using Cylerio.ASE.DataModel.Configuration.EnumTypes;
-using Cylerio.ASE.DataModel.Controls;
 using Cylerio.ASE.DataModel.Interfaces;
 using System;
 using System.ComponentModel;

@@ -4,18 +4,11 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Forms;
 using Cylerio.ASE.Controls;
-using Cylerio.ASE.CommonLibrary.Messaging;
-using Cylerio.ASE.CommunicationLibrary.DataModel.Configuration;
-using Cylerio.ASE.DataModel.Messaging;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.Interfaces;
-using Cylerio.ASE.ServerCode.UserManager;
 using Cylerio.CommonLibrary.Logging;
-using Cylerio.CommonLibrary.Utilities;
 using Cylerio.Controls;
-using Cylerio.ASE.CommonLibrary.ServiceManager;
-using Cylerio.ASE.DataModel.ClusterClient;
 
 namespace Cylerio.ASE.Manager.UI.SettingsForms
 {

@@ -24,6 +24,8 @@ using Cylerio.ASE.ServerCode;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.CommonLibrary.Database;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
+using Message = Cylerio.ASE.DataModel.Communication.Message;
 
 namespace Cylerio.ASE.CommunicationLibrary.Clients
 {
