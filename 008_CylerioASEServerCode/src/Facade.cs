@@ -51,6 +51,9 @@ namespace Cylerio.ASE.ServerCode
 
         public event EventHandler ReconnectToDatabase;
 
+        /// <summary>Connects again to the database that the settings now name.</summary>
+        public void DoUpdate() => GlobalDataManager.InitializeDb();
+
         public event EventHandler IpEndPointsChanged;
 
         public GlobalDataManager GlobalDataManager { get; }

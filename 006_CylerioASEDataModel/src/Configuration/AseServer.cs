@@ -94,6 +94,9 @@ namespace Cylerio.ASE.DataModel.Configuration
 		[XmlIgnore]
 		public Dictionary<MsServer, int> MsServers { get; set; }
 
+		[XmlIgnore]
+		public IDictionary<int, int> BackupAseServers { get; set; }
+
 		public bool HasMsServers
 		{
 			get

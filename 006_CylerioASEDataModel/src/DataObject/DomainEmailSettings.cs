@@ -47,6 +47,11 @@ namespace Cylerio.ASE.DataModel.DataObject
         public DomainEmailSettings()
         {
         }
+
+        public DomainEmailSettings(int id)
+            : base(id, null)
+        {
+        }
         #endregion
 
         #region Public Properties

@@ -4,13 +4,13 @@ using Cylerio.ASE.DataModel.Interfaces;
 
 namespace Cylerio.ASE.DataModel.DataObject
 {
-    public class HelperClass
+    public static class HelperClass
     {
         /// <summary>
         /// Linear search that returns the first match. It returns default(T), null for reference
         /// types, when no item has the id.
         /// </summary>
-        public static T GetItemById<T>(int id, IEnumerable<T> itemList) where T : IId_Object
+        public static T GetItemById<T>(this int id, IEnumerable<T> itemList) where T : IId_Object
         {
             foreach (var item in itemList)
             {

@@ -11,5 +11,8 @@ namespace Cylerio.ASE.DataModel.Interfaces
         int ServerPort { get; set; }
 
         IList<int> Templates { get; set; }
+
+        /// <summary>The ids of this server's backup servers with their order.</summary>
+        IDictionary<int, int> BackupAseServers { get; set; }
     }
 }

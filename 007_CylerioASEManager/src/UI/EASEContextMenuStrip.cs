@@ -86,7 +86,7 @@ namespace Cylerio.ASE.Manager.UI
         /// </summary>
         protected override void OnOpening(System.ComponentModel.CancelEventArgs e)
         {
-            if (actionType == ContextMenuActionType.None)
+            if (actionType == ContextMenuActionType.Unknown)
             {
                 e.Cancel = true;
             }

@@ -94,13 +94,13 @@ namespace Cylerio.ASE.Manager.UI
                 _facade = facade;
                 _userMode = userMode;
                 _showDefaultGroups = showDefaultGroups;
-                InitializeComponent();
-                CreateStaticNodes();
-
-                // setup context menu
+                // setup context menu; before the nodes, since expanding them creates the control
+                // under Mono and OnCreateControl attaches the menu
                 _contextMenuStrip = new EASEContextMenuStrip();
                 // set event
                 _contextMenuStrip.ActionTypeEvent += HandleActionTypeEvent;
+                InitializeComponent();
+                CreateStaticNodes();
             }
             catch (Exception exception)
             {
@@ -560,12 +560,12 @@ namespace Cylerio.ASE.Manager.UI
                         // any other mode creates a portal account.
                         if (_userMode=="Advanced")
                         {
-                            _facade.CreateSmsAccount(new SmsAccount(-1, "New Sms Account", ProviderType.eGateway,
+                            _facade.CreateSmsAccount(new SmsAccount(-1, "New Sms Account", ProviderType.CM,
                                 Cylerio.ASE.DataModel.Sms.Gateways.CMGateway.DefaultParameters, null, null, null, 500));
                         }
                         else
                         {
-                            _facade.CreateSmsAccount(new SmsAccount(-1, "New Sms Account", ProviderType.ePortal, null,
+                            _facade.CreateSmsAccount(new SmsAccount(-1, "New Sms Account", ProviderType.Unknown, null,
                                 null, null, null, 500));
                         }
                         break;

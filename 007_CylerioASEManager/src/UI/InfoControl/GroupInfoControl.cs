@@ -177,8 +177,8 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
 
                 var programTypes = new List<ProgramType>
                 {
-                    ProgramType.Ase,
-                    ProgramType.Alert,
+                    ProgramType.MS,
+                    ProgramType.AS,
                     ProgramType.All
                 };
 
@@ -374,7 +374,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                     this.textBoxDescription.Text = "";
                     this.numericTextBoxAlias.Text = "";
                     this.comboBoxDomain.SelectedItem = null;
-                    this.comboBoxProgramType.SelectedItem = ProgramType.Ase;
+                    this.comboBoxProgramType.SelectedItem = ProgramType.MS;
                     this.btnEditSave.Visible = false;
                     this.btnCancel.Visible = false;
                     this.buttonAddSite.Visible = false;

@@ -11,6 +11,7 @@ using Cylerio.ASE.DataModel.Smartphones;
 using Cylerio.ASE.Manager.UI.Dialogs;
 using Cylerio.CommonLibrary.EventArgsCollection;
 using Cylerio.CommonLibrary.Logging;
+using Cylerio.ASE.Controls;
 using Cylerio.Controls;
 
 namespace Cylerio.ASE.Manager.UI.InfoControl
@@ -326,7 +327,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                     ProgressDialog dialog = null;
                     var captionText = "Sending Push Notification";
                     // Push notifications are limited to iOS and Android kinds.
-                    if (smartphone.Kind != SmartphoneKind.IOS && smartphone.Kind != SmartphoneKind.Android)
+                    if (smartphone.Kind != SmartphoneKind.Iphone && smartphone.Kind != SmartphoneKind.Android)
                     {
                         MessageBox.Show("Only IOS and Android devices are allowed", captionText, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
@@ -343,16 +344,16 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                         {
                             payLoads.TryGetValue(SmartphoneKind.Android.ToString(), out payload);
                         }
-                        if (smartphone.Kind == SmartphoneKind.IOS)
+                        if (smartphone.Kind == SmartphoneKind.Iphone)
                         {
-                            payLoads.TryGetValue(SmartphoneKind.IOS.ToString(), out payload);
+                            payLoads.TryGetValue(SmartphoneKind.Iphone.ToString(), out payload);
                         }
                     }
 
                     InputDialog inputDialog;
                     // iOS phones whose app does not use FCM get the dialog variant that offers the
                     // production choice. Every other case uses the other variant.
-                    if (smartphone.Kind == SmartphoneKind.IOS && smartphoneApp != null && !smartphoneApp.UseFcmIos)
+                    if (smartphone.Kind == SmartphoneKind.Iphone && smartphoneApp != null && !smartphoneApp.UseFcmIos)
                     {
                         inputDialog = new InputDialog(true);
                     }
@@ -408,7 +409,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                     {
                         payload = Constants.SilentPushPayloadAndroid;
                     }
-                    else if (smartphone.Kind == SmartphoneKind.IOS)
+                    else if (smartphone.Kind == SmartphoneKind.Iphone)
                     {
                         payload = Constants.SilentPushPayloadIOS;
                     }
@@ -698,7 +699,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                 // and the line is dropped.
                 string[] split = line.Split(new[] { _delimiter });
 
-                SmartphoneKind smartphoneKind = SmartphoneKind.IOS;
+                SmartphoneKind smartphoneKind = SmartphoneKind.Iphone;
                 string key = "";
                 string uniqueAppName = "";
                 string description = "";

@@ -99,7 +99,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             try
             {
                 _managerSettings = SettingsManager.LoadManagerSettings();
-                _configurationSettings = _facade.GetConfigurationSettings(DataModel.Configuration.ConfigurationType.Running);
+                _configurationSettings = _facade.GetConfigurationSettings(DataModel.Configuration.ConfigurationType.All);
                 
                 // No running configuration from the service: inputs stay disabled and the fields
                 // are blanked, so OK later just closes with Cancel.

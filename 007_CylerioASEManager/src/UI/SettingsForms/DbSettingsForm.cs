@@ -38,8 +38,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 			_updateStatusFieldDelegate = UpdateStatusField;
 			InitializeComponent();
 
-			comboBoxDbTypes.Items.Add(DatabaseType.MsSql2000);
-			comboBoxDbTypes.Items.Add(DatabaseType.MsSql2005);
+			comboBoxDbTypes.Items.Add(DatabaseType.MsSql);
 			comboBoxDbTypes.Items.Add(DatabaseType.MySql);
 			comboBoxDbTypes.Items.Add(DatabaseType.Oracle);
 
@@ -370,14 +369,14 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 			_facade.GetDbStatus(out _dbStatus, out _errorInfo);
 			UpdateStatusField();
 
-			if (_dbStatus == DbStatus.Connected)
+			if (_dbStatus == DbStatus.Ready)
 			{
-				var databaseSettings = _facade.GetConfigurationSettings(ConfigurationType.Active);
+				var databaseSettings = _facade.GetConfigurationSettings(ConfigurationType.All);
 				PopulateControls(databaseSettings);
 			}
 			else
 			{
-				var databaseSettings = _facade.GetConfigurationSettings(ConfigurationType.Configured);
+				var databaseSettings = _facade.GetConfigurationSettings(ConfigurationType.File);
 				PopulateControls(databaseSettings);
 			}
 		}

@@ -57,7 +57,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             try
             {
-                configurationSettings = facade.GetConfigurationSettings(ConfigurationType.Server);
+                configurationSettings = facade.GetConfigurationSettings(ConfigurationType.All);
                 // A null result is turned into an exception, so it goes through the same error box
                 // and the form closes.
                 if (configurationSettings == null)

@@ -66,7 +66,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             try
             {
-                this.configurationSettings = this.facade.GetConfigurationSettings(ConfigurationType.Local);
+                this.configurationSettings = this.facade.GetConfigurationSettings(ConfigurationType.All);
 
                 // Throwing here sends a missing configuration to the catch block, which reports it
                 // and closes the dialog.

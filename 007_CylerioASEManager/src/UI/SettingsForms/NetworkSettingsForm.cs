@@ -107,7 +107,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 		{
 			try
 			{
-				configurationSettings = facade.GetConfigurationSettings(ConfigurationType.MediaDisplay);
+				configurationSettings = facade.GetConfigurationSettings(ConfigurationType.All);
 				if (configurationSettings == null)
 				{
 					// A null result is handled like any other load failure: it is logged, shown,

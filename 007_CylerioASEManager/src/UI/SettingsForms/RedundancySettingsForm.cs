@@ -113,7 +113,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             try
             {
-                this.configurationSettings = facade.GetConfigurationSettings(ConfigurationType.Redundancy);
+                this.configurationSettings = facade.GetConfigurationSettings(ConfigurationType.All);
                 if (this.configurationSettings == null)
                 {
                     // A null result is treated as a failure, so the user sees the message and the

@@ -70,7 +70,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             try
             {
-                _configurationSettings = _facade.GetConfigurationSettings(ConfigurationType.Common);
+                _configurationSettings = _facade.GetConfigurationSettings(ConfigurationType.All);
 
                 // Throwing sends a null result to the same error box and Close as a failed call.
                 if (_configurationSettings == null)

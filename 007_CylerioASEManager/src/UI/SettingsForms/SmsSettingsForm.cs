@@ -55,7 +55,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             try
             {
-                configurationSettings = facade.GetConfigurationSettings(ConfigurationType.Update);
+                configurationSettings = facade.GetConfigurationSettings(ConfigurationType.All);
 
                 if (configurationSettings == null)
                 {

@@ -75,7 +75,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             try
             {
-                _configurationSettings = _facade.GetConfigurationSettings(ConfigurationType.Text);
+                _configurationSettings = _facade.GetConfigurationSettings(ConfigurationType.All);
                 if (_configurationSettings == null)
                 {
                     throw new Exception("The Application was unable to retrieve configuration settings");

@@ -754,7 +754,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
             {
                 // The facade and the message client take the server id first and the domain id
                 // second, the reverse of this method's parameter order.
-                _facade.AddSmtpServerToDomain(smtpServerId, domainId);
+                _facade.AddSmtpServerToDomain(smtpServerId, domainId, null);
             }
             else
             {
@@ -762,7 +762,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
                 {
                     Connect();
                 }
-                var answer = BaseOutgoingMessagesClient.AddSmtpServerToDomain(smtpServerId, domainId);
+                var answer = BaseOutgoingMessagesClient.AddSmtpServerToDomain(smtpServerId, domainId, null);
                 ValidateAnswer(answer);
 
             }
@@ -782,7 +782,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
         {
             if (_facade != null)
             {
-                _facade.RemoveSmtpServerFromDomain(smtpServerId, domainId);
+                _facade.RemoveSmtpServerFromDomain(smtpServerId, domainId, null);
             }
             else
             {
@@ -790,7 +790,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
                 {
                     Connect();
                 }
-                var answer = BaseOutgoingMessagesClient.RemoveSmtpServerFromDomain(smtpServerId, domainId);
+                var answer = BaseOutgoingMessagesClient.RemoveSmtpServerFromDomain(smtpServerId, domainId, null);
                 ValidateAnswer(answer);
             }
             var domain = _domainList.Find(d => d.Id == domainId);
@@ -1677,7 +1677,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
         {
             // The out parameters get defaults first because C# requires them to be assigned on
             // every path. A remote call overwrites them.
-            dbStatus = Cylerio.ASE.CommonLibrary.DbStatus.Unknown;
+            dbStatus = Cylerio.ASE.CommonLibrary.DbStatus.NotConnected;
             errorInfo = "";
             if (_facade != null)
             {
