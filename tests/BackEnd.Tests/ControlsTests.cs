@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Cylerio.ASE.Controls;
 using Cylerio.ASE.DataModel;
@@ -17,45 +16,33 @@ namespace BackEnd.Tests
 {
     /// <summary>
     /// 004 under Mono's WinForms (run-tests.sh gives the display): the controls as a form of the
-    /// manager uses them, their file, password and error dialogs answered as a user would.
+    /// manager uses them, their file, password and error dialogs answered as a user would. In the
+    /// collection of the manager's tests, since both answer dialogs from Application.OpenForms.
     /// </summary>
+    [Collection("Database")]
     public class ControlsTests
     {
         /// <summary>
-        /// Clicks the button while a timer answers each file dialog and InputDialog it opens with the
-        /// next answer; an error MessageBox fails the test.
+        /// Clicks the button while each file dialog and InputDialog it opens gets the next answer;
+        /// an error MessageBox fails the test.
         /// </summary>
         private static void Click(Button button, params string[] answers)
         {
             var queue = new Queue<string>(answers);
             var errors = new List<string>();
-            using (var timer = new Timer { Interval = 100 })
+            Dialogs.Answer(button.PerformClick, form =>
             {
-                timer.Tick += (sender, e) =>
+                if (form is InputDialog input)
                 {
-                    foreach (var form in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-                        if (form is InputDialog input)
-                        {
-                            input.InputText = queue.Dequeue();
-                            input.DialogResult = DialogResult.OK;
-                        }
-                        else if (form.GetType().GetField("owner", flags)?.GetValue(form) is FileDialog fileDialog)
-                        {
-                            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(fileDialog)).Text = queue.Dequeue();
-                            ((Button)typeof(FileDialog).GetField("openSaveButton", flags).GetValue(fileDialog)).PerformClick();
-                        }
-                        else if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            errors.Add(form.Text);
-                            form.Close();
-                        }
-                    }
-                };
-                timer.Start();
-                button.PerformClick();
-            }
+                    input.InputText = queue.Dequeue();
+                    input.DialogResult = DialogResult.OK;
+                }
+                else if (!Dialogs.ChooseFile(form, queue.Count > 0 ? queue.Dequeue() : null))
+                {
+                    errors.Add(form.Text);
+                    form.Close();
+                }
+            });
 
             Assert.Empty(errors);
             Assert.Empty(queue);

@@ -23,28 +23,6 @@ namespace BackEnd.Tests
     [Collection("Database")]
     public class ManagerTests
     {
-        /// <summary>Runs the action while a timer answers each form that opens with the given answer.</summary>
-        private static List<string> Answering(Action action, DialogResult answer)
-        {
-            var seen = new List<string>();
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (var form in Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList())
-                    {
-                        seen.Add(form.GetType().Name);
-                        form.DialogResult = answer;
-                    }
-                };
-                timer.Start();
-                action();
-                Application.DoEvents();
-            }
-
-            return seen;
-        }
-
         private static TreeNode Node(TreeView tree, string parent) => tree.Nodes.Cast<TreeNode>().Single().Nodes[parent];
 
         private static List<string> Texts(TreeNode node) => node.Nodes.Cast<TreeNode>().Select(child => child.Text).ToList();
@@ -79,20 +57,58 @@ namespace BackEnd.Tests
                 tree.SelectedNode = node;
                 Application.DoEvents();
                 Assert.Equal(added.Id, ((GroupInfoControl)form.CurrentControl).CurrentGroup.Id);
+                var emails = Dialogs.Descendants(form.CurrentControl).OfType<EmailOverviewControl>().Single();
+                var add = Dialogs.Descendants(emails).OfType<DataGridView>().Single().ContextMenuStrip.Items.Cast<ToolStripItem>().Single(item => item.Text == "Add");
+                Assert.Equal(new[] { nameof(InputEmailSmsDialog) }, Dialogs.Answer(add.PerformClick, dialog =>
+                {
+                    ((InputEmailSmsDialog)dialog).EmailAddressPhoneNumberText = "piet@example.org";
+                    dialog.DialogResult = DialogResult.OK;
+                }));
+                Assert.True(Dialogs.WaitFor(() => facade.GetEmailListByGroupIdList(new List<int> { added.Id }, null, null).Any(email => email.EmailAddress == "piet@example.org")));
 
+                tree.SelectedNode = null;
+                tree.SelectedNode = Node(tree, "Groups").Nodes.Cast<TreeNode>().Single(child => child.Text == "New Group");
                 menu.ActionType = ContextMenuActionType.Delete;
-                Answering(() => menu.Items[0].PerformClick(), DialogResult.Yes);
+                Dialogs.Answer(menu.Items[0].PerformClick, dialog => dialog.DialogResult = DialogResult.Yes);
                 Assert.DoesNotContain(facade.GetGroups(null), group => group.Id == added.Id);
             }
         }
 
         [Fact]
-        public void AStartOptionOpensItsDialogOnceTheFormIsShown()
+        public void AStartOptionOpensItsDialogAndTheDatabaseFormExportsTheDatabase()
         {
             TestDatabase.CreateFacade();
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
             using (var form = new AseManagementForm(SettingsManager.LoadManagerSettings(), StartOptions.ShowDatabaseSettings))
             {
-                Assert.Equal(new[] { nameof(DbSettingsForm) }, Answering(form.Show, DialogResult.Cancel));
+                DbSettingsForm settingsForm = null;
+                var exported = false;
+                var seen = Dialogs.Answer(form.Show, dialog =>
+                {
+                    if (dialog is DbSettingsForm database)
+                    {
+                        settingsForm = database;
+                        var export = Dialogs.Descendants(dialog).OfType<Button>().Single(button => button.Name == "buttonExportDatabase");
+                        dialog.BeginInvoke((Action)export.PerformClick);
+                    }
+                    else if (Dialogs.ChooseFile(dialog, file))
+                    {
+                        var written = new Timer { Interval = 200 };
+                        written.Tick += (sender, e) =>
+                        {
+                            exported = System.IO.File.Exists(file) && new System.IO.FileInfo(file).Length > 0;
+                            if (exported)
+                            {
+                                written.Dispose();
+                                settingsForm.DialogResult = DialogResult.Cancel;
+                            }
+                        };
+                        written.Start();
+                    }
+                });
+                Assert.True(exported);
+                Assert.Equal(nameof(DbSettingsForm), seen.First());
+                Assert.Contains("<ConfigKey>Version</ConfigKey>", System.IO.File.ReadAllText(file));
             }
         }
     }
