@@ -23,6 +23,18 @@ namespace BackEnd.Tests
     [Collection("Database")]
     public class ManagerTests
     {
+        /// <summary>Cancels the dialog once it had the time to load what it shows.</summary>
+        private static void CancelOnceLoaded(Form dialog)
+        {
+            var timer = new Timer { Interval = 1500 };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Dispose();
+                dialog.DialogResult = DialogResult.Cancel;
+            };
+            timer.Start();
+        }
+
         private static TreeNode Node(TreeView tree, string parent) => tree.Nodes.Cast<TreeNode>().Single().Nodes[parent];
 
         private static List<string> Texts(TreeNode node) => node.Nodes.Cast<TreeNode>().Select(child => child.Text).ToList();
@@ -71,6 +83,11 @@ namespace BackEnd.Tests
                 menu.ActionType = ContextMenuActionType.Delete;
                 Dialogs.Answer(menu.Items[0].PerformClick, dialog => dialog.DialogResult = DialogResult.Yes);
                 Assert.DoesNotContain(facade.GetGroups(null), group => group.Id == added.Id);
+
+                var settings = form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single().DropDownItems.Cast<ToolStripItem>().ToList();
+                Assert.Equal("EditAseServersForm CurrentServiceSettingsForm DbSettingsForm EmailSettingsForm MaintenanceSettingsForm NetworkSettingsForm " +
+                    "RedundancySettingsForm SmartphoneSettingsForm SmsSettingsForm SocialMediaSettingsForm EditMsServersForm",
+                    string.Join(" ", settings.SelectMany(item => Dialogs.Answer(item.PerformClick, CancelOnceLoaded))));
             }
         }
 

@@ -91,6 +91,7 @@ namespace Cylerio.ASE.Manager.UI
             settings.DropDownItems.Add(Resources.allServicesToolStripMenuItem_Text, null, (sender, e) => ShowAllServices());
             var menu = new MenuStrip();
             menu.Items.Add(settings);
+            MainMenuStrip = menu;
             return menu;
         }
 
