@@ -153,7 +153,7 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                 result.RedundancySettings = GetRedundancySettings(dataTable);
                 // The backup servers are the other ASE servers stored beside this one, where
                 // TransferSettingsFromFileToDb puts the configured backups.
-                foreach (var aseServer in (_databaseManager.AseServersTableAdapter.GetAseServers((IList<int>)null) ?? new List<AseServer>())
+                foreach (var aseServer in (_databaseManager.AseServersTableAdapter.GetAseServers((IList<string>)null, conn) ?? new List<AseServer>())
                     .Where(server => !string.Equals(server.ServerName, result.GlobalSettings.ServerName, StringComparison.OrdinalIgnoreCase)))
                 {
                     result.RedundancySettings.AseBackupServers.Add(aseServer, result.RedundancySettings.AseBackupServers.Count);

@@ -28,13 +28,15 @@ namespace Cylerio.ASE.Manager.UI
             Height = 300;
         }
 
-        protected T AddField<T>(string label, T control) where T : Control
+        protected T AddField<T>(Label label, T control) where T : Control
         {
             control.Dock = DockStyle.Fill;
-            _fields.Controls.Add(new Label { Text = label, AutoSize = true });
+            _fields.Controls.Add(label);
             _fields.Controls.Add(control);
             return control;
         }
+
+        protected T AddField<T>(string label, T control) where T : Control => AddField(new Label { Text = label, AutoSize = true }, control);
 
         protected TextBox AddField(string label) => AddField(label, new TextBox());
 
@@ -60,8 +62,8 @@ namespace Cylerio.ASE.Manager.UI
 
         public InputEmailSmsDialog()
         {
-            _address = AddField("E-mail address");
-            _labelAddress = (Label)_address.Parent.Controls[_address.Parent.Controls.IndexOf(_address) - 1];
+            _labelAddress = new Label { Text = "E-mail address", AutoSize = true };
+            _address = AddField(_labelAddress, new TextBox());
             _description = AddField("Description");
             _latitude = AddField("Latitude");
             _longitude = AddField("Longitude");
