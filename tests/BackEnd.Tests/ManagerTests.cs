@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Cylerio.ASE.DataModel;
+using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Emails;
 using Cylerio.ASE.DataModel.Smartphones;
@@ -23,14 +24,51 @@ namespace BackEnd.Tests
     [Collection("Database")]
     public class ManagerTests
     {
-        /// <summary>Cancels the dialog once it had the time to load what it shows.</summary>
-        private static void CancelOnceLoaded(Form dialog)
+        private static Control Named(Form form, string name) => Dialogs.Descendants(form).Single(control => control.Name == name);
+
+        /// <summary>Types the text into the control as a user does, who then leaves it.</summary>
+        private static void Type(Control control, string text)
         {
+            control.Focus();
+            control.Text = text;
+        }
+
+        /// <summary>Presses the button with the focus on it, so the field left last is validated first.</summary>
+        private static void Press(Form form, string name)
+        {
+            var button = (Button)Named(form, name);
+            button.Focus();
+            button.PerformClick();
+        }
+
+        /// <summary>Edits the form once it had the time to load what it shows; a message box is acknowledged.</summary>
+        private static void EditOnceLoaded(Form dialog, Action<Form> edit)
+        {
+            if (dialog.GetType().Name == "MessageBoxForm")
+            {
+                dialog.DialogResult = DialogResult.OK;
+                return;
+            }
+
             var timer = new Timer { Interval = 1500 };
             timer.Tick += (sender, e) =>
             {
                 timer.Dispose();
-                dialog.DialogResult = DialogResult.Cancel;
+                edit(dialog);
+            };
+            timer.Start();
+        }
+
+        /// <summary>Presses the Database form's Close once its save has connected and left the edit mode.</summary>
+        private static void CloseOnceSaved(Form form)
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                if (Named(form, "textBoxServerName").Enabled)
+                    return;
+                timer.Dispose();
+                Press(form, "buttonClose");
             };
             timer.Start();
         }
@@ -83,11 +121,70 @@ namespace BackEnd.Tests
                 menu.ActionType = ContextMenuActionType.Delete;
                 Dialogs.Answer(menu.Items[0].PerformClick, dialog => dialog.DialogResult = DialogResult.Yes);
                 Assert.DoesNotContain(facade.GetGroups(null), group => group.Id == added.Id);
+            }
+        }
 
+        [Fact]
+        public void EachEntryOfTheSettingsMenuOpensItsFormWhichStoresWhatIsEditedInIt()
+        {
+            var facade = TestDatabase.CreateFacade();
+            ConfigurationSettings Stored() => facade.GetConfigurationSettings(ConfigurationType.All);
+            var steps = new (string Form, Action<Form> Edit, Func<bool> IsStored)[]
+            {
+                ("EditAseServersForm", form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
+                    () => SettingsManager.LoadManagerSettings().AseServerList.Count == 2),
+                (nameof(CurrentServiceSettingsForm), form =>
+                {
+                    foreach (var address in Dialogs.Descendants(form).OfType<TextBox>().Where(box => box.Text == "").ToList())
+                        Type(address, "127.0.0.1");
+                    Type(Named(form, "numericTextBoxASEManagerPort"), "13004");
+                    Press(form, "buttonOK");
+                }, () => Stored().GlobalSettings.GuiPort == 13004 && SettingsManager.LoadManagerSettings().AseServerList[0].Port == 13004),
+                (nameof(DbSettingsForm) + " MessageBoxForm", form =>
+                {
+                    Press(form, "buttonSaveAndConnect");
+                    Type(Named(form, "textBoxServerName"), "localhost");
+                    Press(form, "buttonSaveAndConnect");
+                    CloseOnceSaved(form);
+                }, () => facade.GetConfigurationSettings(ConfigurationType.File).DatabaseConnectionSettings.ServerName == "localhost"),
+                (nameof(EmailSettingsForm), form => { Type(Named(form, "numericTextBoxMaxNTries"), "11"); Press(form, "buttonOK"); },
+                    () => Stored().EmailConfigSettings.MaxNumOfTries == 11),
+                (nameof(MaintenanceSettingsForm), form => { Type(Named(form, "maskedTextBoxExpirationTimespan"), "8.00:00:00"); Press(form, "buttonOK"); },
+                    () => Stored().GlobalSettings.ExpirationTimeSpan == TimeSpan.FromDays(8)),
+                (nameof(NetworkSettingsForm), form =>
+                {
+                    ((CheckBox)Named(form, "checkBoxProxyEnabled")).Checked = true;
+                    Type(Named(form, "textBoxIPAddress"), "127.0.0.1");
+                    Type(Named(form, "numericTextBoxPort"), "3128");
+                    Press(form, "buttonOK");
+                }, () => Stored().NetworkSettings.ProxySettings.ProxyEnabled && Stored().NetworkSettings.ProxySettings.ProxyPort == 3128),
+                (nameof(RedundancySettingsForm), form => { Type(Named(form, "numTextBoxMaxNTriesCheckRows"), "4"); Press(form, "buttonOK"); },
+                    () => Stored().RedundancySettings.MaxNumberOfTriesCheckRows == 4),
+                (nameof(SmartphoneSettingsForm), form =>
+                {
+                    Type(Named(form, "numericTextBoxMaxNTries"), "12");
+                    Type(Named(form, "numericTextBoxSilentPushInterval"), "24");
+                    Press(form, "buttonOK");
+                }, () => Stored().SmartphoneConfigSettings.MaxNumOfTries == 12),
+                (nameof(SmsSettingsForm), form => { Type(Named(form, "numericTextBoxMaxNTries"), "13"); Press(form, "buttonOK"); },
+                    () => Stored().SmsConfigSettings.MaxNumOfTries == 13),
+                (nameof(SocialMediaSettingsForm), form => { Type(Named(form, "numericTextBoxMaxNTries"), "14"); Press(form, "buttonOK"); },
+                    () => Stored().SocialMediaConfigSettings.MaxNumOfTries == 14),
+                (nameof(EditMsServersForm), form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
+                    () => facade.GetMsServers().Count == 1),
+            };
+
+            using (var form = new AseManagementForm(SettingsManager.LoadManagerSettings(), StartOptions.Normal))
+            {
+                form.Show();
+                Application.DoEvents();
                 var settings = form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single().DropDownItems.Cast<ToolStripItem>().ToList();
-                Assert.Equal("EditAseServersForm CurrentServiceSettingsForm DbSettingsForm EmailSettingsForm MaintenanceSettingsForm NetworkSettingsForm " +
-                    "RedundancySettingsForm SmartphoneSettingsForm SmsSettingsForm SocialMediaSettingsForm EditMsServersForm",
-                    string.Join(" ", settings.SelectMany(item => Dialogs.Answer(item.PerformClick, CancelOnceLoaded))));
+                Assert.Equal(steps.Length, settings.Count);
+                foreach (var (item, step) in settings.Zip(steps, (item, step) => (item, step)))
+                {
+                    Assert.Equal(step.Form, string.Join(" ", Dialogs.Answer(item.PerformClick, dialog => EditOnceLoaded(dialog, step.Edit))));
+                    Assert.True(Dialogs.WaitFor(step.IsStored, 15), step.Form);
+                }
             }
         }
 

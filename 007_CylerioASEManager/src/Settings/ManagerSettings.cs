@@ -61,7 +61,7 @@ namespace Cylerio.ASE.Manager.Settings
             set { Version = value == null ? null : new Version(value); }
         }
 
-        public List<AseServerItem> AseServerList { get; set; } = new List<AseServerItem> { new AseServerItem(1, "ASE1", "127.0.0.1", 13001) };
+        public List<AseServerItem> AseServerList { get; set; } = new List<AseServerItem>();
 
         /// <summary>The Index of the service in AseServerList that the manager connects to.</summary>
         public int CurrentAseServer { get; set; } = 1;
@@ -89,12 +89,16 @@ namespace Cylerio.ASE.Manager.Settings
     {
         public static string SettingsFile => Path.Combine(Constants.WorkFolderPath ?? "", "ManagerSettings.xml");
 
-        /// <summary>The stored settings; defaults when there is no file, null when it can't be read.</summary>
+        /// <summary>
+        /// The stored settings; defaults, with one local service, when there is no file; null when
+        /// it can't be read. The default service is not in the constructor, since XmlSerializer
+        /// adds the stored list to the one the constructor makes.
+        /// </summary>
         public static ManagerSettings LoadManagerSettings()
         {
             if (!File.Exists(SettingsFile))
             {
-                return new ManagerSettings();
+                return new ManagerSettings { AseServerList = { new AseServerItem(1, "ASE1", "127.0.0.1", 13001) } };
             }
 
             try

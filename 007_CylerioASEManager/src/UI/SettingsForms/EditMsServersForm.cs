@@ -187,7 +187,9 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             DataGridViewRow currentRow = dataGridView.CurrentRow;
             if (currentRow == null) return;
 
-            MsServer msServer = (MsServer)currentRow.Tag;
+            // Mono raises this while Rows.Add fills a row, before its Tag is set.
+            MsServer msServer = currentRow.Tag as MsServer;
+            if (msServer == null) return;
             int index = msServers.IndexOf(msServer);
 
             // Nothing to change
