@@ -90,15 +90,20 @@ namespace Cylerio.ASE.Manager.Settings
         public static string SettingsFile => Path.Combine(Constants.WorkFolderPath ?? "", "ManagerSettings.xml");
 
         /// <summary>
-        /// The stored settings; defaults, with one local service, when there is no file; null when
-        /// it can't be read. The default service is not in the constructor, since XmlSerializer
-        /// adds the stored list to the one the constructor makes.
+        /// The settings when none are stored: one local service. It is not in the constructor,
+        /// since XmlSerializer adds the stored list to the one the constructor makes.
         /// </summary>
+        public static ManagerSettings DefaultManagerSettings()
+        {
+            return new ManagerSettings { AseServerList = { new AseServerItem(1, "ASE1", "127.0.0.1", 13001) } };
+        }
+
+        /// <summary>The stored settings; defaults when there is no file, null when it can't be read.</summary>
         public static ManagerSettings LoadManagerSettings()
         {
             if (!File.Exists(SettingsFile))
             {
-                return new ManagerSettings { AseServerList = { new AseServerItem(1, "ASE1", "127.0.0.1", 13001) } };
+                return DefaultManagerSettings();
             }
 
             try

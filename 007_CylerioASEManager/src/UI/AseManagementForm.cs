@@ -38,7 +38,7 @@ namespace Cylerio.ASE.Manager.UI
 
         public AseManagementForm(ManagerSettings managerSettings, StartOptions startOptions)
         {
-            _managerSettings = managerSettings ?? new ManagerSettings();
+            _managerSettings = managerSettings ?? SettingsManager.DefaultManagerSettings();
             _startOptions = startOptions;
             Text = "ASE Manager";
             Width = 1000;
