@@ -202,7 +202,7 @@ namespace BackEnd.Tests
                     if (dialog is DbSettingsForm database)
                     {
                         settingsForm = database;
-                        var export = Dialogs.Descendants(dialog).OfType<Button>().Single(button => button.Name == "buttonExportDatabase");
+                        var export = (Button)Named(dialog, "buttonExportDatabase");
                         dialog.BeginInvoke((Action)export.PerformClick);
                     }
                     else if (Dialogs.ChooseFile(dialog, file))
