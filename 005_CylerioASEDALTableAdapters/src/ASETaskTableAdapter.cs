@@ -221,7 +221,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
         }
 
         /// <summary>
-        /// Results are ordered by alert id and then task, both ascending.
+        /// The tasks whose status is not Complete. Results are ordered by alert id and then task,
+        /// both ascending.
         /// </summary>
         public List<ASETask> GetIncompleteTasks()
         {
@@ -230,7 +231,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 var aseTaskTable = new DataSetEAS.ASETaskDataTable();
 
                 var selectCommand = dbConnection.CreateCommand();
-                var statusCondition = queryBuilder.CreateEqualsConditionWithParameter(StatusColumnName);
+                var statusCondition = string.Format("WHERE {0}<>@{0}", StatusColumnName);
                 var orderByClause = queryBuilder.OrderBy(new List<KeyValuePair<string, bool>>
                 {
                     new KeyValuePair<string,bool>(AlertIdColumnName,true),
