@@ -76,15 +76,16 @@ namespace Cylerio.ASE.ServerCode
             _timers.ForEach(timer => timer.Dispose());
             _timers.Clear();
             StopListeners();
+            // Taken out of the list first: Dispose raises the finished event, whose Finish would
+            // otherwise remove each from the list while it is walked.
+            List<AlertManagerBase> alertManagers;
             lock (_syncObject)
             {
-                foreach (var alertManager in _alertManagers.OfType<AlertManagerBase>())
-                {
-                    alertManager.Dispose();
-                }
-
+                alertManagers = _alertManagers.OfType<AlertManagerBase>().ToList();
                 _alertManagers.Clear();
             }
+
+            alertManagers.ForEach(alertManager => alertManager.Dispose());
 
             _queueManager?.Disconnect();
             _smartphoneManager?.Dispose();

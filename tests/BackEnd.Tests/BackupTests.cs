@@ -141,6 +141,27 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void TheServiceResumesAnUnfinishedAlertOfItsOwnAndStopEndsItWhileItRuns()
+        {
+            var facade = SetUp(false, out _, out _);
+            var alert = NewAlert(facade, "resumed");
+            alert.DomainId = facade.GetDomainByMsDomainId(70).Id;
+            var stored = facade.GlobalDataManager.AlertDataManager.CreateOrGetAlert(alert);
+            facade.GlobalDataManager.AseTaskDataManager.CreateAseTask(new ASETask(0, stored.Id, "ase-primary", "127.0.0.1:" + LocalServers.FreePort(), TaskType.Primary, AseTaskStatus.Initiate));
+
+            ServiceTests.StartServer("ase-primary", out _, out _).Stop();
+            var application = ServiceTests.StartServer("ase-primary", out _, out _);
+            try
+            {
+                Assert.True(Finished(facade, "resumed"));
+            }
+            finally
+            {
+                application.Stop();
+            }
+        }
+
+        [Fact]
         public void AnAlertOnAPrimaryWhoseBackupIsDownSendsTheOfflineNoticeByMailAndSms()
         {
             var facade = SetUp(false, out _, out _);
