@@ -155,7 +155,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             {
                 DbCommand command = connection.CreateCommand();
 
-                string condition = CreateConditionWithInWithParametersFromList(command, kpASEServersMSServersDataTable.TableName, kpASEServersMSServersDataTable.MSServerIdColumn.ColumnName, serverNameIdList);
+                string condition = CreateConditionWithInWithParametersFromList(command, kpASEServersMSServersDataTable.TableName, kpASEServersMSServersDataTable.ServerNameIdColumn.ColumnName, serverNameIdList);
                 string innerQuery = queryBuilder.CreateSelectQuery(new string[] { kpASEServersMSServersDataTable.TableName + "." + kpASEServersMSServersDataTable.MSServerIdColumn.ColumnName }, kpASEServersMSServersDataTable.TableName, condition, null, false, false);
 
                 // Built the same way as the query in GetMsServersByAseServers, but with the first

@@ -145,13 +145,11 @@ namespace Cylerio.ASE.DAL.TableAdapters
             using (var conn = CreateNewConnection())
             {
                 var command = conn.CreateCommand();
-                // The ids in serverNameIdList are compared to the TemplateId column of the link
-                // table.
-                var conditionQuery1 = CreateConditionWithInWithParametersFromList(command, dataSet.TableName, dataSet.TemplateIdColumn.ColumnName, serverNameIdList);
+                var conditionQuery1 = CreateConditionWithInWithParametersFromList(command, dataSet.TableName, dataSet.ServerNameIdColumn.ColumnName, serverNameIdList);
                 var selectQuery1 = queryBuilder.CreateSelectQuery(new[] { dataSet.TableName + "." + dataSet.TemplateIdColumn.ColumnName }, dataSet.TableName, conditionQuery1, null, false, false);
 
-                // Selects templates whose id appears in the server-to-template link rows matching
-                // the given ids. The list is matched against the link table's TemplateId column.
+                // Selects templates whose id appears in no server-to-template link row of the given
+                // servers.
                 var conditionQuery2 = queryBuilder.CreateConditionWithIn(tableName + "." + IdColumnName, selectQuery1, true, true);
                 var selectQuery2 = queryBuilder.CreateSelectQuery(_columnNames, tableName, conditionQuery2, null, true, false);
                 command.CommandText = selectQuery2;
@@ -190,8 +188,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 var serverConditionQuery = CreateConditionWithInWithParametersFromList(command, serverTable.TableName, serverTable.IdColumn.ColumnName, serverNameIdList);
                 var serverJoinedTable = "{0} LEFT JOIN {1} ON {0}.{2}={1}.{3}";
                 var serverSelectQuery = string.Format(serverJoinedTable, templateTable.TableName, serverTable.TableName, templateTable.ServerNameIdColumn.ColumnName, serverTable.IdColumn.ColumnName);
-                var serverSelectQueryWhere = queryBuilder.CreateSelectQuery(new[] { serverTable.TableName + "." + serverTable.IdColumn.ColumnName }, serverSelectQuery, serverConditionQuery, null, false, false);
-                // The template id is compared against server ids returned by the joined subquery.
+                var serverSelectQueryWhere = queryBuilder.CreateSelectQuery(new[] { templateTable.TableName + "." + templateTable.TemplateIdColumn.ColumnName }, serverSelectQuery, serverConditionQuery, null, false, false);
                 var conditionQuery = queryBuilder.CreateConditionWithIn(tableName + "." + IdColumnName, serverSelectQueryWhere, false, true);
                 var commandText = " ORDER BY " + tableName + "." + IdentifierColumnName;
                 var selectQuery = queryBuilder.CreateSelectQuery(_columnNames, tableName, conditionQuery, commandText);

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Cylerio.ASE.CommunicationLibrary.MessageLibraries;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Configuration;
@@ -178,6 +179,23 @@ namespace BackEnd.Tests
                 $"{outputs.CountOfAndroids.Send}/{outputs.CountOfAndroids.Failed} {outputs.CountOfIphones.Send}/{outputs.CountOfIphones.Failed} {outputs.CountOfTwitter.Send}/{outputs.CountOfTwitter.Failed}");
             Assert.Equal(1, facade.GetSmartphoneListByGroupIdList(new List<int> { facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single().DefaultGroupAsId }, null, null, SmartphoneSortType.NoSort, true)
                 .Single(s => s.UniqueIdentifier == "android-2").NumberOfFails);
+        }
+
+        [Fact]
+        public void AnEmailMessageMadeWithAddLanguageItemReachesTheSitesAddressesWithItsPlainBody()
+        {
+            var facade = SetUp();
+            var made = new EmailMessage("mail-1", 501, ProgramType.AS);
+            made.AddLanguageItem("NL", "nl", "Nieuwsbrief", "<p>Ramen dicht</p>");
+
+            EmailMessage message;
+            AlertMessageLibrary.GetCreateEmailMessageData(AlertMessageLibrary.CreateEmailMessageMessage("as", "1", made).GetXmlReader(), out message);
+            message.DomainId = facade.GetDomainByMsDomainId(70).Id;
+            facade.TriggerAlertMessageBase(message);
+
+            Assert.Contains("Emails: Total: 2, Send: 2, Failed: 0", WaitForFinish(facade, "mail-1").Description);
+            // The SMTP client sends the HTML body base64 encoded, as Content-Transfer-Encoding says.
+            Assert.All(_smtp.Mails(), mail => Assert.Equal("<p>Ramen dicht</p>", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\n\n") + 2)))));
         }
 
         [Fact]

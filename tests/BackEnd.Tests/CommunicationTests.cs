@@ -123,6 +123,12 @@ namespace BackEnd.Tests
             var reader = SmartphoneMessageLibrary.CreateAddSmartphoneListToGroupsAnswer("s", "5", new List<Smartphone> { smartphone }).GetXmlReader();
             reader.ReadToFollowing("Smartphone");
             AssertSmartphone(smartphone, Smartphone.Deserialize(reader.ReadSubtree()));
+            var locations = new LocationList();
+            locations.AddLocation(52.1, 4.3, 250.0, "Amsterdam");
+            SmartphoneMessageLibrary.GetUpdateSmartphoneGisInformationData(
+                SmartphoneMessageLibrary.CreateUpdateSmartphoneGisInformationMessage("c", "5", "uid-7", locations).GetXmlReader(), out var uid, out var readLocations);
+            var location = readLocations.GisInformationObjects.Single();
+            Assert.Equal("uid-7 Amsterdam 52.1 250", $"{uid} {location.Name} {location.Latitude} {location.Radius}");
 
             var settings = new ConfigurationSettings();
             settings.DatabaseConnectionSettings = new DatabaseConnectionSettings { DatabaseType = DatabaseType.MySql, ServerName = "db", DatabaseName = "ase", UserName = "u", Password = "p" };

@@ -1,9 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Xml;
+using Cylerio.ASE.CommunicationLibrary.Clients;
+using Cylerio.ASE.CommunicationLibrary.Outgoing;
+using Cylerio.ASE.DataModel.Alerts;
+using Cylerio.ASE.DataModel.Configuration;
+using Cylerio.ASE.DataModel.DataObject;
+using Cylerio.ASE.DataModel.Emails;
+using Cylerio.ASE.DataModel.Sms;
 using Cylerio.ASE.ServerCode;
 using Xunit;
+using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace BackEnd.Tests
 {
@@ -58,6 +71,81 @@ namespace BackEnd.Tests
                 var document = new XmlDocument();
                 document.LoadXml(answer.ToString());
                 return document;
+            }
+        }
+
+        /// <summary>The communication library's client, connected to the port as the programs connect.</summary>
+        internal static BaseOutgoingMessagesClient Connect(int port)
+        {
+            var client = new BaseInterfaceClient();
+            client.Initialize(new[] { new IPEndPoint(IPAddress.Loopback, port) }, false, "test", 20000, true);
+            client.Connect();
+            return client.BaseOutgoingMessagesClient;
+        }
+
+        [Fact]
+        public void TemplatesAndMsServersAreListedPerServerConfirmationsAreSentAndTheMsServersGetTheSitesOfTheirDomains()
+        {
+            TestDatabase.DropTables();
+            var application = StartServer("ase-service", out var guiPort, out _);
+            using (var smtp = new SmtpTestServer())
+            using (var sms = new StandInServer("sms-gateway/sms_gateway.py"))
+            using (var msServer = new HttpTestServer())
+            try
+            {
+                var gui = Connect(guiPort);
+                var domains = new DomainListChangedObject(ListChangedType.ItemAdded);
+                domains.DomainList.Add(new Domain(0, "Gemeente", 70));
+                gui.DomainListChanged(domains);
+                var sites = new SiteListChangedObject(ListChangedType.ItemAdded);
+                sites.AddSite(501, 70, "Haven");
+                gui.SiteListChanged(sites);
+                gui.CreateGroup(new Group(0, "Bewoners", null, 12, ProgramType.AS), 501);
+                gui.CreateSmtpServer(new SmtpServer("127.0.0.1", smtp.Port, false, null, null, "ase@example.org", true, 0, 1, "local", false));
+                gui.CreateSmsAccount(new SmsAccount(0, "cm", ProviderType.CM, $"<XML><customerid>7</customerid><url>{sms.Url}/cm</url></XML>", "u", "p", "ASE", 100, 2));
+
+                var mailTemplate = Path.GetTempFileName();
+                File.WriteAllText(mailTemplate, "<a href='http://x.nl/?c=##Guid##'>##EmailAddress##</a>");
+                var smsTemplate = Path.GetTempFileName();
+                File.WriteAllText(smsTemplate, "Code ##Keyword##");
+                var mailId = gui.CreateTemplate(new Template(0, 1, mailTemplate, TemplateType.Email, "NL", "nl"));
+                var smsId = gui.CreateTemplate(new Template(0, 2, smsTemplate, TemplateType.Sms, "NL", "nl"));
+                var otherId = gui.CreateTemplate(new Template(0, 4, smsTemplate, TemplateType.Sms, "GB", "en"));
+                Assert.Equal(new[] { 1, 2, 4 }, gui.GetTemplates(null).Select(t => t.Identifier));
+
+                // ASE servers come into the table from an old config.xml or by hand, as the README's backup.
+                var aseServers = TestDatabase.Start(TestDatabase.Settings()).AseServersTableAdapter;
+                aseServers.InsertAndReturnId("ase-service", "127.0.0.1", 13003);
+                aseServers.InsertAndReturnId("ase-2", "127.0.0.1", 13103);
+                var servers = gui.GetAseServers(null);
+                var own = servers.Single(server => server.ServerName == "ase-service");
+                var other = servers.Single(server => server.ServerName == "ase-2");
+                own.Templates = new List<int> { mailId, smsId };
+                other.Templates = new List<int> { otherId };
+                gui.UpdateAseServers(new List<AseServer> { own, other });
+                Assert.Equal(new[] { otherId }, gui.GetAvailableTemplates(new List<int> { own.Id }).Select(t => t.Id));
+                Assert.Equal(new[] { mailId, smsId }, gui.GetTemplatesByAseServers(new List<int> { own.Id }).Select(t => t.Id));
+                Assert.Equal(new[] { otherId }, gui.GetTemplatesByAseServers(new List<int> { other.Id }).Select(t => t.Id));
+
+                Assert.True(gui.AddEmailToConfirm(12, new Email { EmailAddress = "c@example.org" }, 1, mailId));
+                Assert.True(LocalServers.WaitFor(() => smtp.Mails().Any(mail => mail.Contains("X-RcptTo: c@example.org"))));
+                Assert.True(gui.AddSmsToConfirm(12, new Sms { PhoneNumber = "+31612345678" }, null, "BRAND", 2, smsId));
+                Assert.True(LocalServers.WaitFor(() => File.ReadAllText(sms.Log).Contains("Code BRAND")));
+                Assert.True(gui.ConfirmSms("+31612345678", "BRAND", null, 0, 0));
+
+                foreach (var name in new[] { "ms-1", "ms-2" })
+                    gui.CreateMsServer(new MsServer(0, name, msServer.Url));
+                var msServers = gui.GetMsServers(null);
+                gui.AddMsServersToAseServer(own.Id, new Dictionary<int, int> { { msServers[0].Id, 0 } });
+                Assert.Equal(new[] { msServers[1].Id }, gui.GetAvailableMsServers(new List<int> { own.Id }).Select(m => m.Id));
+                gui.SynchronizeWithMs();
+                var posted = new XmlDocument();
+                posted.LoadXml(msServer.Bodies.First());
+                Assert.Equal("501", posted.SelectSingleNode("//Domain[@Id='70']/*/SiteId")?.InnerText);
+            }
+            finally
+            {
+                application.Stop();
             }
         }
 

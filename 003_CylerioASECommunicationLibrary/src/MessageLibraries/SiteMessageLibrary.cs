@@ -233,7 +233,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             {
               foreach (Site site in siteList)
               {
-                if (site.DomainId == domain.MsgServerDomainId)
+                if (site.DomainId == domain.Id)
                 {
                   XmlElement element = site.SerializeMsSiteObject(xmlDocument);
                   if (element != null)

@@ -114,7 +114,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             keyword = null;
             // The Sms is read from the whole body, because its property elements sit beside
             // GroupAlias and Keyword rather than inside a child element.
-            sms = Sms.DeSerializeObject(element);
+            sms = Sms.DeSerializeObject(element, false);
             foreach (XmlElement smsPropertyElement in element)
             {
                 if (smsPropertyElement.Name == "GroupAlias")
@@ -233,7 +233,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             smsTemplateId = 0;
             groupAlias = 0;
             urlInfo = null;
-            sms = Sms.DeSerializeObject(element);
+            sms = Sms.DeSerializeObject(element, false);
             foreach (XmlElement smsPropertyElement in element)
             {
                 if (smsPropertyElement.Name == "GroupAlias")

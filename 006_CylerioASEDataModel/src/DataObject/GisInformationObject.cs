@@ -109,7 +109,6 @@ namespace Cylerio.ASE.DataModel.DataObject
                                         tagName = xmlReader.Name;
                                         break;
                                     case XmlNodeType.Text:
-                                    case XmlNodeType.EndElement:
                                         if (tagName != null)
                                         {
                                             switch (tagName)

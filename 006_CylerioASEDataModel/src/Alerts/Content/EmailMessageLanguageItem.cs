@@ -20,7 +20,7 @@ namespace Cylerio.ASE.DataModel.Alerts.Content
         {
             CountryCode = countryCode;
             LanguageCode = languageCode;
-            _email = new Email(subject, body);
+            _email = new Email(subject, Convert.ToBase64String(Encoding.UTF8.GetBytes(body)));
             OutputEmail = body;
             SubjectEmail = subject;
         }

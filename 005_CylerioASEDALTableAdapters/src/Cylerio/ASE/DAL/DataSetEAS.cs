@@ -1437,7 +1437,7 @@ namespace Cylerio.ASE.DAL
             public TemplatesDataTable() : base("Templates")
             {
                 AddKey("Id");
-                AddColumn("Identifier", typeof(string), 255);
+                AddColumn("Identifier", typeof(int));
                 AddColumn("Path", typeof(string));
                 AddColumn("Kind", typeof(string), 255);
                 AddColumn("CountryCode", typeof(string), 255);
@@ -1459,7 +1459,7 @@ namespace Cylerio.ASE.DAL
             }
 
             public int Id { get => (int)this["Id"]; set => this["Id"] = value; }
-            public string Identifier { get => this["Identifier"] as string; set => this["Identifier"] = value; }
+            public int Identifier { get => (int)this["Identifier"]; set => this["Identifier"] = value; }
             public string Path { get => this["Path"] as string; set => this["Path"] = value; }
             public string Kind { get => this["Kind"] as string; set => this["Kind"] = value; }
             public string CountryCode { get => this["CountryCode"] as string; set => this["CountryCode"] = value; }
