@@ -163,7 +163,7 @@ namespace Cylerio.ASE.CommunicationLibrary
             try
             {
                 // Setting stopThread first lets the reader leave its loop; threadStopped becomes
-                // true only when it does.
+                // true when it does or when the reader is aborted.
                 stopThread = true;
                 while (!threadStopped)
                 {
@@ -301,6 +301,20 @@ namespace Cylerio.ASE.CommunicationLibrary
         private void ReadFromStream()
         {
             threadStopped = false;
+            try
+            {
+                ReadUntilStopped();
+            }
+            finally
+            {
+                // An aborted reader, as when its AppDomain unloads, has stopped too, so Dispose
+                // does not wait for it forever.
+                threadStopped = true;
+            }
+        }
+
+        private void ReadUntilStopped()
+        {
             string strBuffer = null;
             // One decoder for the whole stream keeps a UTF-8 character that is split across two
             // reads whole.
@@ -454,7 +468,6 @@ namespace Cylerio.ASE.CommunicationLibrary
                     Thread.Sleep(1000);
                 }
             }
-            threadStopped = true;
         }
 
         /// <summary>

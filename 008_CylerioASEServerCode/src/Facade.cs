@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.ASE.CommunicationLibrary.MessageLibraries;
@@ -39,7 +40,6 @@ namespace Cylerio.ASE.ServerCode
     {
         private readonly List<IAlertManager> _alertManagers = new List<IAlertManager>();
         private readonly object _syncObject = new object();
-        private SmartphoneManager _smartphoneManager;
 
         public Facade()
         {
@@ -73,12 +73,6 @@ namespace Cylerio.ASE.ServerCode
 
         public void Dispose()
         {
-            lock (_syncObject)
-            {
-                _smartphoneManager?.Dispose();
-                _smartphoneManager = null;
-            }
-
             EmailManager.Dispose();
             SmsManager.Dispose();
         }
@@ -895,19 +889,22 @@ namespace Cylerio.ASE.ServerCode
                 {
                     Message = payload
                 };
-                lock (_syncObject)
+                // Each push has a manager of its own, as each alert has, so the helper it starts
+                // carries this push's payload and mode; the manager ends when its job is done.
+                var smartphoneManager = new SmartphoneManager
                 {
-                    if (_smartphoneManager == null)
+                    SmartphoneConfigSettings = settings.SmartphoneConfigSettings,
+                    ProxySettings = settings.NetworkSettings.ProxySettings
+                };
+                smartphoneManager.SetRemovalFlag(true);
+                job.PropertyChanged += (sender, e) =>
+                {
+                    if (job.IsJobDone)
                     {
-                        _smartphoneManager = new SmartphoneManager
-                        {
-                            SmartphoneConfigSettings = settings.SmartphoneConfigSettings,
-                            ProxySettings = settings.NetworkSettings.ProxySettings
-                        };
+                        ThreadPool.QueueUserWorkItem(state => smartphoneManager.SetRemovalFlag(false));
                     }
-
-                    _smartphoneManager.AddSmartphoneJob(job, app);
-                }
+                };
+                smartphoneManager.AddSmartphoneJob(job, app);
             }
         }
 

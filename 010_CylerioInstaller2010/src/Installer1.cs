@@ -41,7 +41,7 @@ namespace Cylerio.Installer2010
 
         string directory =
           Path.Combine(
-          Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Cylerio\PowerPointPublisher");
+          Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Cylerio", "PowerPointPublisher");
         Trace.WriteLine("Installer::Uninstall::Delete Folder " + directory);
         // A recursive delete; a missing folder throws and is only traced.
         Directory.Delete(directory, true);

@@ -194,9 +194,45 @@ namespace BackEnd.Tests
             facade.TriggerAlertMessageBase(message);
 
             Assert.Contains("Emails: Total: 2, Send: 2, Failed: 0", WaitForFinish(facade, "mail-1").Description);
-            // The SMTP client sends the HTML body base64 encoded, as Content-Transfer-Encoding says.
-            Assert.All(_smtp.Mails(), mail => Assert.Equal("<p>Ramen dicht</p>", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\n\n") + 2)))));
+            Assert.All(_smtp.Mails(), mail => Assert.Equal("<p>Ramen dicht</p>", Body(mail)));
         }
+
+        [Fact]
+        public void AMessageOfKindEmailAndItsPreviewUseTheDefaultTemplateOfTheDomainsEmailSettings()
+        {
+            var facade = SetUp();
+            var group = facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single().DefaultGroupMsId;
+            facade.AddEmailListToGroup(group, new List<Email> { new Email(0, null, null, null, "ms", "NL", "nl", group, null, "ms@example.org", null, null) });
+            var message = new Message(70, "message-1", 501, MessageType.Email) { DomainId = facade.GetDomainByMsDomainId(70).Id };
+            var item = message.CreateLanguageItem("NL", "nl");
+            item.AddItem(item.CreateItem("Brand", "http://x.nl", "Ramen dicht", "2026-12-13T10:00:00"));
+            message.AddLanguageItem(item);
+
+            Assert.Contains("<h2>Brand</h2>", File.ReadAllText(new Uri(facade.CreatePreview(message)).LocalPath));
+            facade.TriggerAlertMessageBase(message);
+
+            Assert.Contains("Emails: Total: 1, Send: 1, Failed: 0", WaitForFinish(facade, "message-1").Description);
+            Assert.Contains("<a href=\"http://x.nl\">http://x.nl</a>", Body(_smtp.Mails().Single()));
+        }
+
+        [Fact]
+        public void TwoDirectPushesToTwoIphonesReachTheApnsHelperEachWithItsOwnPayloadAndMode()
+        {
+            var facade = SetUp();
+            var otherToken = new string('c', 64);
+            facade.AddSmartphoneListToGroups(new List<Smartphone> { Phone("iphone-2", SmartphoneKind.Iphone, otherToken, "NL", "nl") },
+                new List<int> { facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single().DefaultGroupAsId });
+
+            facade.SendPushNotification("iphone-1", "{\"aps\":{\"alert\":\"een\"}}", false);
+            facade.SendPushNotification("iphone-2", "{\"aps\":{\"alert\":\"twee\"}}", true);
+
+            Assert.True(LocalServers.WaitFor(() => File.ReadAllLines(_apnsLog).Length == 2));
+            Assert.Equal(new[] { IphoneToken + " development een", otherToken + " production twee" },
+                File.ReadAllLines(_apnsLog).Select(JObject.Parse).Select(j => $"{j["token"]} {j["mode"]} {JObject.Parse((string)j["payload"])["aps"]["alert"]}").OrderBy(line => line));
+        }
+
+        /// <summary>The body of a mail, which the SMTP client sends base64 encoded.</summary>
+        private static string Body(string mail) => System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\n\n") + 2)));
 
         [Fact]
         public void AnAlertWithoutRecipientsFinishesToo()

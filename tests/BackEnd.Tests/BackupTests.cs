@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Xml;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
@@ -34,9 +36,12 @@ namespace BackEnd.Tests
             return server;
         }
 
+        public int GuiPort { get; private set; }
+
         public int StartHere(string serverName)
         {
-            _application = ServiceTests.StartServer(serverName, out _, out var serverPort);
+            _application = ServiceTests.StartServer(serverName, out var guiPort, out var serverPort);
+            GuiPort = guiPort;
             return serverPort;
         }
 
@@ -158,6 +163,33 @@ namespace BackEnd.Tests
             finally
             {
                 application.Stop();
+            }
+        }
+
+        [Fact]
+        public void AServiceWithABackupIsStoppedWhileItsAlertRunsAndItsAppDomainEnds()
+        {
+            var facade = SetUp(false, out _, out var backupPort);
+            // A backup that takes the connection and never answers, so the alert waits for its check.
+            var backup = new TcpListener(IPAddress.Loopback, backupPort);
+            backup.Start();
+            var settings = facade.GetConfigurationSettings(ConfigurationType.All);
+            settings.RedundancySettings.AnswerTimeOut = 30000;
+            facade.UpdateConfigurationSettings(settings);
+            // mono-service runs the service in an AppDomain of its own and unloads it after OnStop.
+            var domain = AppDomain.CreateDomain("ase-primary", null, AppDomain.CurrentDomain.SetupInformation);
+            var primary = (OtherServer)domain.CreateInstanceAndUnwrap(typeof(OtherServer).Assembly.FullName, typeof(OtherServer).FullName);
+            primary.StartHere("ase-primary");
+            try
+            {
+                ServiceTests.Connect(primary.GuiPort).SetAlert(NewAlert(facade, "stopped"));
+                Assert.True(LocalServers.WaitFor(() => backup.Pending() && _smtp.Mails().Count > 0));
+                primary.Stop();
+                Assert.True(Task.Run(() => AppDomain.Unload(domain)).Wait(20000));
+            }
+            finally
+            {
+                backup.Stop();
             }
         }
 

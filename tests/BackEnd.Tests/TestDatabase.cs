@@ -52,6 +52,8 @@ namespace BackEnd.Tests
             var settings = new Cylerio.ASE.DataModel.Configuration.ConfigurationSettings { DatabaseConnectionSettings = Settings() };
             settings.GlobalSettings.ServerName = serverName;
             settings.GlobalSettings.Version = Cylerio.ASE.CommonLibrary.Constants.CurrentVersion;
+            // The service's default e-mail templates are built beside the tests, as beside the service.
+            settings.GlobalSettings.InstallationPath = AppDomain.CurrentDomain.BaseDirectory;
             configure?.Invoke(settings.GlobalSettings);
             using (var writer = new StreamWriter(Path.Combine(folder, "config.xml")))
                 new System.Xml.Serialization.XmlSerializer(settings.GetType()).Serialize(writer, settings);

@@ -87,12 +87,16 @@ namespace Cylerio.ASE.DataModel.Configuration
 					throw new Exception("InstallationPath Is Empty");
 				}
 
-				string relativePath = path.Remove(0, Constants.InstallationPathKeyword.Length);
+				// The default paths are written with backslashes, which name no folder where another
+				// separator is used.
+				string relativePath = path.Remove(0, Constants.InstallationPathKeyword.Length).Replace('\\', Path.DirectorySeparatorChar);
 				// Without trimming, a leading separator would make Path.Combine treat the rest as
 				// rooted and drop the installation path.
 				relativePath = relativePath.TrimStart(Path.DirectorySeparatorChar);
 
-				fullPath = Path.Combine(GlobalSettings.InstallationPath, relativePath);
+				// A relative installation path, such as the shipped ".", is taken from the work
+				// folder, the program's own folder.
+				fullPath = Path.Combine(Constants.WorkFolderPath, GlobalSettings.InstallationPath, relativePath);
 			}
 
 			return fullPath;

@@ -850,12 +850,14 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             {
                 Logger.LogException(exception);
             }
-
-            lock (_syncObject)
+            finally
             {
-                // The flag is cleared even when _setCheckBackupBusyFlag is above zero, unlike in
-                // GetActiveBackupServer.
-                _isCheckBackupBusy = false;
+                lock (_syncObject)
+                {
+                    // The flag is cleared even when _setCheckBackupBusyFlag is above zero, unlike in
+                    // GetActiveBackupServer, and when the check is aborted.
+                    _isCheckBackupBusy = false;
+                }
             }
         }
 
@@ -955,26 +957,28 @@ namespace Cylerio.ASE.ServerCode.Redundancy
             {
                 Logger.LogException(exception);
             }
-
-            // The chosen server is stored under the lock even when an exception ended the loop
-            // early.
-            lock (_syncObject)
+            finally
             {
-                _aseBackupServer = aseServer;
-
-                // Only calls queued with setIsBusyFlag raised the counter, so only those calls
-                // lower it. The busy flag is cleared only when the counter reaches zero.
-                if (setIsBusyFlag)
+                // The chosen server is stored under the lock even when an exception, or an abort as
+                // the AppDomain unloads, ended the loop early, so CleanUp does not wait for ever.
+                lock (_syncObject)
                 {
-                    // Reset Busy Flag for the check threads originating from a StartTask or a UnetRequestTask
-                    _setCheckBackupBusyFlag--;
-                    
-                    // Only if there aren't any other urgent GetActiveBackupServer threads running, the _isCheckBackupBusy flag can be reset
-                    if (_setCheckBackupBusyFlag == 0)
+                    _aseBackupServer = aseServer;
+
+                    // Only calls queued with setIsBusyFlag raised the counter, so only those calls
+                    // lower it. The busy flag is cleared only when the counter reaches zero.
+                    if (setIsBusyFlag)
                     {
-                        _isCheckBackupBusy = false;
-                    }
-                }                
+                        // Reset Busy Flag for the check threads originating from a StartTask or a UnetRequestTask
+                        _setCheckBackupBusyFlag--;
+                    
+                        // Only if there aren't any other urgent GetActiveBackupServer threads running, the _isCheckBackupBusy flag can be reset
+                        if (_setCheckBackupBusyFlag == 0)
+                        {
+                            _isCheckBackupBusy = false;
+                        }
+                    }                
+                }
             }
         }
 
