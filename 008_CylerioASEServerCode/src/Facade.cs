@@ -640,18 +640,9 @@ namespace Cylerio.ASE.ServerCode
             return true;
         }
 
-        public bool TestDatabaseConnectionSettings(DatabaseConnectionSettings databaseConnectionSettings)
-        {
-            try
-            {
-                return GlobalDataManager.DataBaseManager.TestDatabaseConnectionSettings(databaseConnectionSettings);
-            }
-            catch (Exception exception)
-            {
-                Logger.LogException(exception, false);
-                return false;
-            }
-        }
+        /// <summary>True when a connection opens; throws the reason when none does.</summary>
+        public bool TestDatabaseConnectionSettings(DatabaseConnectionSettings databaseConnectionSettings) =>
+            GlobalDataManager.DataBaseManager.TestDatabaseConnectionSettings(databaseConnectionSettings);
 
         public string ExportDatabase() => GlobalDataManager.DataBaseManager.ExportDatabase();
 

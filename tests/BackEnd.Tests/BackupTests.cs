@@ -182,8 +182,10 @@ namespace BackEnd.Tests
             primary.StartHere("ase-primary");
             try
             {
+                // The alert is sent and ends its run, waiting for the check of its backup.
                 ServiceTests.Connect(primary.GuiPort).SetAlert(NewAlert(facade, "stopped"));
-                Assert.True(LocalServers.WaitFor(() => backup.Pending() && _smtp.Mails().Count > 0));
+                Assert.True(LocalServers.WaitFor(backup.Pending));
+                Assert.True(Finished(facade, "stopped"));
                 primary.Stop();
                 Assert.True(Task.Run(() => AppDomain.Unload(domain)).Wait(20000));
             }

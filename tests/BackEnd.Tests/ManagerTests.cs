@@ -24,7 +24,7 @@ namespace BackEnd.Tests
     [Collection("Database")]
     public class ManagerTests
     {
-        private static Control Named(Form form, string name) => Dialogs.Descendants(form).Single(control => control.Name == name);
+        private static Control Named(Control form, string name) => Dialogs.Descendants(form).Single(control => control.Name == name);
 
         /// <summary>Types the text into the control as a user does, who then leaves it.</summary>
         private static void Type(Control control, string text)
@@ -34,7 +34,7 @@ namespace BackEnd.Tests
         }
 
         /// <summary>Presses the button with the focus on it, so the field left last is validated first.</summary>
-        private static void Press(Form form, string name)
+        private static void Press(Control form, string name)
         {
             var button = (Button)Named(form, name);
             button.Focus();
@@ -77,6 +77,18 @@ namespace BackEnd.Tests
 
         private static List<string> Texts(TreeNode node) => node.Nodes.Cast<TreeNode>().Select(child => child.Text).ToList();
 
+        /// <summary>Presses the right mouse button on the node and opens the tree's menu there, as a user does.</summary>
+        private static EASEContextMenuStrip OpenMenu(TreeView tree, TreeNode node)
+        {
+            var point = new System.Drawing.Point(node.Bounds.X + 2, node.Bounds.Y + node.Bounds.Height / 2);
+            typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0) });
+            var menu = (EASEContextMenuStrip)tree.ContextMenuStrip;
+            menu.Show(tree, point);
+            Assert.True(menu.Visible);
+            return menu;
+        }
+
         [Fact]
         public void TheTreeShowsTheDatabaseAndItsMenuAddsAndDeletesGroups()
         {
@@ -97,9 +109,7 @@ namespace BackEnd.Tests
                 Assert.Contains("Haven", Texts(Node(tree, "Domains").Nodes.Cast<TreeNode>().Single(node => node.Text == "Gemeente")));
                 Assert.Equal("local cm App tw", string.Join(" ", new[] { "Smtp Servers", "Sms Accounts", "Smartphone Apps", "Social Media Apps" }.SelectMany(name => Texts(Node(tree, name)))));
 
-                var menu = (EASEContextMenuStrip)tree.ContextMenuStrip;
-                menu.ActionType = ContextMenuActionType.AddGroup;
-                menu.Items[0].PerformClick();
+                OpenMenu(tree, Node(tree, "Groups")).Items[0].PerformClick();
                 Application.DoEvents();
                 var added = facade.GetGroups(null).Single(group => group.Name == "New Group");
                 var node = Node(tree, "Groups").Nodes.Cast<TreeNode>().Single(child => child.Text == "New Group");
@@ -107,6 +117,7 @@ namespace BackEnd.Tests
                 tree.SelectedNode = node;
                 Application.DoEvents();
                 Assert.Equal(added.Id, ((GroupInfoControl)form.CurrentControl).CurrentGroup.Id);
+                var loaded = node.Tag;
                 var emails = Dialogs.Descendants(form.CurrentControl).OfType<EmailOverviewControl>().Single();
                 var add = Dialogs.Descendants(emails).OfType<DataGridView>().Single().ContextMenuStrip.Items.Cast<ToolStripItem>().Single(item => item.Text == "Add");
                 Assert.Equal(new[] { nameof(InputEmailSmsDialog) }, Dialogs.Answer(add.PerformClick, dialog =>
@@ -115,10 +126,12 @@ namespace BackEnd.Tests
                     dialog.DialogResult = DialogResult.OK;
                 }));
                 Assert.True(Dialogs.WaitFor(() => facade.GetEmailListByGroupIdList(new List<int> { added.Id }, null, null).Any(email => email.EmailAddress == "piet@example.org")));
+                // The group is read again after the edit; the folder keeps the other groups.
+                Assert.True(Dialogs.WaitFor(() => node.Tag != loaded));
+                Assert.Equal(facade.GetGroups(null).Count, Node(tree, "Groups").Nodes.Count);
 
                 tree.SelectedNode = null;
-                tree.SelectedNode = Node(tree, "Groups").Nodes.Cast<TreeNode>().Single(child => child.Text == "New Group");
-                menu.ActionType = ContextMenuActionType.Delete;
+                var menu = OpenMenu(tree, Node(tree, "Groups").Nodes.Cast<TreeNode>().Single(child => child.Text == "New Group"));
                 Dialogs.Answer(menu.Items[0].PerformClick, dialog => dialog.DialogResult = DialogResult.Yes);
                 Assert.DoesNotContain(facade.GetGroups(null), group => group.Id == added.Id);
             }
@@ -128,6 +141,7 @@ namespace BackEnd.Tests
         public void EachEntryOfTheSettingsMenuOpensItsFormWhichStoresWhatIsEditedInIt()
         {
             var facade = TestDatabase.CreateFacade();
+            facade.CreateSmsAccount(new SmsAccount(0, "cm", ProviderType.CM, "", "u", "p", "ASE", 100, 7));
             ConfigurationSettings Stored() => facade.GetConfigurationSettings(ConfigurationType.All);
             var steps = new (string Form, Action<Form> Edit, Func<bool> IsStored)[]
             {
@@ -158,8 +172,12 @@ namespace BackEnd.Tests
                     Type(Named(form, "numericTextBoxPort"), "3128");
                     Press(form, "buttonOK");
                 }, () => Stored().NetworkSettings.ProxySettings.ProxyEnabled && Stored().NetworkSettings.ProxySettings.ProxyPort == 3128),
-                (nameof(RedundancySettingsForm), form => { Type(Named(form, "numTextBoxMaxNTriesCheckRows"), "4"); Press(form, "buttonOK"); },
-                    () => Stored().RedundancySettings.MaxNumberOfTriesCheckRows == 4),
+                (nameof(RedundancySettingsForm), form =>
+                {
+                    Type(Named(form, "numTextBoxMaxNTriesCheckRows"), "4");
+                    ((ComboBox)Named(form, "comboBoxSmsAccounts")).SelectedIndex = 1;
+                    Press(form, "buttonOK");
+                }, () => Stored().RedundancySettings.MaxNumberOfTriesCheckRows == 4 && Stored().RedundancySettings.SmsAccountAlias == 7),
                 (nameof(SmartphoneSettingsForm), form =>
                 {
                     Type(Named(form, "numericTextBoxMaxNTries"), "12");
@@ -185,6 +203,39 @@ namespace BackEnd.Tests
                     Assert.Equal(step.Form, string.Join(" ", Dialogs.Answer(item.PerformClick, dialog => EditOnceLoaded(dialog, step.Edit))));
                     Assert.True(Dialogs.WaitFor(step.IsStored, 15), step.Form);
                 }
+            }
+        }
+
+        [Fact]
+        public void AnSmsAccountAndASocialMediaAppAreEditedInTheirViewsAndStored()
+        {
+            var facade = TestDatabase.CreateFacade();
+            facade.HandleAsDomainListChanged(new List<Domain> { new Domain(0, "Gemeente", 70) }, null, null);
+            facade.CreateSmsAccount(new SmsAccount(0, "cm", ProviderType.CM, "", "u", "p", "ASE", 100));
+            facade.CreateSocialMediaApp(new SocialMediaApp { Name = "tw", UniqueAppName = "tw.app" });
+
+            using (var form = new AseManagementForm(SettingsManager.LoadManagerSettings(), StartOptions.Normal))
+            {
+                form.Show();
+                Application.DoEvents();
+                form.TreeView.SelectedNode = Node(form.TreeView, "Sms Accounts").Nodes[0];
+                Application.DoEvents();
+                // Edit opens the fields; no dialog, as an Import would open.
+                Assert.Empty(Dialogs.Answer(() => Press(form.CurrentControl, "btnEditSave"), dialog => dialog.DialogResult = DialogResult.Cancel));
+                Type(Named(form.CurrentControl, "textBoxFrom"), "Gemeente");
+                ((ComboBox)Named(form.CurrentControl, "comboBoxDomain")).SelectedIndex = 1;
+                Press(form.CurrentControl, "btnEditSave");
+
+                var account = facade.GetSmsAccounts(null).Single();
+                var domain = facade.GetDomainByMsDomainId(70);
+                Assert.Equal(new object[] { "Gemeente", domain.Id, account.Id }, new object[] { account.From, account.DomainId, domain.SmsAccountId });
+
+                form.TreeView.SelectedNode = Node(form.TreeView, "Social Media Apps").Nodes[0];
+                Application.DoEvents();
+                Assert.Empty(Dialogs.Answer(() => Press(form.CurrentControl, "btnEditSave"), dialog => dialog.DialogResult = DialogResult.Cancel));
+                Type(Named(form.CurrentControl, "textBoxTwitterConsumerKey"), "ck");
+                Press(form.CurrentControl, "btnEditSave");
+                Assert.Equal("ck", facade.GetSocialMediaAppByUniqueAppName("tw.app").TwitterConsumerKey);
             }
         }
 

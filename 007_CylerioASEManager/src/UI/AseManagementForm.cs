@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Cylerio.ASE.CommunicationLibrary.Clients;
-using Cylerio.ASE.Controls;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Emails;
@@ -29,7 +28,7 @@ namespace Cylerio.ASE.Manager.UI
     /// </summary>
     public class AseManagementForm : Form
     {
-        private readonly ManagerSettings _managerSettings;
+        private ManagerSettings _managerSettings;
         private readonly StartOptions _startOptions;
         private readonly GuiInterfaceClient _facade;
         private readonly TreeViewControl _treeView;
@@ -159,6 +158,8 @@ namespace Cylerio.ASE.Manager.UI
         /// <summary>The services that the manager connects to, saved with the manager settings.</summary>
         private void ShowManagerSettings()
         {
+            // The Current Service form saves the settings too: the form starts from what is stored.
+            _managerSettings = SettingsManager.LoadManagerSettings() ?? _managerSettings;
             using (var form = new EditAseServersForm(_managerSettings.AseServerList))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
@@ -237,7 +238,8 @@ namespace Cylerio.ASE.Manager.UI
                     groupInfoControl.SetGroup(group);
                     groupInfoControl.ReLoadCurrentGroup += (sender, e) => BeginInvoke((Action)(() =>
                     {
-                        var reloaded = _facade.GetGroups(new List<int> { e.Item })?.FirstOrDefault();
+                        // All groups are read again: the client keeps what a read gives as its whole list.
+                        var reloaded = _facade.GetGroups(null)?.FirstOrDefault(group => group.Id == e.Item);
                         if (reloaded != null && !groupInfoControl.IsDisposed)
                             groupInfoControl.SetGroup(reloaded);
                     }));
@@ -252,9 +254,13 @@ namespace Cylerio.ASE.Manager.UI
                     smartphoneAppInfoControl.SetSmartphoneApp(smartphoneApp);
                     return smartphoneAppInfoControl;
                 case SmsAccount smsAccount:
-                    return new SmsAccountView(smsAccount, _managerSettings.IsAliasVisible);
+                    var smsAccountInfoControl = new SmsAccountInfoExtendedControl(_facade, _managerSettings.IsAliasVisible);
+                    smsAccountInfoControl.SetSmsAccount(smsAccount, _facade.DomainList);
+                    return smsAccountInfoControl;
                 case SocialMediaApp socialMediaApp:
-                    return new SocialMediaAppView(socialMediaApp);
+                    var socialMediaAppInfoControl = new SocialMediaAppInfoExtendedControl(_facade);
+                    socialMediaAppInfoControl.SetSocialMediaApp(socialMediaApp);
+                    return socialMediaAppInfoControl;
                 case Domain domain:
                     var siteListView = new SiteListViewControl();
                     siteListView.Handlefacade_SiteListChanged(_facade.SiteList.Where(site => site.DomainId == domain.Id).ToList());
@@ -276,27 +282,6 @@ namespace Cylerio.ASE.Manager.UI
             {
                 control.Dock = DockStyle.Fill;
                 _splitContainer.Panel2.Controls.Add(control);
-            }
-        }
-
-        /// <summary>The SMS account control of 004 showing the selected account.</summary>
-        private class SmsAccountView : SmsAccountInfoConfigControl
-        {
-            public SmsAccountView(ISmsAccount smsAccount, bool isAliasVisible)
-                : base(isAliasVisible)
-            {
-                _currentSmsAccount = smsAccount;
-                LoadCurrentSmsAccount();
-            }
-        }
-
-        /// <summary>The social media app control of 004 showing the selected app.</summary>
-        private class SocialMediaAppView : SocialMediaAppInfoConfigControl
-        {
-            public SocialMediaAppView(SocialMediaApp socialMediaApp)
-            {
-                _currentSocialMediaApp = socialMediaApp;
-                LoadCurrentSocialMediaApp();
             }
         }
     }

@@ -290,6 +290,21 @@ namespace Cylerio.ASE.Manager.UI
             // Every mouse press clears the pending action, so a right click on empty space or on a
             // node that does not match leaves no action from an earlier click.
             _contextMenuStrip.ActionType = ContextMenuActionType.Unknown;
+            try
+            {
+                // Mono opens the menu before NodeMouseClick, so the press already selects the
+                // node under the mouse and sets its action.
+                var node = e.Button == MouseButtons.Right ? GetNodeAt(e.Location) : null;
+                if (node != null)
+                {
+                    SelectedNode = node;
+                    SetActionType(node);
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.LogException(exception);
+            }
             
             base.OnMouseDown(e);
         }
@@ -304,44 +319,55 @@ namespace Cylerio.ASE.Manager.UI
                     if (e.Node != null)
                     {
                         SelectedNode = e.Node;
-                        if (e.Node.Name == GroupsTag)
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.AddGroup;
-                        }
-                        else if (e.Node.Name == DomainTag)
-                        {
-                            // no context action for a domain node
-                        }
-                        else if (e.Node.Name == SmtpServersTag)
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.AddSmtpServer;
-                        }
-                        else if (e.Node.Name == SmsAccountsTag)
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.AddSmsAccount;
-                        }
-                        else if (e.Node.Name == SmartphoneAppsTag)
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.AddSmartphoneApp;
-                        }
-                        else if (e.Node.Name == SocialMediaAppsTag)
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.AddSocialMediaApp;
-                        }
-                        else if (e.Node.Name == DomainEmailSettingsTag)
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.AddDomainEmailSettings;
-                        }
-                        else if (e.Node.Name != DomainsTag && (e.Node.Tag != null && e.Node.Parent != null && e.Node.Parent.Name != DomainTag))
-                        {
-                            _contextMenuStrip.ActionType = ContextMenuActionType.Delete;
-                        }
+                        SetActionType(e.Node);
                     }
                 }
             }
             catch (Exception exception)
             {
                 Logger.LogException(exception);
+            }
+        }
+
+        /// <summary>The context menu's action for a right click on the node.</summary>
+        private void SetActionType(TreeNode node)
+        {
+            if (node == null)
+            {
+                return;
+            }
+
+            if (node.Name == GroupsTag)
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.AddGroup;
+            }
+            else if (node.Name == DomainTag)
+            {
+                // no context action for a domain node
+            }
+            else if (node.Name == SmtpServersTag)
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.AddSmtpServer;
+            }
+            else if (node.Name == SmsAccountsTag)
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.AddSmsAccount;
+            }
+            else if (node.Name == SmartphoneAppsTag)
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.AddSmartphoneApp;
+            }
+            else if (node.Name == SocialMediaAppsTag)
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.AddSocialMediaApp;
+            }
+            else if (node.Name == DomainEmailSettingsTag)
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.AddDomainEmailSettings;
+            }
+            else if (node.Name != DomainsTag && (node.Tag != null && node.Parent != null && node.Parent.Name != DomainTag))
+            {
+                _contextMenuStrip.ActionType = ContextMenuActionType.Delete;
             }
         }
 

@@ -598,6 +598,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             {
                 var form = new PickForms.SitePickForm(_currentGroup, _facade);
                 form.ShowDialog(this);
+                ShowSitesForGroup();
             }
             catch (Exception exception)
             {
@@ -629,6 +630,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                         _facade.RemoveGroupFromSite(site.Id, _currentGroup.Id);
                     }
                 }
+                ShowSitesForGroup();
             }
             catch (Exception exception)
             {

@@ -261,7 +261,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                     this.smsAccounts.Insert(0, new SmsAccount(-1, string.Empty, null));
                     this.comboBoxSmsAccounts.DataSource = this.smsAccounts;
                     this.comboBoxSmsAccounts.DisplayMember = "Name";
-                    this.comboBoxSmsAccounts.ValueMember = "Id";
+                    this.comboBoxSmsAccounts.ValueMember = "Alias";
 
                     if (this.comboBoxSmsAccounts.Items.Count > 0)
                     {
@@ -306,7 +306,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                     this.smtpServers.Insert(0, new SmtpServer(null, 0, false, null, null, null, false, -1, null, string.Empty, false));
                     this.comboBoxSmtpServers.DataSource = this.smtpServers;
                     this.comboBoxSmtpServers.DisplayMember = "Name";
-                    this.comboBoxSmtpServers.ValueMember = "Id";
+                    this.comboBoxSmtpServers.ValueMember = "Alias";
 
                     if (this.comboBoxSmtpServers.Items.Count > 0)
                     {

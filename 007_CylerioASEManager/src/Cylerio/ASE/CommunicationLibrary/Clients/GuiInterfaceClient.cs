@@ -806,6 +806,31 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
 
         #region Sms Accounts
 
+        /// <summary>Makes the account the SMS account of the domain with that MS domain id.</summary>
+        public bool SetSmsAccountToDomain(int smsAccountId, int msDomainId)
+        {
+            if (_facade != null)
+            {
+                _facade.SetSmsAccountToDomain(smsAccountId, msDomainId);
+            }
+            else
+            {
+                if (!IsConnected)
+                {
+                    Connect();
+                }
+                var answer = BaseOutgoingMessagesClient.SetSmsAccountToDomain(smsAccountId, msDomainId);
+                ValidateAnswer(answer);
+            }
+            var domain = _domainList.Find(d => d.MsgServerDomainId == msDomainId);
+            if (domain != null)
+            {
+                domain.SmsAccountId = smsAccountId;
+                SyncList(ListChangedType.ItemChanged, new List<Domain> { domain }, ref _domainList);
+            }
+            return true;
+        }
+
         public List<SmsAccount> GetSmsAccounts(IList<int> smsAccountIdList = null)
         {
             List<SmsAccount> smsAccountList = null;
