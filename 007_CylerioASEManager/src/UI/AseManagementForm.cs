@@ -32,7 +32,7 @@ namespace Cylerio.ASE.Manager.UI
         private readonly StartOptions _startOptions;
         private readonly GuiInterfaceClient _facade;
         private readonly TreeViewControl _treeView;
-        private readonly SplitContainer _splitContainer = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 250 };
+        private readonly SplitContainer _splitContainer = new SplitContainer { Dock = DockStyle.Fill };
         private readonly ToolStripStatusLabel _statusLabel = new ToolStripStatusLabel();
 
         public AseManagementForm(ManagerSettings managerSettings, StartOptions startOptions)
@@ -97,6 +97,8 @@ namespace Cylerio.ASE.Manager.UI
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
+            // Set once the container has the form's size; before that Mono scales it to the default width.
+            _splitContainer.SplitterDistance = 250;
             try
             {
                 _facade.StartConnecting();
