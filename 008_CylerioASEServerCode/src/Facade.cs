@@ -867,6 +867,7 @@ namespace Cylerio.ASE.ServerCode
         /// </summary>
         public void SendPushNotification(string uniqueIdentifier, string payload, bool sendToProduction)
         {
+            var settings = ConfigurationSettings;
             foreach (var smartphone in GlobalDataManager.SmartphoneDataManager.GetSmartphoneListByUniqueIdentifier(uniqueIdentifier) ?? new List<Smartphone>())
             {
                 var app = GlobalDataManager.SmartphoneAppsDataManager.GetSmartphoneAppByUniqueAppName(smartphone.SmartphoneAppName);
@@ -875,7 +876,6 @@ namespace Cylerio.ASE.ServerCode
                     app.IPhoneIsProduction = sendToProduction;
                 }
 
-                var settings = ConfigurationSettings;
                 var job = new SmartphoneJob(AlertDataManager.GetUniqueJobId(), new[] { smartphone }, settings.SmartphoneConfigSettings.MaxNumOfTries, smartphone.Kind)
                 {
                     Message = payload
