@@ -16,7 +16,7 @@ using Cylerio.CommonLibrary.Logging;
 namespace Cylerio.ASE.ServerCode
 {
     /// <summary>
-    /// The service: connects to the database, listens for the manager, the alert servers, the
+    /// The service: connects to the database, stores its own ASE server row, listens for the manager, the alert servers, the
     /// website and the other ASE servers, resumes the alerts that were not finished and runs the
     /// periodic work (closed connections, the queue, maintenance, silent pushes).
     /// </summary>
@@ -42,6 +42,9 @@ namespace Cylerio.ASE.ServerCode
             _facade = new Facade();
             _facade.GlobalDataManager.InitializeDb();
             var settings = _facade.GetConfigurationSettings(ConfigurationType.All);
+            // The service's own row, which its templates and MS servers are linked to and which
+            // the other ASE servers take as their backup; kept as it is when the name is stored.
+            _facade.GlobalDataManager.AseServerDataManager.CreateAseServer(new AseServer(0, settings.GlobalSettings.ServerName, settings.GlobalSettings.IpAddressString, settings.GlobalSettings.Port));
             _socialMediaManager = new SocialMediaManager { SocialMediaConfigSettings = settings.SocialMediaConfigSettings };
             _facade.SocialMediaManager = _socialMediaManager;
             _smartphoneManager = new SmartphoneManager

@@ -100,7 +100,8 @@ namespace BackEnd.Tests
             redundancy.MaxNumberOfTriesCheckBackupResponse = 1;
             redundancy.TimeIntervalCheckTaskStatus = redundancy.TimeIntervalCheckMainResponse = redundancy.TimeIntervalCheckRows = 200;
             facade.UpdateConfigurationSettings(settings);
-            facade.GlobalDataManager.AseServerDataManager.CreateAseServer(new AseServer(0, "ase-backup", "127.0.0.1", backupPort));
+            // A started backup stored its own row; one that does not run is stored here.
+            if (!startBackup) facade.GlobalDataManager.AseServerDataManager.CreateAseServer(new AseServer(0, "ase-backup", "127.0.0.1", backupPort));
             return facade;
         }
 
@@ -123,7 +124,8 @@ namespace BackEnd.Tests
                 alert.DomainId = facade.GetDomainByMsDomainId(70).Id;
                 facade.TriggerAlertMessageBase(alert);
                 Assert.True(Finished(facade, "backed-up"));
-                Assert.True(LocalServers.WaitFor(() => facade.GlobalDataManager.AseTaskDataManager.GetTask(facade.GetAlert("backed-up").Id, TaskType.Backup)?.Status == AseTaskStatus.Complete, 30));
+                Assert.True(LocalServers.WaitFor(() => facade.GlobalDataManager.AseTaskDataManager.GetTask(facade.GetAlert("backed-up").Id, TaskType.Backup) is ASETask task
+                    && task.Status == AseTaskStatus.Complete && task.ServerName == "ase-backup", 30));
                 Assert.DoesNotContain(_smtp.Mails(), mail => mail.Contains("Backup Error"));
 
                 // A primary that registered its task and stopped: the backup hears of the alert,

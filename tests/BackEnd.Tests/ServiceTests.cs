@@ -87,7 +87,7 @@ namespace BackEnd.Tests
         public void TemplatesAndMsServersAreListedPerServerConfirmationsAreSentAndTheMsServersGetTheSitesOfTheirDomains()
         {
             TestDatabase.DropTables();
-            var application = StartServer("ase-service", out var guiPort, out _);
+            var application = StartServer("ase-service", out var guiPort, out var serverPort);
             using (var smtp = new SmtpTestServer())
             using (var sms = new StandInServer("sms-gateway/sms_gateway.py"))
             using (var msServer = new HttpTestServer())
@@ -113,12 +113,11 @@ namespace BackEnd.Tests
                 var otherId = gui.CreateTemplate(new Template(0, 4, smsTemplate, TemplateType.Sms, "GB", "en"));
                 Assert.Equal(new[] { 1, 2, 4 }, gui.GetTemplates(null).Select(t => t.Identifier));
 
-                // ASE servers come into the table from an old config.xml or by hand, as the README's backup.
-                var aseServers = TestDatabase.Start(TestDatabase.Settings()).AseServersTableAdapter;
-                aseServers.InsertAndReturnId("ase-service", "127.0.0.1", 13003);
-                aseServers.InsertAndReturnId("ase-2", "127.0.0.1", 13103);
+                // The service stored its own row when it started; ase-2 stands for a second service.
+                TestDatabase.Start(TestDatabase.Settings()).AseServersTableAdapter.InsertAndReturnId("ase-2", "127.0.0.1", 13103);
                 var servers = gui.GetAseServers(null);
                 var own = servers.Single(server => server.ServerName == "ase-service");
+                Assert.Equal(("127.0.0.1", serverPort), (own.IpAddress, own.ServerPort));
                 var other = servers.Single(server => server.ServerName == "ase-2");
                 own.Templates = new List<int> { mailId, smsId };
                 other.Templates = new List<int> { otherId };
