@@ -41,8 +41,8 @@ namespace BackEnd.Tests
             button.PerformClick();
         }
 
-        /// <summary>Edits the form once it had the time to load what it shows; a message box is acknowledged.</summary>
-        private static void EditOnceLoaded(Form dialog, Action<Form> edit)
+        /// <summary>Edits the form once it shows what it loaded; a message box is acknowledged.</summary>
+        private static void EditOnceLoaded(Form dialog, Func<Form, bool> isLoaded, Action<Form> edit)
         {
             if (dialog.GetType().Name == "MessageBoxForm")
             {
@@ -50,9 +50,11 @@ namespace BackEnd.Tests
                 return;
             }
 
-            var timer = new Timer { Interval = 1500 };
+            var timer = new Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
+                if (!isLoaded(dialog))
+                    return;
                 timer.Dispose();
                 edit(dialog);
             };
@@ -72,6 +74,10 @@ namespace BackEnd.Tests
             };
             timer.Start();
         }
+
+        private static bool Shows(Form form, string name, object value) => Named(form, name).Text == value.ToString();
+
+        private static int Rows(Form form) => ((DataGridView)Named(form, "dataGridView1")).Rows.Count;
 
         private static TreeNode Node(TreeView tree, string parent) => tree.Nodes.Cast<TreeNode>().Single().Nodes[parent];
 
@@ -143,52 +149,53 @@ namespace BackEnd.Tests
             var facade = TestDatabase.CreateFacade();
             facade.CreateSmsAccount(new SmsAccount(0, "cm", ProviderType.CM, "", "u", "p", "ASE", 100, 7));
             ConfigurationSettings Stored() => facade.GetConfigurationSettings(ConfigurationType.All);
-            var steps = new (string Form, Action<Form> Edit, Func<bool> IsStored)[]
+            var steps = new (string Form, Func<Form, bool> IsLoaded, Action<Form> Edit, Func<bool> IsStored)[]
             {
-                ("EditAseServersForm", form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
+                ("EditAseServersForm", form => Rows(form) == 1, form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
                     () => SettingsManager.LoadManagerSettings().AseServerList.Count == 2),
-                (nameof(CurrentServiceSettingsForm), form =>
+                (nameof(CurrentServiceSettingsForm), form => Shows(form, "labelServerName", Stored().GlobalSettings.ServerName), form =>
                 {
                     foreach (var address in Dialogs.Descendants(form).OfType<TextBox>().Where(box => box.Text == "").ToList())
                         Type(address, "127.0.0.1");
                     Type(Named(form, "numericTextBoxASEManagerPort"), "13004");
                     Press(form, "buttonOK");
                 }, () => Stored().GlobalSettings.GuiPort == 13004 && SettingsManager.LoadManagerSettings().AseServerList[0].Port == 13004),
-                (nameof(DbSettingsForm) + " MessageBoxForm", form =>
+                (nameof(DbSettingsForm) + " MessageBoxForm",
+                    form => Shows(form, "textBoxServerName", facade.GetConfigurationSettings(ConfigurationType.File).DatabaseConnectionSettings.ServerName), form =>
                 {
                     Press(form, "buttonSaveAndConnect");
                     Type(Named(form, "textBoxServerName"), "localhost");
                     Press(form, "buttonSaveAndConnect");
                     CloseOnceSaved(form);
                 }, () => facade.GetConfigurationSettings(ConfigurationType.File).DatabaseConnectionSettings.ServerName == "localhost"),
-                (nameof(EmailSettingsForm), form => { Type(Named(form, "numericTextBoxMaxNTries"), "11"); Press(form, "buttonOK"); },
+                (nameof(EmailSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().EmailConfigSettings.MaxNumOfTries), form => { Type(Named(form, "numericTextBoxMaxNTries"), "11"); Press(form, "buttonOK"); },
                     () => Stored().EmailConfigSettings.MaxNumOfTries == 11),
-                (nameof(MaintenanceSettingsForm), form => { Type(Named(form, "maskedTextBoxExpirationTimespan"), "8.00:00:00"); Press(form, "buttonOK"); },
+                (nameof(MaintenanceSettingsForm), form => Shows(form, "maskedTextBoxExpirationTimespan", Stored().GlobalSettings.ExpirationTimeSpan.ToString("d\\.hh\\:mm\\:ss")), form => { Type(Named(form, "maskedTextBoxExpirationTimespan"), "8.00:00:00"); Press(form, "buttonOK"); },
                     () => Stored().GlobalSettings.ExpirationTimeSpan == TimeSpan.FromDays(8)),
-                (nameof(NetworkSettingsForm), form =>
+                (nameof(NetworkSettingsForm), form => Named(form, "numericTextBoxPort").DataBindings.Count == 1, form =>
                 {
                     ((CheckBox)Named(form, "checkBoxProxyEnabled")).Checked = true;
                     Type(Named(form, "textBoxIPAddress"), "127.0.0.1");
                     Type(Named(form, "numericTextBoxPort"), "3128");
                     Press(form, "buttonOK");
                 }, () => Stored().NetworkSettings.ProxySettings.ProxyEnabled && Stored().NetworkSettings.ProxySettings.ProxyPort == 3128),
-                (nameof(RedundancySettingsForm), form =>
+                (nameof(RedundancySettingsForm), form => Named(form, "comboBoxSmsAccounts").Enabled, form =>
                 {
                     Type(Named(form, "numTextBoxMaxNTriesCheckRows"), "4");
                     ((ComboBox)Named(form, "comboBoxSmsAccounts")).SelectedIndex = 1;
                     Press(form, "buttonOK");
                 }, () => Stored().RedundancySettings.MaxNumberOfTriesCheckRows == 4 && Stored().RedundancySettings.SmsAccountAlias == 7),
-                (nameof(SmartphoneSettingsForm), form =>
+                (nameof(SmartphoneSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().SmartphoneConfigSettings.MaxNumOfTries), form =>
                 {
                     Type(Named(form, "numericTextBoxMaxNTries"), "12");
                     Type(Named(form, "numericTextBoxSilentPushInterval"), "24");
                     Press(form, "buttonOK");
                 }, () => Stored().SmartphoneConfigSettings.MaxNumOfTries == 12),
-                (nameof(SmsSettingsForm), form => { Type(Named(form, "numericTextBoxMaxNTries"), "13"); Press(form, "buttonOK"); },
+                (nameof(SmsSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().SmsConfigSettings.MaxNumOfTries), form => { Type(Named(form, "numericTextBoxMaxNTries"), "13"); Press(form, "buttonOK"); },
                     () => Stored().SmsConfigSettings.MaxNumOfTries == 13),
-                (nameof(SocialMediaSettingsForm), form => { Type(Named(form, "numericTextBoxMaxNTries"), "14"); Press(form, "buttonOK"); },
+                (nameof(SocialMediaSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().SocialMediaConfigSettings.MaxNumOfTries), form => { Type(Named(form, "numericTextBoxMaxNTries"), "14"); Press(form, "buttonOK"); },
                     () => Stored().SocialMediaConfigSettings.MaxNumOfTries == 14),
-                (nameof(EditMsServersForm), form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
+                (nameof(EditMsServersForm), form => Rows(form) == 0, form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
                     () => facade.GetMsServers().Count == 1),
             };
 
@@ -200,7 +207,7 @@ namespace BackEnd.Tests
                 Assert.Equal(steps.Length, settings.Count);
                 foreach (var (item, step) in settings.Zip(steps, (item, step) => (item, step)))
                 {
-                    Assert.Equal(step.Form, string.Join(" ", Dialogs.Answer(item.PerformClick, dialog => EditOnceLoaded(dialog, step.Edit))));
+                    Assert.Equal(step.Form, string.Join(" ", Dialogs.Answer(item.PerformClick, dialog => EditOnceLoaded(dialog, step.IsLoaded, step.Edit))));
                     Assert.True(Dialogs.WaitFor(step.IsStored, 15), step.Form);
                 }
             }
@@ -234,6 +241,16 @@ namespace BackEnd.Tests
                 Application.DoEvents();
                 Assert.Empty(Dialogs.Answer(() => Press(form.CurrentControl, "btnEditSave"), dialog => dialog.DialogResult = DialogResult.Cancel));
                 Type(Named(form.CurrentControl, "textBoxTwitterConsumerKey"), "ck");
+                Press(form.CurrentControl, "btnEditSave");
+                Assert.Equal("ck", facade.GetSocialMediaAppByUniqueAppName("tw.app").TwitterConsumerKey);
+
+                // Cancel shows the stored value again, and a later OK does not store what was cancelled.
+                Press(form.CurrentControl, "btnEditSave");
+                Type(Named(form.CurrentControl, "textBoxTwitterConsumerKey"), "cancelled");
+                Press(form.CurrentControl, "btnCancel");
+                Assert.Equal("ck", Named(form.CurrentControl, "textBoxTwitterConsumerKey").Text);
+                Press(form.CurrentControl, "btnEditSave");
+                Named(form.CurrentControl, "textBoxTwitterConsumerKey").Focus();
                 Press(form.CurrentControl, "btnEditSave");
                 Assert.Equal("ck", facade.GetSocialMediaAppByUniqueAppName("tw.app").TwitterConsumerKey);
             }

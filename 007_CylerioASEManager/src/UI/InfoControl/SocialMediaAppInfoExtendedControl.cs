@@ -36,6 +36,11 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             if (_isEditing)
             {
                 LoadCurrentSocialMediaApp();
+                // Under Mono a box keeps typed text that its app did not take, so each reads it back.
+                foreach (var control in EditControls)
+                {
+                    control.DataBindings[0].ReadValue();
+                }
                 EnableControls(false);
             }
         }
@@ -63,9 +68,11 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             StopEdit();
         }
 
+        private Control[] EditControls => new Control[] { textBoxName, textBoxUniqueAppName, textBoxTwitterConsumerKey, textBoxTwitterConsumerSecret, textBoxFacebookApiKey, textBoxFacebookApiSecret };
+
         private void EnableControls(bool enabled)
         {
-            foreach (var control in new Control[] { textBoxName, textBoxUniqueAppName, textBoxTwitterConsumerKey, textBoxTwitterConsumerSecret, textBoxFacebookApiKey, textBoxFacebookApiSecret })
+            foreach (var control in EditControls)
             {
                 control.Enabled = enabled;
             }
