@@ -16,9 +16,10 @@ using Cylerio.CommonLibrary.Logging;
 namespace Cylerio.ASE.ServerCode
 {
     /// <summary>
-    /// The service: connects to the database, stores its own ASE server row, listens for the manager, the alert servers, the
-    /// website and the other ASE servers, resumes the alerts that were not finished and runs the
-    /// periodic work (closed connections, the queue, maintenance, silent pushes).
+    /// The service: connects to the database, stores its own ASE server row, listens for the
+    /// manager, the alert servers, the website and the other ASE servers, resumes the alerts that
+    /// were not finished and runs the periodic work (closed connections, the queue, maintenance,
+    /// silent pushes).
     /// </summary>
     public class ServerApplication
     {

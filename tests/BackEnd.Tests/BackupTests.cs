@@ -30,10 +30,16 @@ namespace BackEnd.Tests
 
         public static OtherServer Start(string serverName, out int serverPort)
         {
-            var domain = AppDomain.CreateDomain(serverName, null, AppDomain.CurrentDomain.SetupInformation);
-            var server = (OtherServer)domain.CreateInstanceAndUnwrap(typeof(OtherServer).Assembly.FullName, typeof(OtherServer).FullName);
+            var server = InItsOwnDomain(serverName, out _);
             serverPort = server.StartHere(serverName);
             return server;
+        }
+
+        /// <summary>An OtherServer, not yet started, in a new AppDomain named after the server.</summary>
+        public static OtherServer InItsOwnDomain(string serverName, out AppDomain domain)
+        {
+            domain = AppDomain.CreateDomain(serverName, null, AppDomain.CurrentDomain.SetupInformation);
+            return (OtherServer)domain.CreateInstanceAndUnwrap(typeof(OtherServer).Assembly.FullName, typeof(OtherServer).FullName);
         }
 
         public int GuiPort { get; private set; }
@@ -179,8 +185,7 @@ namespace BackEnd.Tests
             settings.RedundancySettings.AnswerTimeOut = 30000;
             facade.UpdateConfigurationSettings(settings);
             // mono-service runs the service in an AppDomain of its own and unloads it after OnStop.
-            var domain = AppDomain.CreateDomain("ase-primary", null, AppDomain.CurrentDomain.SetupInformation);
-            var primary = (OtherServer)domain.CreateInstanceAndUnwrap(typeof(OtherServer).Assembly.FullName, typeof(OtherServer).FullName);
+            var primary = OtherServer.InItsOwnDomain("ase-primary", out var domain);
             primary.StartHere("ase-primary");
             try
             {

@@ -62,6 +62,23 @@ namespace BackEnd.Tests
             return true;
         }
 
+        /// <summary>
+        /// Does the action once the condition holds, checked by a timer of the UI thread, so a
+        /// modal dialog's loop runs on meanwhile.
+        /// </summary>
+        public static void Once(Func<bool> condition, Action action)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                if (!condition())
+                    return;
+                timer.Dispose();
+                action();
+            };
+            timer.Start();
+        }
+
         public static IEnumerable<Control> Descendants(Control control) =>
             control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
     }

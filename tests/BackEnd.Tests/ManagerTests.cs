@@ -50,30 +50,12 @@ namespace BackEnd.Tests
                 return;
             }
 
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                if (!isLoaded(dialog))
-                    return;
-                timer.Dispose();
-                edit(dialog);
-            };
-            timer.Start();
+            Dialogs.Once(() => isLoaded(dialog), () => edit(dialog));
         }
 
         /// <summary>Presses the Database form's Close once its save has connected and left the edit mode.</summary>
-        private static void CloseOnceSaved(Form form)
-        {
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
-            {
-                if (Named(form, "textBoxServerName").Enabled)
-                    return;
-                timer.Dispose();
-                Press(form, "buttonClose");
-            };
-            timer.Start();
-        }
+        private static void CloseOnceSaved(Form form) =>
+            Dialogs.Once(() => !Named(form, "textBoxServerName").Enabled, () => Press(form, "buttonClose"));
 
         private static bool Shows(Form form, string name, object value) => Named(form, name).Text == value.ToString();
 
@@ -275,17 +257,11 @@ namespace BackEnd.Tests
                     }
                     else if (Dialogs.ChooseFile(dialog, file))
                     {
-                        var written = new Timer { Interval = 200 };
-                        written.Tick += (sender, e) =>
+                        Dialogs.Once(() => System.IO.File.Exists(file) && new System.IO.FileInfo(file).Length > 0, () =>
                         {
-                            exported = System.IO.File.Exists(file) && new System.IO.FileInfo(file).Length > 0;
-                            if (exported)
-                            {
-                                written.Dispose();
-                                settingsForm.DialogResult = DialogResult.Cancel;
-                            }
-                        };
-                        written.Start();
+                            exported = true;
+                            settingsForm.DialogResult = DialogResult.Cancel;
+                        });
                     }
                 });
                 Assert.True(exported);
