@@ -64,7 +64,7 @@ namespace Cylerio.ASE.CommonLibrary
                     // Dots are removed before the comma is turned into a dot. Otherwise "1.000,5"
                     // would become "1.000.5" and lose its decimal point. Example: "1.000.000,01"
                     // -> "1000000,01" -> "1000000.01".
-                    if (d.Count(c => c.Equals('.')) > 1)
+                    if (d.Count(c => c.Equals('.')) > 1 || commaCount == 1)
                     {
                         d = d.Replace(".", string.Empty);
                     }
@@ -127,7 +127,7 @@ namespace Cylerio.ASE.CommonLibrary
                     buffer.Add(bytes[i]);
 
                     // stop if ([0][0]) (two zero-bytes)
-                    if ((i + 1 >= bytes.Length) || (bytes[i] == 0 && bytes[i + 1] == 0))
+                    if ((i + 1 >= bytes.Length) || (bytes[i] == 0 && bytes[i + 1] == 0 && i % 2 == 0))
                     {
                         break;
                     }
