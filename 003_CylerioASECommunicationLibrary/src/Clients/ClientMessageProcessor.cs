@@ -133,7 +133,8 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
                             Logger.LogInformation("Connection With ASE Server " + ipEndPoint);
                             // The stream is set before the event is raised, so handlers already
                             // see IsConnected as true.
-                            NetworkStream = _tcpClient.GetStream();
+                            networkStream = _tcpClient.GetStream();
+                            NetworkStream = networkStream;
                             OnConnectedToClient(new ItemEventArgs<bool>(true));
                             return true;
                         }
@@ -163,6 +164,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
                     // and once at the end of this method.
                     OnConnectedToClient(new ItemEventArgs<bool>(false));
                     networkStream.Close();
+                    networkStream = null;
                     NetworkStream = null;
                 }
                 if (_tcpClient != null)
