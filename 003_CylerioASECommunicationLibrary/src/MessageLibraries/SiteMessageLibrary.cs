@@ -699,9 +699,9 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
 
     /// <summary>
     /// Writes the SiteInfo entries as a fragment, one Site element per entry holding MSSiteId and
-    /// the channel flags as the literal strings "True" and "False". Assigning InnerXml replaces
-    /// every child of the answer element. This includes the error info added just above, so the
-    /// answer carries only the Site elements.
+    /// the channel flags as the literal strings "True" and "False". The fragment is appended
+    /// after the error info added just above, so the answer carries the error info and then the
+    /// Site elements.
     /// </summary>
     private static Message CreateGetSitesBySiteIdsAnswer(string serverId, string messageId, string messageName, List<SiteInfo> siteList)
     {
@@ -749,7 +749,9 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
           xmlWriter.Close();
         }
         stringWriter.Flush();
-        answerElement.InnerXml = stringWriter.ToString();
+        XmlDocumentFragment fragment = xmlDocument.CreateDocumentFragment();
+        fragment.InnerXml = stringWriter.ToString();
+        answerElement.AppendChild(fragment);
       }
       return new Message(serverId, messageId, xmlDocument.InnerXml);
     }
