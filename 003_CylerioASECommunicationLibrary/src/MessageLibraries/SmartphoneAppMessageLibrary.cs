@@ -264,7 +264,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         /// <returns>The created message.</returns>
         public static Message CreateGetSmartphoneAppAnswer(string serverId, string messageId, SmartphoneApp smartphoneApp)
         {
-            return MessageLibraryHelperClass.CreateItemAnswer(serverId, messageId, smartphoneApp, GetSmartphoneAppListTag, SmartphoneAppSerializer);
+            return MessageLibraryHelperClass.CreateItemAnswer(serverId, messageId, smartphoneApp, GetSmartphoneAppTag, SmartphoneAppSerializer);
         }
 
         /// <summary>
