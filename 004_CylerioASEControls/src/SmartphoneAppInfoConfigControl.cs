@@ -410,13 +410,13 @@ namespace Cylerio.ASE.Controls
                             {
                                 // The file is read again on every attempt, so each retry pairs the
                                 // file's current bytes with the newly entered password.
-                                CertificateBytes = File.ReadAllBytes(filename);
+                                byte[] certificateBytes = File.ReadAllBytes(filename);
                                 // An empty password uses the no-password constructor. A wrong or
                                 // missing password throws here and leads to the Retry/Cancel
                                 // prompt below.
                                 X509Certificate2 certificate = string.IsNullOrEmpty(password)
-                                    ? new X509Certificate2(CertificateBytes)
-                                    : new X509Certificate2(CertificateBytes, password);
+                                    ? new X509Certificate2(certificateBytes)
+                                    : new X509Certificate2(certificateBytes, password);
                                 textBoxIPhoneCertificate.Text = certificate.FriendlyName;
                                 textBoxExpirationDate.Text = certificate.GetExpirationDateString();
                                 ValidateExpirationDate(textBoxExpirationDate.Text);
@@ -431,6 +431,7 @@ namespace Cylerio.ASE.Controls
                                 // decrypts it again when an app is loaded. An empty password is
                                 // encrypted as well.
                                 IPhonePassword = encryptionClass.EncryptString(password);
+                                CertificateBytes = certificateBytes;
 
                                 repeat = false;
                             }
