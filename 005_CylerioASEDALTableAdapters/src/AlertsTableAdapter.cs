@@ -217,6 +217,14 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     {
                         var command = dbConnection.CreateCommand();
                         command.Transaction = transaction;
+                        // A no-op update takes the row's write lock first, so concurrent callers
+                        // wait here and then read the committed counts.
+                        command.CommandText = string.Format("UPDATE {0} SET {1} = {1} WHERE {2} = @{2};", tableName, _numberOfDevicesColumnName, _idColumnName);
+                        CreateParameter(command, alertId, "@" + _idColumnName);
+                        command.ExecuteNonQuery();
+
+                        command = dbConnection.CreateCommand();
+                        command.Transaction = transaction;
                         var cmdText = string.Format("SELECT {0} FROM {1} WHERE {2} = @{2};", _numberOfDevicesColumnName, tableName, _idColumnName);
                         command.CommandText = cmdText;
                         CreateParameter(command, alertId, "@" + _idColumnName);
