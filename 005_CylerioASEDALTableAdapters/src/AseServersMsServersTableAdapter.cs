@@ -69,9 +69,9 @@ namespace Cylerio.ASE.DAL.TableAdapters {
         public int DeleteByAseServers(IList<int> serverNameIdList) {
             using (DbConnection dbConnection = CreateNewConnection()) {
                 DbCommand command = dbConnection.CreateCommand();
-                // An empty or null list yields an empty condition, so the delete then has no WHERE
-                // clause and removes every row in the table.
+                // An empty or null list yields an empty condition, so nothing is deleted.
                 string condition = CreateConditionWithInWithParametersFromList(command, tableName, _serverNameIdColumnName, serverNameIdList);
+                if (string.IsNullOrEmpty(condition)) { return 0; }
                 string commandText = queryBuilder.CreateDeleteQuery(tableName, condition);
                 command.CommandText = commandText;
                 return command.ExecuteNonQuery();
@@ -83,9 +83,9 @@ namespace Cylerio.ASE.DAL.TableAdapters {
         public int DeleteByMsServers(IList<int> msServerIdList) {
             using (DbConnection dbConnection = CreateNewConnection()) {
                 DbCommand command = dbConnection.CreateCommand();
-                // An empty or null list yields an empty condition and the delete then removes
-                // every link row for all mail servers.
+                // An empty or null list yields an empty condition, so nothing is deleted.
                 string condition = CreateConditionWithInWithParametersFromList(command, tableName, MsServerIdColumnName, msServerIdList);
+                if (string.IsNullOrEmpty(condition)) { return 0; }
                 string commandText = queryBuilder.CreateDeleteQuery(tableName, condition);
                 command.CommandText = commandText;
                 return command.ExecuteNonQuery();
