@@ -67,9 +67,10 @@ namespace Cylerio.ASE.DAL.TableAdapters {
         public int DeleteByAseServers(IList<int> serverNameIdList) {
             using (DbConnection dbConnection = CreateNewConnection()) {
                 DbCommand command = dbConnection.CreateCommand();
-                // An empty or null list yields no condition, so every link row in the table is
+                // An empty or null list yields no condition, so no link row is
                 // deleted.
                 string condition = CreateConditionWithInWithParametersFromList(command, tableName, ServerNameIdColumnName, serverNameIdList);
+                if (string.IsNullOrEmpty(condition)) { return 0; }
                 string commandText = queryBuilder.CreateDeleteQuery(tableName, condition);
                 command.CommandText = commandText;
                 return command.ExecuteNonQuery();
