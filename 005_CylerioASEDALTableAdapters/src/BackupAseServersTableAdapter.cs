@@ -142,9 +142,11 @@ namespace Cylerio.ASE.DAL.TableAdapters
 						BackupServerNameIdColumnName, ServerIndexColumnName);
 
 					// Same rule as the MySQL branch, written with iif and ISNULL for Access and
-					// SQL Server. The index is computed inside the INSERT itself, so no separate
+					// with CASE for SQL Server. The index is computed inside the INSERT itself, so no separate
 					// read of the current maximum is needed.
-					queryString += string.Format("SELECT @{1}, @{2}, iif(ISNULL(MAX({3})), 1, 1 + MAX({3}))", tableName, ServerNameIdColumnName,
+					queryString += string.Format(databaseType == DatabaseType.MsSql
+						? "SELECT @{1}, @{2}, CASE WHEN MAX({3}) IS NULL THEN 1 ELSE 1 + MAX({3}) END"
+						: "SELECT @{1}, @{2}, iif(ISNULL(MAX({3})), 1, 1 + MAX({3}))", tableName, ServerNameIdColumnName,
 						BackupServerNameIdColumnName, ServerIndexColumnName);
 
 					queryString += string.Format(" FROM {0} WHERE {1}=@{1};", tableName, ServerNameIdColumnName);
