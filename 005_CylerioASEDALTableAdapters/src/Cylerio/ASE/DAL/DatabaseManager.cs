@@ -988,6 +988,7 @@ namespace Cylerio.ASE.DAL
         }
         while (!done)
         {
+          var previousVersion = dbVersion;
           // A missing or unparsable version counts as the oldest schema, so every step runs from
           // the first one. Versions 3.0.0.x also take this branch.
           if (dbVersion == null || ((dbVersion.Major == 3) && (dbVersion.Minor == 0) && (dbVersion.Build < 1)))
@@ -1429,9 +1430,13 @@ namespace Cylerio.ASE.DAL
               done = true;
             }
           }
+          if (!done && dbVersion == previousVersion)
+          {
+            throw new ApplicationException("Database upgrade stopped at version " + dbVersion);
+          }
         }
-        // UpgradeDatabase returns false only when an exception escapes to the outer catch. The
-        // failures logged inside the individual steps do not change this result.
+        // UpgradeDatabase returns false only when an exception escapes to the outer catch. A step
+        // that logs a failure without advancing the version also ends in the outer catch.
         return true;
       }
       catch (Exception ex)
