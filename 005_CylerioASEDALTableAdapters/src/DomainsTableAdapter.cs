@@ -506,8 +506,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             using (DbConnection dbConnection = CreateNewConnection(true))
             {
-                string valueParameterName2 = "EmailAlertTemple";
-                string valueParameterName3 = "EmailMailTemplateColumn";
+                string valueParameterName2 = "EmailAlertTemplate";
+                string valueParameterName3 = "EmailMailTemplate";
                 string valueParameterName4 = "EmailNewsletterTemplate";
 
                 DbCommand dbCommand = dbConnection.CreateCommand();
