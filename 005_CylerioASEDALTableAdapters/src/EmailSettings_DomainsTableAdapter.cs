@@ -81,8 +81,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
             }
             else
             {
-                // With an empty emailSettingsIdList this builds an insert for zero rows; the two
-                // loop paths above return 0 in that case without touching the database.
+                // An empty emailSettingsIdList returns 0 without touching the database, as the two
+                // loop paths above do.
+                if (emailSettingsIdList.Count == 0)
+                {
+                    return 0;
+                }
+
                 var cmd = dbConnection.CreateCommand();
                 var query = this.queryBuilder.CreateInsertQueryWithParameters(EmailSettings_DomainsTableAdapter.tableName,
                      new[]{ DomainIdColumnName, EmailSettingsIdColumnName }, emailSettingsIdList.Count, true);
