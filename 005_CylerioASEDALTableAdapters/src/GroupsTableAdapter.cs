@@ -453,7 +453,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             {
                 foreach (DataRow row in table.Rows)
                 {
-                    // These unboxing casts need a non-null value in each default group column and
+                    // These unboxing casts need a non-null value in the default group column and
                     // in the group id; a DBNull here throws InvalidCastException.
                     int defaultGroupId = (int)row[sitesTable.DefaultGroupIdColumn.ColumnName];
                     int groupId = (int)row[this.IdColumnName];
@@ -462,14 +462,14 @@ namespace Cylerio.ASE.DAL.TableAdapters
                         row[sitesTable.DefaultGroupIdColumn.ColumnName] = DBNull.Value;
                     }
 
-                    defaultGroupId = (int)row[sitesTable.DefaultGroupMsIdColumn.ColumnName];
+                    defaultGroupId = row.IsNull(sitesTable.DefaultGroupMsIdColumn.ColumnName) ? (int)row[this.IdColumnName] : (int)row[sitesTable.DefaultGroupMsIdColumn.ColumnName];
                     groupId = (int)row[this.IdColumnName];
                     if (defaultGroupId != groupId)
                     {
                         row[sitesTable.DefaultGroupMsIdColumn.ColumnName] = DBNull.Value;
                     }
 
-                    defaultGroupId = (int)row[sitesTable.DefaultGroupAsIdColumn.ColumnName];
+                    defaultGroupId = row.IsNull(sitesTable.DefaultGroupAsIdColumn.ColumnName) ? (int)row[this.IdColumnName] : (int)row[sitesTable.DefaultGroupAsIdColumn.ColumnName];
                     groupId = (int)row[this.IdColumnName];
                     if (defaultGroupId != groupId)
                     {
