@@ -85,7 +85,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // unique key refreshes only description, latitude, longitude and Edpr. Group,
                 // number and user of the existing row stay as they are.
                 command.CommandText = string.Format(
-                    "insert into {0} ({1}, {2}, {3}, {4}, {5}, {6}) values(@{1}, @{2}, @{3}, @{4}, @{5}, @{6}) on duplicate key update {4}=values({4}), {5}=values({5}), {6}=values({6});", 
+                    "insert into {0} ({1}, {2}, {3}, {4}, {5}, {6}, {7}) values(@{1}, @{2}, @{3}, @{4}, @{5}, @{6}, @{7}) on duplicate key update {4}=values({4}), {5}=values({5}), {6}=values({6}), {7}=values({7});", 
                     tableName,
                     _groupIdColumnName,
                     _phoneNumberColumnName,
