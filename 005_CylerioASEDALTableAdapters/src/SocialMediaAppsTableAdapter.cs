@@ -375,14 +375,15 @@ namespace Cylerio.ASE.DAL.TableAdapters
     /// </summary>
     private SocialMediaApp CreateSocialMediaApp(DataSetEAS.SocialMediaAppsRow row)
     {
-      // The typed accessors throw if a column in the row holds DBNull.
+      // The typed accessors throw if a column in the row holds DBNull, so the credential columns
+      // are read through the indexer and come back as null when unset.
       return new SocialMediaApp(
         row.Id,
         row.Name,
-        row.TwitterConsumerKey,
-        row.TwitterConsumerSecret,
-        row.FacebookApiKey,
-        row.FacebookApiSecret,
+        row[_twitterConsumerKeyColumnName] as string,
+        row[_twitterConsumerSecretColumnName] as string,
+        row[_facebookApiKeyColumnName] as string,
+        row[_facebookApiSecretColumnName] as string,
         row.UniqueAppName);
     }
   }
