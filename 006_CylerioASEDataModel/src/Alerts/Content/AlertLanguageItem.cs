@@ -254,7 +254,7 @@ namespace Cylerio.ASE.DataModel.Alerts.Content
 
         public override string BuildFacebookMessage()
         {
-            if (SocialMediaAlertBody != null)
+            if (SocialMediaAlertBody != null && !string.IsNullOrEmpty(SocialMediaAlertBody.FacebookMessage))
             {
                 OutputFacebook = SocialMediaAlertBody.FacebookMessage;
                 return OutputFacebook;
