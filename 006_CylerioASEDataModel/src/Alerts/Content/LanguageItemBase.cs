@@ -139,7 +139,7 @@ namespace Cylerio.ASE.DataModel.Alerts.Content
                     var idx1 = template.IndexOf(BeginBlock);
                     var idx2 = template.IndexOf(EndBlock);
                     string block;
-                    if ((idx1 > 0) && (idx2 > 0))
+                    if ((idx1 >= 0) && (idx2 > 0))
                     {
                         body += template.Substring(0, idx1);
 
