@@ -72,6 +72,11 @@ namespace Cylerio.ASE.DataModel.Alerts.Content
             {
                 xmlWriter.WriteElementString("AndroidPayload", payload);
             }
+
+            if (!string.IsNullOrEmpty(_facebookMessage))
+            {
+                xmlWriter.WriteElementString("FacebookPayload", _facebookMessage);
+            }
         }
 
         public void SetMessageBody(string messageBody)
@@ -282,6 +287,9 @@ namespace Cylerio.ASE.DataModel.Alerts.Content
                                 break;
                             case "AndroidPayload":
                                 SmartphonePayLoads[SmartphoneKind.Android] = xmlReader.Value;
+                                break;
+                            case "FacebookPayload":
+                                _facebookMessage = xmlReader.Value;
                                 break;
                         }
                     }
