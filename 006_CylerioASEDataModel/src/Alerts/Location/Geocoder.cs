@@ -27,7 +27,7 @@ namespace Cylerio.ASE.DataModel.Alerts.Location
             string requestUri = null;
             bool hasComponentListFilter = components != null && components.Count > 0;
 
-            lookupValue = lookup == LookupType.components ? CreateComponentList(components) : ConvertToWebSafeValue(lookupValue);
+            lookupValue = lookup == LookupType.components ? CreateComponentList(components).Replace("&components=", string.Empty) : ConvertToWebSafeValue(lookupValue);
             if (!IsNullOrWhiteSpace(lookupValue))
             {
                 var sbParameterQuery = string.Empty;
@@ -124,10 +124,11 @@ namespace Cylerio.ASE.DataModel.Alerts.Location
                     // When country is set in the components, then let's filter by country ;-)
                     if (requestUri.Contains("components") && requestUri.Contains("country:"))
                     {
-                        // Takes the two characters after "country:", e.g. "country:nl" gives "NL".
+                        // Takes the value after "country:" when it is two characters, e.g. "country:nl" gives "NL".
                         // Component values are lower-cased by ConvertToWebSafeValue, so they are
                         // upper-cased here to compare with short_name.
-                        filterCountryCode = requestUri.Substring(requestUri.IndexOf("country:") + "country:".Length, 2).ToUpper();
+                        string countryValue = Regex.Match(requestUri, "country:([^|&%]*)").Groups[1].Value;
+                        filterCountryCode = countryValue.Length == 2 ? countryValue.ToUpper() : string.Empty;
                     }
 
                     XPathNavigator navigator = xmlDocument.CreateNavigator();
