@@ -30,13 +30,17 @@ namespace Cylerio.ASE.DataModel.Configuration
         public List<QueueRule> QueueRules { get; set; }
 
         /// <summary>
-        /// Copies HostName, Mapping and a clone of each queue rule. QueueRules must not be null.
+        /// Copies HostName, Port, UserName, Password, QueueName, Mapping and a clone of each queue rule. QueueRules must not be null.
         /// </summary>
         public QueueSettings Clone()
         {
             var retval = new QueueSettings()
             {
                 HostName = this.HostName,
+                Port = this.Port,
+                UserName = this.UserName,
+                Password = this.Password,
+                QueueName = this.QueueName,
                 Mapping = this.Mapping,
                 QueueRules = new List<QueueRule>()
             };
