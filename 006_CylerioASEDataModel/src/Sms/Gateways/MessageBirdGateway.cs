@@ -100,7 +100,7 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
                     networkSettings += " " + _networkSettings.AuthenticationSettings;
                 if (_networkSettings.ProxySettings != null)
                     networkSettings += " " + _networkSettings.ProxySettings;
-                Logger.LogInformation(String.Format("Gateway: {0}; Body: {1}{2}", gateway, HideSecret(body, password), networkSettings));
+                Logger.LogInformation(String.Format("Gateway: {0}; Body: {1}{2}", gateway, HideSecret(body, Uri.EscapeDataString(password)), networkSettings));
             }
 
             // In simulation mode nothing is sent and the method reports success by returning null.
@@ -152,9 +152,9 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
         protected override string CreateParametersString(string message, IList<ISms> numbers, string userName, string password,
             string from)
         {
-            // Only sender and body are URI-escaped; user name, password, numbers and the optional
+            // Only password, sender and body are URI-escaped; user name, numbers and the optional
             // settings go in verbatim, so they must not contain '&' or '='.
-            string parametersString = "username=" + userName + "&password=" + password + "&sender=" + Uri.EscapeDataString(from) +
+            string parametersString = "username=" + userName + "&password=" + Uri.EscapeDataString(password) + "&sender=" + Uri.EscapeDataString(from) +
                    "&destination=";
             // Numbers are comma-joined with no trailing comma, e.g. three numbers give "a,b,c"; an
             // empty list leaves destination empty.
