@@ -65,8 +65,8 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
 
             if (!Constants.SimulateSmsSending)
             {
-                // All parameters travel in the query string of a GET request; nothing in the
-                // message is URL-escaped.
+                // All parameters travel in the query string of a GET request; the message is
+                // URL-escaped.
                 var httpRequest = (HttpWebRequest)WebRequest.Create(gateway + "?" + request);
                 httpRequest.Method = "GET";
                 httpRequest.Credentials = CreateCredentials(_networkSettings.AuthenticationSettings);
@@ -163,7 +163,7 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
                 if (i < numbers.Count - 1)
                     requestParameters += ",";
             }
-            requestParameters += "&message=" + TrimMessage(message);
+            requestParameters += "&message=" + Uri.EscapeDataString(TrimMessage(message));
             // A configured MD5 password takes the place of the plain password in the request.
             if (!string.IsNullOrEmpty(md5_password))
                 requestParameters += "&md5_password=" + md5_password;
