@@ -44,6 +44,8 @@ namespace Cylerio.ASE.DataModel.Sms
       public SmsAccount()
          : base()
       {
+         _jobList = new List<SmsJob>();
+         _syncObject = new object();
       }
 
       public SmsAccount(int id)
@@ -435,6 +437,12 @@ namespace Cylerio.ASE.DataModel.Sms
                         noResult = false;
                         errorMessage = Errors.Error.FormatException(smsException);
                      }
+                  }
+                  else
+                  {
+                     retry = true;
+                     noResult = false;
+                     errorMessage = Errors.Error.FormatException(smsException);
                   }
                   Logger.LogException(smsException);
                }
