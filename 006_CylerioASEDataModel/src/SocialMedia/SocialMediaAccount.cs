@@ -217,6 +217,8 @@ namespace Cylerio.ASE.DataModel.SocialMedia
 
             UniqueIdentifier = socialMediaAccount.UniqueIdentifier;
             PostInformation = socialMediaAccount.PostInformation;
+            _twitterInformation = null;
+            _facebookInformation = null;
             CreationDateTime = socialMediaAccount.CreationDateTime;
             SocialMediaAppName = socialMediaAccount.SocialMediaAppName;
         }
