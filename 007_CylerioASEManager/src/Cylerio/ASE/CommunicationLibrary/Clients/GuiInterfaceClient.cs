@@ -743,9 +743,7 @@ namespace Cylerio.ASE.CommunicationLibrary.Clients
             }
             deletedSmtpServer = idList.Select(id => new SmtpServer(id)).ToList();
             SyncList(ListChangedType.ItemDeleted, deletedSmtpServer, ref _smtpServers);
-            // Returns false even after a successful delete that updated the cache, so callers
-            // cannot use the result as a success flag.
-            return false;
+            return true;
         }
 
         public bool AddSmtpServerToDomain(int domainId, int smtpServerId)
