@@ -105,6 +105,8 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         {
             try
             {
+                var newSmartphoneApp = (SmartphoneApp)this.Invoke(new Func<SmartphoneApp>(() =>
+                {
                 // Payloads are keyed by the platform enum names; a blank or whitespace-only box
                 // leaves its key out, so both blank serializes to "{}".
                 var payloads = new Dictionary<string, string>();
@@ -119,11 +121,12 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                 var json = JsonConvert.SerializeObject(payloads);
                 // Id and Alias are always carried over from the loaded app; every other value
                 // comes from the form as it stands.
-                var newSmartphoneApp = new SmartphoneApp(_currentSmartphoneApp.Id,
+                return new SmartphoneApp(_currentSmartphoneApp.Id,
                 _currentSmartphoneApp.Alias, this.textBoxName.Text, this.checkBoxUseFCMIOS.Checked,
                 this.CertificateBytes, this.textBoxIPhoneCertificate.Text, this.IPhonePassword,
                 this.textBoxIPhoneTopic.Text, this.checkBoxIPhoneIsProduction.Checked, this.textBoxAndroidApiKey.Text,
                 this.checkBoxUseFCM.Checked, this.textBoxUniqueAppName.Text, this.checkBoxGisEnabledAndroid.Checked, this.checkBoxGisEnabledIos.Checked, json, FirebaseConfig);
+                }));
                 _facade.UpdateSmartphoneApp(newSmartphoneApp);
             }
             catch (Exception exc)
