@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Cylerio.ASE.DataModel.DataObject;
@@ -376,13 +377,15 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
 				double lat;
 				// A value that does not parse leaves the coordinate null instead of failing the
 				// whole line.
-				if (double.TryParse(splitLine[2], out lat))
+				if (double.TryParse(splitLine[2], NumberStyles.Float, CultureInfo.CurrentCulture, out lat) ||
+					double.TryParse(splitLine[2], NumberStyles.Float, CultureInfo.InvariantCulture, out lat))
 					latitude = lat;
 			}
 			if (splitLine.Length > 3)
 			{
 				double lon;
-				if (double.TryParse(splitLine[3], out lon))
+				if (double.TryParse(splitLine[3], NumberStyles.Float, CultureInfo.CurrentCulture, out lon) ||
+					double.TryParse(splitLine[3], NumberStyles.Float, CultureInfo.InvariantCulture, out lon))
 					longitude = lon;
 			}
 			if (splitLine.Length > 4)
