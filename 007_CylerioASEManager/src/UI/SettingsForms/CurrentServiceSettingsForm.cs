@@ -465,9 +465,10 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         /// </summary>
         private void SaveChanges(object state)
         {
+            bool isSaved = false;
             try
             {
-                bool isSaved = true;
+                isSaved = true;
                 isSaved = _facade.UpdateConfigurationSettings(_configurationSettings);
 
                 if (_managerSettings != null)
@@ -536,10 +537,12 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                 MessageBox.Show(message, "Error saving changes", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
-            // The dialog closes with OK after any save attempt, including one that failed or
-            // threw.
-            Close();
-            DialogResult = DialogResult.OK;
+            // The dialog closes after any save attempt, with OK only when the save succeeded.
+            this.Invoke((MethodInvoker)delegate
+            {
+                DialogResult = isSaved ? DialogResult.OK : DialogResult.Cancel;
+                Close();
+            });
         }
 
         /// <summary>
