@@ -194,7 +194,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 
 					// Work on a copy so the loaded settings stay unchanged if the test or update
 					// throws; the fields then still compare against what the server last returned.
-					databaseConnectionSettings = _databaseConnectionSettings.Clone();
+					databaseConnectionSettings = _databaseConnectionSettings?.Clone() ?? new DatabaseConnectionSettings();
 
 					var databaseType = (DatabaseType)comboBoxDbTypes.SelectedItem;
 					databaseConnectionSettings.DatabaseType = databaseType;
@@ -427,7 +427,12 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 		/// </summary>
 		private bool HaveSettingsChanged()
 		{
-			var databaseTypeChanged = (DatabaseType)comboBoxDbTypes.SelectedItem != _databaseConnectionSettings.DatabaseType;
+			if (_databaseConnectionSettings == null)
+			{
+				return true;
+			}
+
+			var databaseTypeChanged = !Equals(comboBoxDbTypes.SelectedItem, _databaseConnectionSettings.DatabaseType);
 			var serverNameChanged = textBoxServerName.Text != _databaseConnectionSettings.ServerName;
 			var databaseNameChanged = textBoxDatabase.Text != _databaseConnectionSettings.DatabaseName;
 			var userNameChanged = textBoxUserName.Text != _databaseConnectionSettings.UserName;
