@@ -73,10 +73,9 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             if (msServersDbAction != null && msServersDbAction.Count > 0) this.msServersDbAction = new Dictionary<int, DbAction>(msServersDbAction);
             else this.msServersDbAction = new Dictionary<int, DbAction>();
 
-            // New ids continue past the highest id that already has a recorded action, e.g. keys
-            // {3, 7} give 8. Ids of servers with no recorded action are not considered, and with
-            // no actions numbering restarts at 1.
-            nextId = msServersDbAction != null && msServersDbAction.Count > 0 ? msServersDbAction.Keys.Max() + 1 : 1;
+            // New ids continue past the highest id used by a server or a recorded action, e.g.
+            // ids {3, 7} give 8. With neither, numbering starts at 1.
+            nextId = Math.Max(this.msServers.Where(ms => ms != null).Select(ms => ms.Id).DefaultIfEmpty(0).Max(), this.msServersDbAction.Keys.DefaultIfEmpty(0).Max()) + 1;
 
             setMsServersDelegate = SetMsServers;
         }
@@ -146,6 +145,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                     if (msServersDbAction[id] == DbAction.Create) msServersDbAction.Remove(id);
                     else msServersDbAction[id] = DbAction.Delete;
                 }
+                else msServersDbAction[id] = DbAction.Delete;
             }
             SetMsServers();
         }
@@ -201,7 +201,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             msServers[index] = msServer;
 
             // Update DbAction
-            if (msServersDbAction[msServer.Id] != DbAction.Create) msServersDbAction[msServer.Id] = DbAction.Update;
+            if (!msServersDbAction.TryGetValue(msServer.Id, out DbAction dbAction) || dbAction != DbAction.Create) msServersDbAction[msServer.Id] = DbAction.Update;
 
             // Update CurrentRow
             currentRow.Tag = msServer;
