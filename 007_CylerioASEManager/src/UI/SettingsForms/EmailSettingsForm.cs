@@ -246,6 +246,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             // typed but never left into emailConfigSettings before the comparison below.
             if (!ValidateChildren())
             {
+                DialogResult = DialogResult.None;
                 return;
             }
 
