@@ -108,7 +108,8 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         /// <summary>
         /// LoadSettings calls this on a thread-pool thread, so it re-enters itself through Invoke
         /// and only sets the text boxes on the UI thread. Each value is written as d.hh:mm:ss, so 1
-        /// day 2 h 3 min 4 s becomes "1.02:03:04".
+        /// day 2 h 3 min 4 s becomes "1.02:03:04". Each mask gets one day digit per digit of the
+        /// loaded day count, so a span of ten days or more fits.
         /// </summary>
         private void PopulateControls()
         {
@@ -118,6 +119,11 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                 return;
             }
 
+            this.maskedTextBoxMaintenanceTimespan.Mask = new string('9', this.maintenanceTimeSpan.Days.ToString().Length) + "\\.00:00:00";
+            this.maskedTextBoxExpirationTimespan.Mask = new string('0', this.expirationTimeSpan.Days.ToString().Length) + "\\.00:00:00";
+            // Mono's Mask setter turns ResetOnPrompt on again, which would clear the zeros, the
+            // prompt character, from the text below.
+            this.maskedTextBoxMaintenanceTimespan.ResetOnPrompt = this.maskedTextBoxExpirationTimespan.ResetOnPrompt = false;
             this.maskedTextBoxMaintenanceTimespan.Text = this.maintenanceTimeSpan.ToString("d\\.hh\\:mm\\:ss");
             this.maskedTextBoxExpirationTimespan.Text = this.expirationTimeSpan.ToString("d\\.hh\\:mm\\:ss");
         }
