@@ -133,7 +133,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 				}
 
 				MessageBox.Show(errorMessage, "Error loading configuration settings", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				this.Close();
+				this.Invoke(new MethodInvoker(this.Close));
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 					textBoxPassword.Enabled = isChecked;
 
 					// update the relevant settings
-					networkSettings.AuthenticationSettings.Enabled = isChecked;
+					if (networkSettings != null) networkSettings.AuthenticationSettings.Enabled = isChecked;
 					break;
 				case "checkBoxProxyEnabled":
 					// update the relevant controls
@@ -213,7 +213,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 					textBoxProxyPassword.Enabled = isChecked && checkBoxProxyAuthEnabled.Checked;
 
 					// update the relevant settings
-					networkSettings.ProxySettings.ProxyEnabled = isChecked;
+					if (networkSettings != null) networkSettings.ProxySettings.ProxyEnabled = isChecked;
 					break;
 				case "checkBoxProxyAuthEnabled":
 					// update the relevant controls
@@ -221,7 +221,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 					textBoxProxyPassword.Enabled = isChecked;
 
 					// update the relevant settings
-					networkSettings.ProxySettings.AuthenticationSettings.Enabled = isChecked;
+					if (networkSettings != null) networkSettings.ProxySettings.AuthenticationSettings.Enabled = isChecked;
 					break;
 			}
 		}
