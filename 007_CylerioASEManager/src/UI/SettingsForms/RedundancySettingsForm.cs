@@ -198,7 +198,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             }
             catch (Exception ex)
             {
-                this.comboBoxSmsAccounts.Enabled = false;
+                this.Invoke((MethodInvoker)(() => this.comboBoxSmsAccounts.Enabled = false));
 
                 Logger.LogException(ex);
 
@@ -224,7 +224,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             }
             catch (Exception ex)
             {
-                this.comboBoxSmtpServers.Enabled = false;
+                this.Invoke((MethodInvoker)(() => this.comboBoxSmtpServers.Enabled = false));
 
                 Logger.LogException(ex);
 
