@@ -138,7 +138,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             NumericTextBox control = sender as NumericTextBox;
 
-            if (control == null)
+            if (control == null || _smartphoneConfigSettings == null)
             {
                 return;
             }
@@ -190,9 +190,10 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                     // range. This field and the next three accept zero.
                     isValid = isEmpty && isNumber && (intValue >= 0);
 
+                    errorProvider1.SetError(numericTextBoxMaxNumLocationHistory, isValid ? "" : (isNumber ? "Input value must not be negative" : errorMessage));
+
                     if (isValid)
                     {
-                        errorProvider1.SetError(numericTextBoxMaxNumLocationHistory, errorMessage);
                         _smartphoneConfigSettings.MaxNumberOfLocationHistory = intValue;
                     }
 
@@ -201,9 +202,10 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                 case "numericTextBoxMaxNumberOfFails":
                     isValid = isEmpty && isNumber && (intValue >= 0);
 
+                    errorProvider1.SetError(numericTextBoxMaxNumberOfFails, isValid ? "" : (isNumber ? "Input value must not be negative" : errorMessage));
+
                     if (isValid)
                     {
-                        errorProvider1.SetError(numericTextBoxMaxNumberOfFails, errorMessage);
                         _smartphoneConfigSettings.MaxNumberOfFails = intValue;
                     }
 
@@ -212,9 +214,10 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                 case "numericTextBoxExpirationTime":
                     isValid = isEmpty && isNumber && (intValue >= 0);
 
+                    errorProvider1.SetError(numericTextBoxExpirationTime, isValid ? "" : (isNumber ? "Input value must not be negative" : errorMessage));
+
                     if (isValid)
                     {
-                        errorProvider1.SetError(numericTextBoxExpirationTime, errorMessage);
                         _smartphoneConfigSettings.ExpirationTime = intValue;
                     }
 
@@ -222,9 +225,10 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                 case "numericTextBoxActiveOutputQueueSizeIphone":
                     isValid = isEmpty && isNumber && (intValue >= 0);
 
+                    errorProvider1.SetError(numericTextBoxActiveOutputQueueSizeIphone, isValid ? "" : (isNumber ? "Input value must not be negative" : errorMessage));
+
                     if (isValid)
                     {
-                        errorProvider1.SetError(numericTextBoxActiveOutputQueueSizeIphone, errorMessage);
                         _smartphoneConfigSettings.ActiveOutputQueueSizeIphone = intValue;
                     }
 
@@ -233,9 +237,10 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
                     // Accepted range is 1 to 72 inclusive, so 0 and 73 both cancel.
                     isValid = isEmpty && isNumber && (intValue >= 1 && intValue <= 72);
 
+                    errorProvider1.SetError(numericTextBoxSilentPushInterval, isValid ? "" : (isNumber ? "Input value must be between 1 and 72" : errorMessage));
+
                     if (isValid)
                     {
-                        errorProvider1.SetError(numericTextBoxSilentPushInterval, errorMessage);
                         _smartphoneConfigSettings.SilentPushInterval = intValue;
                     }
 
@@ -263,7 +268,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             // ValidateChildren raises Validating for every text box, so fields the user never
             // focused are also parsed into _smartphoneConfigSettings.
-            if (!ValidateChildren())
+            if (_smartphoneConfigSettings == null || !ValidateChildren())
             {
                 return;
             }
