@@ -194,6 +194,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             // before the comparison below.
             if (!ValidateChildren())
             {
+                DialogResult = DialogResult.None;
                 return;
             }
             // With no stored settings, the defaults count as a change so they get saved.
