@@ -278,8 +278,11 @@ namespace Cylerio.ASE.ServerCode.Data
 
             foreach (XmlNode confNode in settingsNode.ChildNodes)
             {
-                // Each child must have a name attribute and a child node; a comment or text node
-                // here throws a NullReferenceException.
+                // Comments and other non-element nodes are skipped; each element must have a name
+                // attribute and a child node.
+                if (confNode.NodeType != XmlNodeType.Element)
+                    continue;
+
                 var name = confNode.Attributes["name"].Value;
 
                 if (string.IsNullOrEmpty(name))
