@@ -63,11 +63,14 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                 Logger.LogException(exception);
 
                 // If the insert fails but an alert with the same MessageId is already stored, the
-                // error is logged and null is returned instead of throwing.
-                if (alertTableAdapter.GetAlertByMessageId_(alert.MessageId) == null)
+                // error is logged and the stored alert is returned instead of throwing.
+                var existingAlert = alertTableAdapter.GetAlertByMessageId_(alert.MessageId);
+                if (existingAlert == null)
                 {
                     throw new Exception("Failed To Create Alert: " + exception.Message, exception);                    
                 }
+
+                return existingAlert;
             }
 
             return null;
