@@ -368,7 +368,7 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                         // The added dummy entry goes into the dictionary held by the settings
                         // object whenever MsServers is non-null, so it is also part of what is
                         // saved to the file later.
-                        var msServersFromFile = configurationSettings.GlobalSettings.AseServer.MsServers ?? new Dictionary<MsServer, int>();
+                        var msServersFromFile = configurationSettings.GlobalSettings.AseServer?.MsServers ?? new Dictionary<MsServer, int>();
                         if (msServersFromFile.Count <= 0)
                         {
                             //if no ms servers are read from file, insert a dummy one, in order to get a valid ms identity in order to create the mapping to aseServer
@@ -1521,9 +1521,14 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 
                 XmlDocument config = new XmlDocument();
                 config.Load(configFile);
-                // The first element with this name anywhere in the document is used. Without it,
-                // the whole method returns, and the removals below are skipped as well.
+                // The first element with the server or, failing that, the service settings name
+                // anywhere in the document is used. Without either, the whole method returns, and
+                // the removals below are skipped as well.
                 XmlNode appSettings = config.SelectSingleNode("//" + "Cylerio.ASE.Server.Properties.Settings");
+                if (appSettings == null)
+                {
+                    appSettings = config.SelectSingleNode("//" + "Cylerio.ASE.Service.Properties.Settings");
+                }
 
                 if (appSettings == null)
                 {
