@@ -125,6 +125,12 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { otherId }, gui.GetAvailableTemplates(new List<int> { own.Id }).Select(t => t.Id));
                 Assert.Equal(new[] { mailId, smsId }, gui.GetTemplatesByAseServers(new List<int> { own.Id }).Select(t => t.Id));
                 Assert.Equal(new[] { otherId }, gui.GetTemplatesByAseServers(new List<int> { other.Id }).Select(t => t.Id));
+                // A template that one server unlinks stays linked to the other servers.
+                other.Templates = new List<int> { otherId, smsId };
+                gui.UpdateAseServers(new List<AseServer> { other });
+                other.Templates = new List<int> { otherId };
+                gui.UpdateAseServers(new List<AseServer> { other });
+                Assert.Equal(new[] { mailId, smsId }, gui.GetTemplatesByAseServers(new List<int> { own.Id }).Select(t => t.Id));
 
                 Assert.True(gui.AddEmailToConfirm(12, new Email { EmailAddress = "c@example.org" }, 1, mailId));
                 Assert.True(LocalServers.WaitFor(() => smtp.Mails().Any(mail => mail.Contains("X-RcptTo: c@example.org"))));

@@ -98,13 +98,24 @@ namespace Cylerio.ASE.ServerCode.DataManagers
             if (aseServer.HasMsServers)
             {
                 // The links are passed on keyed by server id and carry their position index. Links
-                // that are no longer in the dictionary are not deleted here; only upserts happen.
+                // that are no longer in the dictionary are deleted after the upserts.
                 var msServerIndexList = new Dictionary<int, int>();
                 foreach (var kvp in aseServer.MsServers)
                 {
                     msServerIndexList.Add(kvp.Key.Id, kvp.Value);
                 }
                 UpdateAseMsServersIndexes(aseServer.Id, msServerIndexList);
+
+                var msAdapter = _databaseManager.AseServersMsServersTableAdapter;
+                var msRows = msAdapter != null ? msAdapter.GetAseServersMsServers(new List<int> { aseServer.Id }) : null;
+                if (msRows != null && msRows.Rows != null && msRows.Rows.Count > 0)
+                {
+                    DeleteAseMsServers(msRows.Rows.Cast<DataRow>()
+                        .Select(row => (int)row[msAdapter.MsServerIdColumnName])
+                        .Where(msServerId => !msServerIndexList.ContainsKey(msServerId))
+                        .Select(msServerId => new KeyValuePair<int, int>(aseServer.Id, msServerId))
+                        .ToList());
+                }
             }
             else
             {
@@ -113,7 +124,7 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 
             if (aseServer.HasTemplates)
             {
-                // Unlike the presentation-server links, the template links are fully synchronised,
+                // Like the presentation-server links, the template links are fully synchronised,
                 // with both inserts and deletes.
                 UpdateAseServerTemplates(aseServer.Id, aseServer.Templates);
             }
@@ -406,9 +417,12 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                         var deleteTemplates = rows.Rows.Cast<DataRow>().Select(row => (int)row[AseServersTemplatesTableAdapter.TemplateIdColumnName]).Where(templateId => !templateIdList.Contains(templateId)).ToList();
                         if (deleteTemplates.Count > 0)
                         {
-                            // Deletes by template id alone, with no alert server id passed, so the
-                            // same template may also be unlinked from other alert servers.
-                            adapter.DeleteByTemplates(deleteTemplates);
+                            // Deletes by alert server id and template id, so only this alert
+                            // server's links are removed.
+                            foreach (var deleteTemplateId in deleteTemplates)
+                            {
+                                adapter.Delete(serverNameId, deleteTemplateId);
+                            }
                         }
                     }
                 }
