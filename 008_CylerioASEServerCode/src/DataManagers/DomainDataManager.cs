@@ -375,11 +375,10 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 					{
 						var emailCount = 0;
 						var smsCount = 0;
-						// The indexer throws KeyNotFoundException when a site has no entry. That
-						// happens when the smartphone or social media adapter is null while group
-						// ids exist.
-						var smartphoneCount = smartphoneDict[groupKeyValue.Key];
-						var socialMediaCount = socialMediaDict[groupKeyValue.Key];
+						// A site has no entry when the smartphone or social media adapter is null
+						// while group ids exist; it then counts zero.
+						var smartphoneCount = smartphoneDict.ContainsKey(groupKeyValue.Key) ? smartphoneDict[groupKeyValue.Key] : 0;
+						var socialMediaCount = socialMediaDict.ContainsKey(groupKeyValue.Key) ? socialMediaDict[groupKeyValue.Key] : 0;
 
 						// Group totals are summed for the site. A group shared by two sites adds
 						// its email and text message count to both.
