@@ -100,6 +100,10 @@ namespace BackEnd.Tests
             Assert.Equal("+31687654321", facade.GetSmsListFromDefaultGroupByMsSiteId(501).Single().PhoneNumber);
             facade.DeleteSmsByGroupAliasAndPhoneNumber(new List<int> { 12 }, "+31612345678", null, 0, 0);
             Assert.Empty(facade.GetSmsListByGroupIdList(new List<int> { group.Id }, null, null));
+
+            // A list adds each new address once, and none that the group holds already.
+            facade.AddEmailListToGroup(group.Id, new List<Email> { new Email { EmailAddress = "c@example.org" }, new Email { EmailAddress = "d@example.org" }, new Email { EmailAddress = "d@example.org" } });
+            Assert.Equal(new[] { "c@example.org", "d@example.org" }, facade.GetEmailListByGroupIdList(new List<int> { group.Id }, null, null).Select(e => e.EmailAddress).OrderBy(a => a));
         }
 
         [Fact]

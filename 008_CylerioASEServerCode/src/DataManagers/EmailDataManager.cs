@@ -196,35 +196,45 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                 {
                     foreach (var email in existingEmails)
                     {
-                        // Remove drops only the first occurrence, so an address listed twice in
-                        // the input stays in uniqueEmails once.
+                        // RemoveAll drops every occurrence of an address that is already in the
+                        // group.
                         if (uniqueEmails.Contains(email.EmailAddress))
                         {
-                            uniqueEmails.Remove(email.EmailAddress);
+                            uniqueEmails.RemoveAll(a => a == email.EmailAddress);
                         }
                     }
                 }
 
                 //add the unique emails
                 //because of parameter limitation insert is split up into smaller batches when es many emails
-                var batches = emailList.Count / 100;
+                var emailsToAdd = new List<Email>();
+                var seenAddresses = new HashSet<string>();
+                foreach (var email in emailList)
+                {
+                    if (uniqueEmails.Contains(email.EmailAddress) && seenAddresses.Add(email.EmailAddress))
+                    {
+                        emailsToAdd.Add(email);
+                    }
+                }
+
+                var batches = emailsToAdd.Count / 100;
 
                 // Splits the list into full batches of 100. For example, 250 e-mails give batches
                 // = 2 (items 0–99 and 100–199).
                 for (var i = 0; i < batches; i++)
                 {
                     var emailArray = new Email[100];
-                    emailList.CopyTo(i * 100, emailArray, 0, 100);
+                    emailsToAdd.CopyTo(i * 100, emailArray, 0, 100);
                     _dataBaseManager.EmailsTableAdapter.Insert(emailArray);
                 }
 
                 // The remainder goes in one last smaller insert: 250 - 2 * 100 = 50 items,
                 // starting at index 200.
-                var restBatch = emailList.Count - batches * 100;
+                var restBatch = emailsToAdd.Count - batches * 100;
                 if (restBatch > 0)
                 {
                     var restEmailArray = new Email[restBatch];
-                    emailList.CopyTo(batches * 100, restEmailArray, 0, restBatch);
+                    emailsToAdd.CopyTo(batches * 100, restEmailArray, 0, restBatch);
                     _dataBaseManager.EmailsTableAdapter.Insert(restEmailArray);
                 }
 
