@@ -165,6 +165,10 @@ namespace Cylerio.ASE.ServerCode.DataManagers
             using (var connection = _dataBaseManager.CreateNewConnection(true))
             {
                 _dataBaseManager.SmsAccountsTableAdapter.DeleteQuery(connection, idList);
+                foreach (var smsAccountId in idList)
+                {
+                    _dataBaseManager.DomainsTableAdapter.ResetSmsAccountIdQuery(connection, smsAccountId);
+                }
             }
 
         }
