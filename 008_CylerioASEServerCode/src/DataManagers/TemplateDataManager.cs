@@ -261,8 +261,12 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 
                     if (toDelete.Count > 0)
                     {
-                        // DeleteByAseServers is passed only server ids, without the template id.
-                        adapter.DeleteByAseServers(toDelete);
+                        // Deletes by alert server id and template id, so other templates keep
+                        // their links.
+                        foreach (var id in toDelete)
+                        {
+                            adapter.Delete(id, templateId);
+                        }
                     }
                 }
             }
