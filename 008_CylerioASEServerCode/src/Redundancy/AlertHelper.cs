@@ -571,7 +571,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
         /// <summary>
         /// Returns the ids of the groups that belong to the given program type or to All. It
         /// returns null, never an empty list, when no group exists or none matches. With
-        /// ProgramType.All every group is kept, including null entries.
+        /// ProgramType.All every group is kept, except null entries.
         /// </summary>
         private static IEnumerable<int> FilterGroupIds(IList<int> groupIds, ProgramType type, GlobalDataManager globalDataManager)
         {
@@ -586,7 +586,7 @@ namespace Cylerio.ASE.ServerCode.Redundancy
 
             if (type == ProgramType.All)
             {
-                filteredGroups = groups;
+                filteredGroups = groups.Where(group => group != null);
             }
             else
             {
