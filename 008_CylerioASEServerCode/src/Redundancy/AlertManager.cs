@@ -261,7 +261,9 @@ namespace Cylerio.ASE.ServerCode.Redundancy
                 }
                 else
                 {
+                    // DoBackupTask calls CleanUp itself unless a takeover now owns the manager.
                     DoBackupTask();
+                    return;
                 }
             }
             catch (Exception ex)
