@@ -87,7 +87,7 @@ namespace Cylerio.ASE.ServerCode.Server {
         if (_messageProcessor.NetworkStream == null) return;
 
         var messageId = Message.GenerateMessageId();
-        var message = MainServerBackupMessageLibrary.CreateStatusRequestMessage(_serverId, messageId);
+        var message = SiteMessageLibrary.CreateGetASSitesMessage(_serverId, messageId, includeDomain);
         _messageProcessor.Send(message);
       }
       catch (Exception ex) {
