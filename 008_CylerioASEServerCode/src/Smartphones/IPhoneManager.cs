@@ -243,7 +243,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
         Logger.LogException(e);
         Error error = new Error(job.Id.ToString(), _kind, e.Message);
         job.AddError(error, false);
-        job.IncreaseDoneWithErrorListCount(_smartphoneList.Count);
+        job.IncreaseDoneWithErrorListCount(_smartphoneList.Count - start);
         start = _smartphoneList.Count;
       }
 
@@ -288,7 +288,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
       // retries reading _numberOfTries times, with 100 ms pauses, because records may arrive late.
       for (int numberOfTries = 0; numberOfTries < _numberOfTries; numberOfTries++)
       {
-        int actuallyRead = sslStreamFeedback.Read(buffer, 0, buffer.Length);
+        int actuallyRead = ReadRecord(sslStreamFeedback, buffer);
         while (actuallyRead > 0)
         {
           try
@@ -319,7 +319,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
             Logger.LogException(e);
           }
           Array.Clear(buffer, 0, buffer.Length);
-          actuallyRead = sslStreamFeedback.Read(buffer, 0, buffer.Length);
+          actuallyRead = ReadRecord(sslStreamFeedback, buffer);
         }
 
         System.Threading.Thread.Sleep(100);
@@ -330,6 +330,14 @@ namespace Cylerio.ASE.ServerCode.Smartphones
       Logger.LogInformation("End");
 
       return failedTokens;
+    }
+    private static int ReadRecord(SslStream stream, byte[] buffer)
+    {
+      int total = 0;
+      int read;
+      while (total < buffer.Length && (read = stream.Read(buffer, total, buffer.Length - total)) > 0)
+        total += read;
+      return total == buffer.Length ? total : 0;
     }
     protected override void RemoveInvalidPushIds(SmartphoneJob smartphoneJob, ref IList<Smartphone> smartphoneList)
     {
@@ -398,14 +406,21 @@ namespace Cylerio.ASE.ServerCode.Smartphones
           try
           {
             System.Threading.AutoResetEvent connectDone = new System.Threading.AutoResetEvent(false);
+            SocketException connectError = null;
             _tcpClient.BeginConnect(feedHost, TcpPort, ar =>
             {
-              try { _tcpClient.EndConnect(ar); } catch (Exception ex) { Logger.LogException(ex); }
+              try { _tcpClient.EndConnect(ar); } catch (Exception ex) { Logger.LogException(ex); connectError = ex as SocketException ?? new SocketException((int)SocketError.NotConnected); }
               finally { connectDone.Set(); }
             }, _tcpClient);
             
             if (!connectDone.WaitOne(10000))
-              throw new TimeoutException("Connection to Host Timed Out!");
+              throw new SocketException((int)SocketError.TimedOut);
+            if (connectError != null)
+              throw connectError;
+          }
+          catch (SocketException)
+          {
+            throw;
           }
           catch (Exception e)
           {
@@ -417,7 +432,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
             ReadTimeout = 1000,
             WriteTimeout = 1000
           };
-          _sslStream.AuthenticateAsClient(feedHost, certificates, SslProtocols.Default, false);
+          _sslStream.AuthenticateAsClient(feedHost, certificates, SslProtocols.Tls12, false);
           // The read must be started before any writes so that an error response sent by the
           // gateway, after which it closes the connection, is not missed.
           Reader();
