@@ -20,6 +20,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
         #region Fields
 
         private string _message;
+        private string _processMessage;
         private string _applicationName = "apns.exe";
         private Process _cmdProcess;
         private readonly object _syncObject = new object();
@@ -208,8 +209,20 @@ namespace Cylerio.ASE.ServerCode.Smartphones
             _activeOutputQueueSizeIphone = _smartphoneConfigSettings.ActiveOutputQueueSizeIphone;
 
             // The helper process is started once and reused by later jobs. Its payload and count
-            // arguments are fixed at that point, so a later job's message does not reach an
-            // already running helper.
+            // arguments are fixed at that point, so it is restarted when the message changes or
+            // when it has exited.
+            if (!Constants.SimulateSmartphoneSending && _cmdProcess != null &&
+                (_cmdProcess.HasExited || _processMessage != _message))
+            {
+                Dispose();
+                _cmdProcess.Dispose();
+                _cmdProcess = null;
+                lock (_syncObject)
+                {
+                    _lastError = null;
+                }
+            }
+
             if (!Constants.SimulateSmartphoneSending && _cmdProcess == null)
             {
 
@@ -243,6 +256,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
                 _cmdProcess.OutputDataReceived += cmd_DataReceived;
                 _cmdProcess.EnableRaisingEvents = true;
                 _cmdProcess.Start();
+                _processMessage = _message;
 
                 // Asynchronous reads must begin after Start; both streams feed the same parser, so
                 // status lines are recognised whichever stream they arrive on.
