@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 
 using Cylerio.CommonLibrary.Logging;
@@ -27,9 +28,9 @@ namespace Cylerio.CommonLibrary.Database
         {
             try
             {
-                // Only child elements are visited; other node types such as comments or text would
-                // fail the cast and end the loop through the catch below.
-                foreach (XmlElement setting in databaseElement)
+                // Only child elements are visited; other node types such as comments or text are
+                // skipped.
+                foreach (XmlElement setting in databaseElement.ChildNodes.OfType<XmlElement>())
                 {
                     switch (setting.Name)
                     {
