@@ -178,6 +178,10 @@ namespace Cylerio.CommonLibrary.Parsers
 
                     // Search for Tag in template
                     int iPos = result.IndexOf(beginTag + pair.Key);
+                    while (iPos >= 0 && !IsTagBoundary(result, iPos + beginTag.Length + pair.Key.Length))
+                    {
+                        iPos = result.IndexOf(beginTag + pair.Key, iPos + 1);
+                    }
                     // Only the first tag for this key is located. Replace below then substitutes
                     // every identical copy of that whole tag text.
                     if (iPos >= 0)
@@ -227,6 +231,12 @@ namespace Cylerio.CommonLibrary.Parsers
             }
 
             return result;
+        }
+
+        private bool IsTagBoundary(string text, int index)
+        {
+            return index < text.Length &&
+                (text[index] == ':' || string.CompareOrdinal(text, index, endTag, 0, endTag.Length) == 0);
         }
     }
 }
