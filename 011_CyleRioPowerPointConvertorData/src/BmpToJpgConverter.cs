@@ -31,7 +31,7 @@ namespace Cylerio.PowerPointConvertor.Data
                 Bitmap bmpImage= new Bitmap(bmpUrl);
                 // Only the last three characters are rewritten, so "bmp" elsewhere in the path
                 // stays: "C:\bmp\s1.bmp" becomes "C:\bmp\s1.jpg".
-                string imagePathFormat = bmpUrl.Substring(0, bmpUrl.Length - 3) + bmpUrl.Substring(bmpUrl.Length - 3, 3).Replace("bmp", "jpg");
+                string imagePathFormat = bmpUrl.Substring(0, bmpUrl.Length - 3) + bmpUrl.Substring(bmpUrl.Length - 3, 3).ToLowerInvariant().Replace("bmp", "jpg");
 
                 bmpImage.Save(imagePathFormat, imageEncoders[1], encoderParameters);
                 // The bitmap holds a lock on its source file until disposed, so the delete must
