@@ -167,13 +167,16 @@ namespace CyleRio.PowerPointConvertor.Data
                         switch (xe.Name)
                         {
                             case DisplayTimeTag:
-                                _displayTime = int.Parse(xe.GetAttribute(ValueTag));
+                                int displayTime;
+                                if (int.TryParse(xe.GetAttribute(ValueTag), out displayTime)) _displayTime = displayTime;
                                 break;
                             case ImageQualityTag:
-                                _imageQuality = int.Parse(xe.GetAttribute(ValueTag));
+                                int imageQuality;
+                                if (int.TryParse(xe.GetAttribute(ValueTag), out imageQuality)) _imageQuality = imageQuality;
                                 break;
                             case ShowRedBorderTag:
-                                _showRedBorder = bool.Parse(xe.GetAttribute(ValueTag));
+                                bool showRedBorder;
+                                if (bool.TryParse(xe.GetAttribute(ValueTag), out showRedBorder)) _showRedBorder = showRedBorder;
                                 break;
                             case TransitionTag:
                                 _transition = xe.GetAttribute(ValueTag);
