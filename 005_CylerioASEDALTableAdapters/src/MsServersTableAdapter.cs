@@ -75,6 +75,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 DbCommand command = connection.CreateCommand();
 
                 string condition = CreateConditionWithInWithParametersFromList(command, tableName, IdColumnName, idList);
+                // An empty or null list yields an empty condition, so nothing is deleted.
+                if (string.IsNullOrEmpty(condition)) { return 0; }
 
                 string query = queryBuilder.CreateDeleteQuery(tableName, condition);
 
