@@ -209,7 +209,8 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         {
             try
             {
-                string sPassword = textBoxName.Text;
+                // The save runs on a pool thread, so the name is read on the UI thread.
+                string sPassword = (string)this.Invoke(new Func<string>(() => textBoxName.Text));
 
                 // Sends a separate object to the facade. It is filled by Sync from the current
                 // app, and only its Name takes the edited text. _currentSmartphoneApp itself is
