@@ -204,6 +204,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             if (!ValidateChildren())
             {
+                DialogResult = DialogResult.None;
                 return;
             }
 
