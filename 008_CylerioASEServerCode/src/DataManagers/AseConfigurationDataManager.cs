@@ -1542,9 +1542,11 @@ namespace Cylerio.ASE.ServerCode.DataManagers
                     IpEndPointsChanged = false;
                     foreach (XmlNode itemNode in appSettings.ChildNodes)
                     {
-                        // Every child is expected to carry a name attribute. A child without one,
-                        // such as a comment node, throws, and the error is logged with nothing
-                        // saved.
+                        // Comments and other non-element nodes are skipped; every element is
+                        // expected to carry a name attribute.
+                        if (itemNode.NodeType != XmlNodeType.Element)
+                            continue;
+
                         string name = itemNode.Attributes["name"].Value;
                         if (!string.IsNullOrEmpty(name))
                         {
