@@ -281,7 +281,7 @@ namespace Cylerio.ASE.ServerCode.Smartphones
       {
         ReadTimeout = 1000
       };
-      sslStreamFeedback.AuthenticateAsClient(feedHost, certificates, SslProtocols.Default, false);
+      sslStreamFeedback.AuthenticateAsClient(feedHost, certificates, SslProtocols.Tls12, false);
 
       byte[] buffer = new byte[38];
       // A read that times out after 1000 ms raises an exception from this method. The outer loop
