@@ -61,7 +61,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
             // gets one multi-row INSERT with parameters suffixed by row index.
             if (this.databaseType == DatabaseType.MsSql || this.databaseType == DatabaseType.MySql)
             {
-                int newId = 0;
+                int rowsAffected = 0;
 
                 foreach (int emailSettingsId in emailSettingsIdList)
                 {
@@ -73,11 +73,10 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     CreateParameter(cmd, emailSettingsId, "@" + this.EmailSettingsIdColumnName);
                     CreateParameter(cmd, domainId, "@" + this.DomainIdColumnName);
 
-                    // Adds up affected rows, not ids, despite the variable name.
-                    newId += cmd.ExecuteNonQuery();
+                    rowsAffected += cmd.ExecuteNonQuery();
                 }
 
-                return newId;
+                return rowsAffected;
             }
             else
             {

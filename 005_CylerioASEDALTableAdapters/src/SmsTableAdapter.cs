@@ -305,9 +305,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
             string confirmationsTable = SmsConfirmationsTableAdapter.tableName;
             string confirmationsGroupIdColumn = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.GroupIdColumnName;
             string confirmationsPhoneNumberColumn = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.PhoneNumberColumnName;
-            // Despite its name, this holds the confirmations UserId column. It is copied into the
-            // Sms UserId column below.
-            string confirmationsPhoneNumberParameter = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.UserIdColumnName;
+            // The confirmations UserId column is copied into the Sms UserId column below.
+            string confirmationsUserIdColumn = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.UserIdColumnName;
             string confirmationsDescriptionColumn = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.DescriptionColumnName;
             string confirmationsLatitudeColumn = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.LatitudeColumnName;
             string confirmationsLongitudeColumn = SmsConfirmationsTableAdapter.tableName + "." + SmsConfirmationsTableAdapter.LongitudeColumnName;            
@@ -355,7 +354,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 if (table.Rows.Count == 0)
                 {
                     var insertSelect = queryBuilder.CreateSelectQuery(
-                        new[] { confirmationsGroupIdColumn, confirmationsPhoneNumberColumn, confirmationsPhoneNumberParameter, confirmationsDescriptionColumn, confirmationsLatitudeColumn, confirmationsLongitudeColumn, confirmationsCountryCodeColumn, confirmationsLanguageCodeColumn },
+                        new[] { confirmationsGroupIdColumn, confirmationsPhoneNumberColumn, confirmationsUserIdColumn, confirmationsDescriptionColumn, confirmationsLatitudeColumn, confirmationsLongitudeColumn, confirmationsCountryCodeColumn, confirmationsLanguageCodeColumn },
                         confirmationsTable,
                         condition,
                         null,

@@ -843,13 +843,13 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         {
             emailIdList = new List<int>();
 
-            // Despite its name, the loop variable here is an Id grandchild found inside an
-            // EmailList child. Ids outside EmailList are ignored.
-            foreach (var childElement in from XmlElement childElement in element where childElement.Name == "EmailList" from XmlElement 
+            // The loop variable is an Id grandchild found inside an EmailList child. Ids outside
+            // EmailList are ignored.
+            foreach (var idElement in from XmlElement childElement in element where childElement.Name == "EmailList" from XmlElement 
                          grandChildElement in childElement where grandChildElement.Name == "Id" select grandChildElement)
             {
                 // Ids that are not integers are skipped.
-                if (int.TryParse(childElement.InnerText, out var temp))
+                if (int.TryParse(idElement.InnerText, out var temp))
                 {
                     emailIdList.Add(temp);
                 }

@@ -120,9 +120,9 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
         }
         protected override string CreateParametersString(string message, IList<ISms> numbers, string userName, string password, string from)
         {
-            // Despite its name, this percent-encodes the characters listed below; other characters
-            // pass through unchanged.
-            string messageDecoded = DecodeMessage(message);
+            // This percent-encodes the characters listed below; other characters pass through
+            // unchanged.
+            string messageEncoded = EncodeMessage(message);
 
             var s = "Username=" + userName + "&PIN=" + password + "&SendTo=";
             for(int i=0; i < numbers.Count; i++)
@@ -136,7 +136,7 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
     
             // The message is not passed through TrimMessage, so no length limit is applied for
             // this gateway.
-            s += "&Message=" + messageDecoded + "&DeliveryServiceOption=" + GetDescription(deliveryServiceOption);
+            s += "&Message=" + messageEncoded + "&DeliveryServiceOption=" + GetDescription(deliveryServiceOption);
 
             return s;
         }
@@ -145,7 +145,7 @@ namespace Cylerio.ASE.DataModel.Sms.Gateways
         /// Percent-encodes a fixed set of characters, e.g. "a b&amp;c" becomes "a%20b%26c". '¡' and
         /// '£' become their single Latin-1 bytes, not their UTF-8 byte pairs.
         /// </summary>
-        private static string DecodeMessage(string msg)
+        private static string EncodeMessage(string msg)
         {
             var txt = "";
             for (int i = 0; i < msg.Length; i++)

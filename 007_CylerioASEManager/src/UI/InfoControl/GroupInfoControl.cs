@@ -41,7 +41,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         /// True while the fields are locked and false while an edit is open. BtnEditSaveClick flips
         /// it, and StopEdit and the site selection handler both depend on this meaning.
         /// </summary>
-        private bool _isEditMode = true;
+        private bool _isViewMode = true;
 
         private IGroup _currentGroup;
 
@@ -269,11 +269,11 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         {
             // Runs only while an edit is open. Reloading the group discards any unsaved text in
             // the fields.
-            if (!_isEditMode)
+            if (!_isViewMode)
             {
                 this.EnableControls(false);
                 this.LoadCurrentGroup();
-                _isEditMode = true;
+                _isViewMode = true;
             }
         }
 
@@ -463,7 +463,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         {
             try
             {
-                if (!_isEditMode)
+                if (!_isViewMode)
                 {
                     // Only empty text is rejected, so a name of spaces passes. On rejection the
                     // control stays in edit mode with the error mark on the name box.
@@ -505,12 +505,12 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                     // from UpdateGroup leaves the edit open, so the user can retry or cancel.
                     _facade.UpdateGroup(new Group(_currentGroup.Id, name, description, alias, programType, _domainId, null, false, null, null));
                     this.EnableControls(false);
-                    _isEditMode = true;
+                    _isViewMode = true;
                 }
                 else
                 {
                     this.EnableControls(true);
-                    _isEditMode = false;
+                    _isViewMode = false;
                 }
             }
             catch (Exception exception)
@@ -704,7 +704,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         {
             // Sites are reported to the main form only while the fields are locked, not during an
             // edit. One event is raised per selected site.
-            if (!_isEditMode)
+            if (!_isViewMode)
             {
                 return;
             }

@@ -86,7 +86,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             LoadCurrentSmartphoneApp();
             // Resets the flag to "not editing" so the next button click starts a new edit rather
             // than saving.
-            _isEditMode = true;
+            _isViewMode = true;
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             buttonCancel.Visible = bEnabled;
 
             // The same button is labelled OK while editing and Edit.. otherwise. The click handler
-            // relies on _isEditMode, not on this text.
+            // relies on _isViewMode, not on this text.
             buttonEditSave.Text = bEnabled ? "OK" : "Edit..";
         }
 
@@ -160,28 +160,28 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         }
 
         /// <summary>
-        /// Inverted flag: true means the panel is not editing, so the next click on the Edit/OK
-        /// button enters edit mode. False means the next click saves.
+        /// True means the panel is not editing, so the next click on the Edit/OK button enters edit
+        /// mode. False means the next click saves.
         /// </summary>
-        private bool _isEditMode = true;
+        private bool _isViewMode = true;
 
         private void ButtonEdit_Click(object sender, EventArgs e)
         {
             try
             {
-                if (!_isEditMode)
+                if (!_isViewMode)
                 {
                     // The save runs on a pool thread so the click returns at once. The controls
                     // are locked before that save has finished.
                     ThreadPool.QueueUserWorkItem(UpdateSmartphoneApp);
 
                     EnableControls(false);
-                    _isEditMode = true;
+                    _isViewMode = true;
                 }
                 else
                 {
                     EnableControls(true);
-                    _isEditMode = false;
+                    _isViewMode = false;
                 }
             }
             catch (Exception exp)
@@ -210,14 +210,14 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             try
             {
                 // The save runs on a pool thread, so the name is read on the UI thread.
-                string sPassword = (string)this.Invoke(new Func<string>(() => textBoxName.Text));
+                string name = (string)this.Invoke(new Func<string>(() => textBoxName.Text));
 
                 // Sends a separate object to the facade. It is filled by Sync from the current
                 // app, and only its Name takes the edited text. _currentSmartphoneApp itself is
                 // not changed here.
                 SmartphoneApp smartphoneApp = new SmartphoneApp();
                 smartphoneApp.Sync(_currentSmartphoneApp);
-                smartphoneApp.Name = sPassword;
+                smartphoneApp.Name = name;
 
                 _facade.UpdateSmartphoneApp(smartphoneApp);
             }
@@ -243,7 +243,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
             {
                 LoadCurrentSmartphoneApp();
                 EnableControls(false);
-                _isEditMode = true;
+                _isViewMode = true;
             }
             catch (Exception exp)
             {

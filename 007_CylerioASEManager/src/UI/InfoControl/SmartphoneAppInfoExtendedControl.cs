@@ -14,11 +14,11 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
     {
         private readonly IFacade _facade;
         /// <summary>
-        /// Despite its name, true means the control is in read-only view mode and false means
-        /// fields are open for editing. It starts true to match the disabled controls set in the
+        /// True means the control is in read-only view mode and false means fields are open for
+        /// editing. It starts true to match the disabled controls set in the
         /// constructor.
         /// </summary>
-        private bool _isEditMode = true;
+        private bool _isViewMode = true;
         public SmartphoneAppInfoExtendedControl(IFacade facade)
         {
             try
@@ -46,11 +46,11 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         /// </summary>
         public void StopEdit()
         {
-            if (!_isEditMode)
+            if (!_isViewMode)
             {
                 EnableControls(false);
                 LoadCurrentSmartphoneApp();
-                _isEditMode = true;
+                _isViewMode = true;
             }
         }
 
@@ -64,18 +64,18 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
         {
             try
             {
-                if (!_isEditMode)
+                if (!_isViewMode)
                 {
                     // The save runs in the background so the UI stays responsive, and the form
                     // switches back to view mode immediately without waiting for the result.
                     ThreadPool.QueueUserWorkItem(new WaitCallback(UpdateSmartphoneApp));
                     EnableControls(false);
-                    _isEditMode = true;
+                    _isViewMode = true;
                 }
                 else
                 {
                     this.EnableControls(true);
-                    _isEditMode = false;
+                    _isViewMode = false;
                 }
             }
             catch (Exception exc)
@@ -145,7 +145,7 @@ namespace Cylerio.ASE.Manager.UI.InfoControl
                 // are locked again.
                 LoadCurrentSmartphoneApp();
                 EnableControls(false);
-                _isEditMode = true;
+                _isViewMode = true;
             }
             catch (Exception exc)
             {
