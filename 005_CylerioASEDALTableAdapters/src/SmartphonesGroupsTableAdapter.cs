@@ -80,17 +80,17 @@ namespace Cylerio.ASE.DAL.TableAdapters
     }
 
         /// <summary>
-        /// Each pair's Key is written as SmartphoneId and its Value as GroupId, whatever order the
-        /// parameter name suggests. An empty list returns 0 before any command is created.
+        /// Each pair's Key is written as SmartphoneId and its Value as GroupId. An empty list returns
+        /// 0 before any command is created.
         /// </summary>
-        public int Insert(List<KeyValuePair<int, int>> groupIdSmartphoneIdListToInsert, System.Data.Common.DbConnection dbConnection)
+        public int Insert(List<KeyValuePair<int, int>> smartphoneIdGroupIdListToInsert, System.Data.Common.DbConnection dbConnection)
     {
-      if (groupIdSmartphoneIdListToInsert.Count == 0)
+      if (smartphoneIdGroupIdListToInsert.Count == 0)
         return 0;
       if (databaseType == DatabaseType.MsSqlCe || databaseType == DatabaseType.MsSql)
       {
         int num = 0;
-        foreach (KeyValuePair<int, int> toInsert in groupIdSmartphoneIdListToInsert)
+        foreach (KeyValuePair<int, int> toInsert in smartphoneIdGroupIdListToInsert)
         {
           DbCommand command = dbConnection.CreateCommand();
           string str = queryBuilder.CreateInsertQueryWithParameters(tableName, new string[2]
@@ -110,11 +110,11 @@ namespace Cylerio.ASE.DAL.TableAdapters
       {
         SmartphoneIdColumnName,
         GroupIdColumnName
-      }, groupIdSmartphoneIdListToInsert.Count, true);
+      }, smartphoneIdGroupIdListToInsert.Count, true);
       command1.CommandText = insertQueryWithParameters;
-      for (int index = 0; index < groupIdSmartphoneIdListToInsert.Count; ++index)
+      for (int index = 0; index < smartphoneIdGroupIdListToInsert.Count; ++index)
       {
-        KeyValuePair<int, int> keyValuePair = groupIdSmartphoneIdListToInsert[index];
+        KeyValuePair<int, int> keyValuePair = smartphoneIdGroupIdListToInsert[index];
         // Key is the smartphone id and Value is the group id, the same mapping as in the per-row
         // branch above.
         CreateParameter(command1, keyValuePair.Key, "@" + SmartphoneIdColumnName + index.ToString());
