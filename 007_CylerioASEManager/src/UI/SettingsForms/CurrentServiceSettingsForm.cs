@@ -468,7 +468,6 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
             bool isSaved = false;
             try
             {
-                isSaved = true;
                 isSaved = _facade.UpdateConfigurationSettings(_configurationSettings);
 
                 if (_managerSettings != null)
