@@ -12,9 +12,9 @@ if [ ${#packages[@]} -gt 0 ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${packages[@]}" >/dev/null
 fi
 ASE_DB_NAME=ase ASE_DB_USER=ase ASE_DB_PASSWORD=ase ./start-mariadb.sh
-dotnet build 007_CylerioASEManager/ASEManager.csproj -nologo -v quiet
+dotnet build Cylerio.ASE.Manager/ASEManager.csproj -nologo -v quiet
 
-cd 007_CylerioASEManager/bin/Debug/net48
+cd Cylerio.ASE.Manager/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then
     exec mono ASEManager.exe "$@"
 fi

@@ -14,9 +14,9 @@ if [ ${#packages[@]} -gt 0 ]; then
 fi
 ASE_DB_NAME=ase ASE_DB_USER=ase ASE_DB_PASSWORD=ase ./start-mariadb.sh
 ./start-rabbitmq.sh
-dotnet build 001_CylerioASEService/ASEService.csproj -nologo -v quiet
+dotnet build Cylerio.ASE.Service/ASEService.csproj -nologo -v quiet
 
-service_dir="$PWD/001_CylerioASEService/bin/Debug/net48"
+service_dir="$PWD/Cylerio.ASE.Service/bin/Debug/net48"
 received="$service_dir/received"
 mkdir -p "$received"
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$received/mail" &

@@ -3,5 +3,5 @@
 # ./start-service.sh started.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-bin=001_CylerioASEService/bin/Debug/net48
+bin=Cylerio.ASE.Service/bin/Debug/net48
 csharp -r:System.Xml.dll $(for dll in $bin/Cylerio.*.dll $bin/Newtonsoft.Json.dll $bin/RabbitMQ.Client.dll; do printf -- '-r:%s ' "$dll"; done) "example/$1.csx"

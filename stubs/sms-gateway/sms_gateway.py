@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for the SMS gateways that 006 Sms/Gateways call: CM (POST text/xml MESSAGES, reached through
+# Stand-in for the SMS gateways that Cylerio.ASE.DataModel Sms/Gateways call: CM (POST text/xml MESSAGES, reached through
 # the account's <url> parameter), Mollie (GET with username, originator, recipients, message; also by
 # <url>), and MessageBird and CSoft (form POSTs to their fixed URLs, reached when this server is the
 # HTTP proxy). Each SMS it accepts is appended as a JSON line to the log file; the reply follows the

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    /// <summary>Rules of 002 Cylerio.ASE.CommonLibrary.</summary>
+    /// <summary>Rules of Cylerio.ASE.CommonLibrary.</summary>
     public class AseCommonLibraryTests
     {
         [Theory]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    /// <summary>Rules of 009 Cylerio.CommonLibrary.</summary>
+    /// <summary>Rules of Cylerio.CommonLibrary.</summary>
     public class CommonLibraryTests
     {
         [Fact]

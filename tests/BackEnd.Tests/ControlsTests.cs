@@ -15,7 +15,7 @@ using Xunit;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// 004 under Mono's WinForms (run-tests.sh gives the display): the controls as a form of the
+    /// Cylerio.ASE.Controls under Mono's WinForms (run-tests.sh gives the display): the controls as a form of the
     /// manager uses them, their file, password and error dialogs answered as a user would. In the
     /// collection of the manager's tests, since both answer dialogs from Application.OpenForms.
     /// </summary>

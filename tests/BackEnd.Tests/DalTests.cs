@@ -16,7 +16,7 @@ using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace BackEnd.Tests
 {
-    /// <summary>005 against MariaDB, through DatabaseManager as the program uses it.</summary>
+    /// <summary>Cylerio.ASE.DAL against MariaDB, through DatabaseManager as the program uses it.</summary>
     [Collection("Database")]
     public class DalTests
     {

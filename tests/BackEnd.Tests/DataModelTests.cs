@@ -18,7 +18,7 @@ using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace BackEnd.Tests
 {
-    /// <summary>Jobs of 006 Cylerio.ASE.DataModel.</summary>
+    /// <summary>Jobs of Cylerio.ASE.DataModel.</summary>
     public class DataModelTests
     {
         private const string AlertXml =

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    /// <summary>010: the installer as its host runs it.</summary>
+    /// <summary>Cylerio.Installer2010: the installer as its host runs it.</summary>
     public class InstallerTests
     {
         [Fact]

@@ -18,7 +18,7 @@ using Xunit;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// 007 under Xvfb: AseManagementForm as Program.Main makes it, on the test database through the
+    /// Cylerio.ASE.Manager under Xvfb: AseManagementForm as Program.Main makes it, on the test database through the
     /// manager's own Facade.
     /// </summary>
     [Collection("Database")]

@@ -15,7 +15,7 @@ using Xunit;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// 008 QueueManager against the RabbitMQ broker that run-tests.sh starts (127.0.0.1, guest), as
+    /// Cylerio.ASE.ServerCode QueueManager against the RabbitMQ broker that run-tests.sh starts (127.0.0.1, guest), as
     /// ServerApplication's timer calls it, in a culture that writes numbers with a comma.
     /// </summary>
     [Collection("Database")]

@@ -17,7 +17,7 @@ using Email = Cylerio.ASE.DataModel.Emails.Email;
 
 namespace BackEnd.Tests
 {
-    /// <summary>008 through a Facade after GlobalDataManager.InitializeDb, as the server uses it.</summary>
+    /// <summary>Cylerio.ASE.ServerCode through a Facade after GlobalDataManager.InitializeDb, as the server uses it.</summary>
     [Collection("Database")]
     public class ServerTests
     {

@@ -11,7 +11,7 @@ using Cylerio.CommonLibrary.Logging;
 namespace Cylerio.ASE.Manager.UI.InfoControl
 {
     /// <summary>
-    /// The SMS account control of 004 as the manager shows an account, as
+    /// The SMS account control of Cylerio.ASE.Controls as the manager shows an account, as
     /// SmartphoneAppInfoExtendedControl does an app: Edit opens the fields and the domain, OK stores
     /// them through the facade, Cancel reloads the account.
     /// </summary>

@@ -8,7 +8,7 @@ using Cylerio.CommonLibrary.Logging;
 namespace Cylerio.ASE.Manager.UI.InfoControl
 {
     /// <summary>
-    /// The social media app control of 004 as the manager shows an app, as
+    /// The social media app control of Cylerio.ASE.Controls as the manager shows an app, as
     /// SmartphoneAppInfoExtendedControl does a smartphone app: Edit opens the fields, OK stores
     /// them through the facade, Cancel reloads the app.
     /// </summary>
