@@ -112,7 +112,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         private void NumericTextBox_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Cylerio.Controls.NumericTextBox numericTextBox = sender as Cylerio.Controls.NumericTextBox;
-            if (numericTextBox == null)
+            if (numericTextBox == null || emailConfigSettings == null)
             {
                 return;
             }
@@ -189,7 +189,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         private void TextBox_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
             TextBox textBox = sender as TextBox;
-            if (textBox == null)
+            if (textBox == null || emailConfigSettings == null)
             {
                 return;
             }
@@ -244,7 +244,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             // ValidateChildren raises Validating on every field. This writes values that were
             // typed but never left into emailConfigSettings before the comparison below.
-            if (!ValidateChildren())
+            if (emailConfigSettings == null || !ValidateChildren())
             {
                 DialogResult = DialogResult.None;
                 return;

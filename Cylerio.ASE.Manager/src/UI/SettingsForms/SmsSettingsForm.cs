@@ -119,7 +119,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         private void NumericTextBox_Validating(object sender, CancelEventArgs e)
         {
             var textBoxSender = sender as Cylerio.Controls.NumericTextBox;
-            if (textBoxSender == null)
+            if (textBoxSender == null || smsConfigSettings == null)
             {
                 return;
             }
@@ -202,7 +202,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
 
         private void ButtonOk_Click(object sender, EventArgs e)
         {
-            if (!ValidateChildren())
+            if (smsConfigSettings == null || !ValidateChildren())
             {
                 DialogResult = DialogResult.None;
                 return;

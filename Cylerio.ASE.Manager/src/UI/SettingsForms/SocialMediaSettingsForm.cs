@@ -123,7 +123,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         private void NumericTextBox_Validating(Object sender, CancelEventArgs e)
         {
             var textBox = sender as NumericTextBox;
-            if (textBox == null)
+            if (textBox == null || _socialMediaConfigSettings == null)
             {
                 return;
             }
@@ -192,7 +192,7 @@ namespace Cylerio.ASE.Manager.UI.SettingsForms
         {
             // Values reach _socialMediaConfigSettings only through Validating, so this must run
             // before the comparison below.
-            if (!ValidateChildren())
+            if (_socialMediaConfigSettings == null || !ValidateChildren())
             {
                 DialogResult = DialogResult.None;
                 return;
