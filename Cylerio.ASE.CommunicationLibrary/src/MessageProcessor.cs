@@ -99,6 +99,7 @@ namespace Cylerio.ASE.CommunicationLibrary
 
         protected               NetworkStream         _networkStream;
                         private readonly object               syncObject;
+                        private readonly object               writeSyncObject = new object();
                         private readonly Queue<string>               _incomingXmlMessageList;
                         private readonly Dictionary<string, IncomingMessage> _incomingMessageList;
 
@@ -265,21 +266,25 @@ namespace Cylerio.ASE.CommunicationLibrary
                 if (stream != null)
                 {
                     Byte[] encodedMessage = encoding.GetBytes(message);
-                    // Internal framing: the chars 'N' and 'P' (two bytes each from BitConverter)
-                    // then the UTF-8 byte count as a 4-byte int, giving an 8-byte header before
-                    // the body.
-                    if (internalUse)
+                    // One sender's header and body are written whole before another sender's.
+                    lock (writeSyncObject)
                     {
-                        int messageLength = encodedMessage.Length;
-                        byte[] identifier = BitConverter.GetBytes('N');
-                        stream.Write(identifier, 0, identifier.Length);
-                        identifier = BitConverter.GetBytes('P');
-                        stream.Write(identifier, 0, identifier.Length);
-                        byte[] length = BitConverter.GetBytes(messageLength);
-                        stream.Write(length, 0, length.Length);
+                        // Internal framing: the chars 'N' and 'P' (two bytes each from BitConverter)
+                        // then the UTF-8 byte count as a 4-byte int, giving an 8-byte header before
+                        // the body.
+                        if (internalUse)
+                        {
+                            int messageLength = encodedMessage.Length;
+                            byte[] identifier = BitConverter.GetBytes('N');
+                            stream.Write(identifier, 0, identifier.Length);
+                            identifier = BitConverter.GetBytes('P');
+                            stream.Write(identifier, 0, identifier.Length);
+                            byte[] length = BitConverter.GetBytes(messageLength);
+                            stream.Write(length, 0, length.Length);
+                        }
+                        stream.Write(encodedMessage, 0, encodedMessage.Length);
+                        stream.Flush();
                     }
-                    stream.Write(encodedMessage, 0, encodedMessage.Length);
-                    stream.Flush();
                 }
                 else
                 {
@@ -418,7 +423,9 @@ namespace Cylerio.ASE.CommunicationLibrary
                                         closingTagPosition = strBuffer.IndexOf("</XML>", iSearchStart);
                                         if (closingTagPosition >= 0)
                                         {
-                                            int result = CheckIfTagIsInCDataBlock(strBuffer, iSearchStart, closingTagPosition);
+                                            // CDATA sections are checked from the start tag on, so a
+                                            // later closing tag inside the same section counts as inside.
+                                            int result = CheckIfTagIsInCDataBlock(strBuffer, xmlEnd + 1, closingTagPosition);
                                             if (result != 0)
                                             {
                                                 if (result == -1)
@@ -532,7 +539,7 @@ namespace Cylerio.ASE.CommunicationLibrary
 
             // The declaration is kept only when it is found before the message and closes before
             // the message ends.
-            if (xmlTagBegin < xmlBegin && xmlTagEnd < xmlEnd && xmlTagBegin < xmlTagEnd)
+            if (xmlTagBegin >= 0 && xmlTagBegin < xmlBegin && xmlTagEnd < xmlEnd && xmlTagBegin < xmlTagEnd)
             {
                 xmlTag = strBuffer.Substring(xmlTagBegin, xmlTagEnd - xmlTagBegin);
             }

@@ -52,6 +52,10 @@ namespace BackEnd.Tests
 
                     Assert.Equal(request.MessageId, reply.MessageId);
                     Assert.Equal(text.Length + ":" + text, reply.GetMessageElement().InnerText);
+
+                    // A "?>" with no declaration, and a CDATA section holding the closing tag twice.
+                    var raw = new Message("<XML ServerId=\"client\" MessageId=\"" + Message.GenerateMessageId() + "\" Note=\"a?>b\"><Echo><Text><![CDATA[</XML></XML>]]></Text></Echo></XML>");
+                    Assert.Equal("12:</XML></XML>", caller.SendAndWaitForAnswer(raw)?.GetMessageElement().InnerText);
                     caller.Dispose();
                     answerer.Dispose();
                 }
