@@ -82,8 +82,10 @@ namespace Cylerio.ASE.DAL.TableAdapters {
         public int DeleteByTemplates(IList<int> templateIdList) {
             using (DbConnection dbConnection = CreateNewConnection()) {
                 DbCommand command = dbConnection.CreateCommand();
-                // An empty or null list also deletes all link rows here.
+                // An empty or null list yields no condition, so no link row is
+                // deleted.
                 string condition = CreateConditionWithInWithParametersFromList(command, tableName, TemplateIdColumnName, templateIdList);
+                if (string.IsNullOrEmpty(condition)) { return 0; }
                 string commandText = queryBuilder.CreateDeleteQuery(tableName, condition);
                 command.CommandText = commandText;
                 return command.ExecuteNonQuery();

@@ -86,6 +86,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // The IN parameters are added to this same command, so the condition must be built
                 // from the command that will execute it.
                 var conditionQuery = CreateConditionWithInWithParametersFromList(command, tableName, IdColumnName, idList);
+                // An empty or null list yields an empty condition, so nothing is deleted.
+                if (string.IsNullOrEmpty(conditionQuery)) { return 0; }
                 var commandText = queryBuilder.CreateDeleteQuery(tableName, conditionQuery);
                 command.CommandText = commandText;
                 return command.ExecuteNonQuery();

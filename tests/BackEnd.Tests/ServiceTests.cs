@@ -131,6 +131,11 @@ namespace BackEnd.Tests
                 other.Templates = new List<int> { otherId };
                 gui.UpdateAseServers(new List<AseServer> { other });
                 Assert.Equal(new[] { mailId, smsId }, gui.GetTemplatesByAseServers(new List<int> { own.Id }).Select(t => t.Id));
+                // An empty id list deletes no template and no link.
+                var database = TestDatabase.Start(TestDatabase.Settings());
+                database.TemplatesTableAdapter.Delete(new List<int>());
+                database.AseServersTemplatesTableAdapter.DeleteByTemplates(new List<int>());
+                Assert.Equal(new[] { mailId, smsId }, gui.GetTemplatesByAseServers(new List<int> { own.Id }).Select(t => t.Id));
 
                 Assert.True(gui.AddEmailToConfirm(12, new Email { EmailAddress = "c@example.org" }, 1, mailId));
                 Assert.True(LocalServers.WaitFor(() => smtp.Mails().Any(mail => mail.Contains("X-RcptTo: c@example.org"))));
