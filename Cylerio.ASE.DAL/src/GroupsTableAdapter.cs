@@ -428,12 +428,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 conditions = programTypeConsition;
 
             // The site table is the left-most table here, so the result is driven by sites. Each
-            // site yields its joined groups, sorted by message server site id and then group id.
-            // Rows of one group need not be adjacent when the group belongs to several sites, and
-            // CreateGroupList only merges adjacent rows.
+            // site yields its joined groups, sorted by group id and then message server site id,
+            // so the rows of a group that belongs to several sites are adjacent, as CreateGroupList
+            // merges adjacent rows.
             string query = "SELECT {0}.*, {3}.{4}, {6}.{8}, {6}.{14}, {6}.{15}, {6}.{9}, {10}.{12} " +
                            "FROM ((({6} LEFT JOIN {3} ON {6}.{7}={3}.{4}) LEFT JOIN {0} ON {3}.{5}={0}.{1}) LEFT JOIN {10} ON {0}.{2}={10}.{11}) {13} " +
-                           "ORDER BY {6}.{9}, {0}.{1};";
+                           "ORDER BY {0}.{1}, {6}.{9};";
             string query2 = String.Format(query, tableName, IdColumnName, DomainIdColumnName,
                                            groupsTable.TableName, groupsTable.SiteIdColumn.ColumnName, groupsTable.GroupIdColumn.ColumnName,
                                            sitesTable.TableName, sitesTable.IDColumn.ColumnName, sitesTable.DefaultGroupIdColumn.ColumnName, sitesTable.MsgServerSiteIdColumn.ColumnName,

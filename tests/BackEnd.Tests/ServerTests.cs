@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.ASE.DataModel.Alerts;
+using Cylerio.ASE.DataModel.Alerts.Location;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Emails;
@@ -42,6 +43,11 @@ namespace BackEnd.Tests
             var group = facade.CreateGroup(new Group(0, "Bewoners", "haven", 12, ProgramType.AS), 501);
             Assert.Contains(group.Id, facade.GetSiteListByMsSiteIdList(new List<int> { 501 }).Single().GroupList);
             Assert.Contains(facade.GetGroupsByMsSiteIds(new List<int> { 501 }, ProgramType.AS), g => g.Id == group.Id);
+            // A group of two of the sites asked for comes once, with both sites.
+            facade.HandleAsSiteListChanged(new List<Site> { new Site(0, 502, "Dorp", 0, 0, 0, 70) }, null, null);
+            var shared = facade.GetGroupsByMsSiteIds(new List<int> { 501 }, ProgramType.AS).Min(g => g.Id);
+            Assert.True(facade.AddGroupToSiteByMsSiteId(502, shared));
+            Assert.Equal(new[] { 501, 502 }, facade.GetGroupsByMsSiteIds(new List<int> { 501, 502 }, ProgramType.AS).Single(g => g.Id == shared).MsSiteList);
 
             group.Description = "oost";
             Assert.Equal("oost", facade.UpdateAndReturnGroup(group).Description);
@@ -104,6 +110,21 @@ namespace BackEnd.Tests
             // A list adds each new address once, and none that the group holds already.
             facade.AddEmailListToGroup(group.Id, new List<Email> { new Email { EmailAddress = "c@example.org" }, new Email { EmailAddress = "d@example.org" }, new Email { EmailAddress = "d@example.org" } });
             Assert.Equal(new[] { "c@example.org", "d@example.org" }, facade.GetEmailListByGroupIdList(new List<int> { group.Id }, null, null).Select(e => e.EmailAddress).OrderBy(a => a));
+        }
+
+        [Fact]
+        public void TheRecipientsInAnAreaAreCountedOnceAtEachSiteOfTheirGroups()
+        {
+            var facade = NewFacadeWithSite(out _);
+            facade.HandleAsSiteListChanged(new List<Site> { new Site(0, 502, "Dorp", 0, 0, 0, 70) }, null, null);
+            foreach (var msSiteId in new[] { 501, 502 })
+            {
+                var group = facade.CreateGroup(new Group(0, "Bewoners " + msSiteId, null, msSiteId, ProgramType.AS), msSiteId);
+                facade.AddEmailListToGroup(group.Id, new List<Email> { new Email { EmailAddress = "a@example.org" } });
+            }
+
+            var counts = facade.GetNumberOfDevicesByGisInformation(70, new Gis(), ProgramType.AS);
+            Assert.Equal(new[] { (501, 1), (502, 1) }, counts.Select(count => (count.MsSiteId, count.EmailCount)).OrderBy(count => count));
         }
 
         [Fact]

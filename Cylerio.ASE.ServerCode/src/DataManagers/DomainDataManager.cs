@@ -249,29 +249,6 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 						}
 					}
 
-					// Deduplicates by address across all groups, and the first one seen keeps its
-					// GroupId. For example, an address in groups 3 and 7 counts once, for
-					// whichever of the two comes first, so a site that has only the other group
-					// does not count it.
-					emailList = emailList
-						.Select(e => e)
-						.GroupBy(e => e.EmailAddress)
-						.Select(y => y.First())
-						.ToList();
-
-					var emailDict = new Dictionary<int, int>();
-					foreach (var email in emailList)
-					{
-						if (emailDict.ContainsKey(email.GroupId))
-						{
-							emailDict[email.GroupId]++;
-						}
-						else
-						{
-							emailDict.Add(email.GroupId, 1);
-						}
-					}
-
 					var smsList = new List<Sms>();
 					if (listOfGroupIds.Count > 0)
 					{
@@ -283,27 +260,6 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 							{
 								smsList = ActiveOutputHelper.GetGisList(gisInformation, BaseSmsList, null, configurationSettings.GisSettings.IncludeNoGisDefault);
 							}
-						}
-					}
-
-					// Phone numbers follow the same rule as email: each counts once overall, under
-					// the group of its first occurrence.
-					smsList = smsList
-						.Select(s => s)
-						.GroupBy(s => s.PhoneNumber)
-						.Select(y => y.First())
-						.ToList();
-
-					var smsDict = new Dictionary<int, int>();
-					foreach (var sms in smsList)
-					{
-						if (smsDict.ContainsKey(sms.GroupId))
-						{
-							smsDict[sms.GroupId]++;
-						}
-						else
-						{
-							smsDict.Add(sms.GroupId, 1);
 						}
 					}
 
@@ -373,26 +329,14 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 
 					foreach (var groupKeyValue in groupDictionary)
 					{
-						var emailCount = 0;
-						var smsCount = 0;
+						// Like smartphones, an address or phone number counts once per site, at each
+						// site that has one of its groups.
+						var emailCount = emailList.Where(email => groupKeyValue.Value.Contains(email.GroupId)).Select(email => email.EmailAddress).Distinct().Count();
+						var smsCount = smsList.Where(sms => groupKeyValue.Value.Contains(sms.GroupId)).Select(sms => sms.PhoneNumber).Distinct().Count();
 						// A site has no entry when the smartphone or social media adapter is null
 						// while group ids exist; it then counts zero.
 						var smartphoneCount = smartphoneDict.ContainsKey(groupKeyValue.Key) ? smartphoneDict[groupKeyValue.Key] : 0;
 						var socialMediaCount = socialMediaDict.ContainsKey(groupKeyValue.Key) ? socialMediaDict[groupKeyValue.Key] : 0;
-
-						// Group totals are summed for the site. A group shared by two sites adds
-						// its email and text message count to both.
-						foreach (int value in groupKeyValue.Value)
-						{
-							if (emailDict.ContainsKey(value))
-							{
-								emailCount += emailDict[value];
-							}
-							if (smsDict.ContainsKey(value))
-							{
-								smsCount += smsDict[value];
-							}
-						}
 
 						numberOfDevices.Add(new SiteDeviceCount(groupKeyValue.Key, emailCount, smsCount, smartphoneCount, socialMediaCount));
 					}
