@@ -2263,6 +2263,9 @@ namespace Cylerio.ASE.ServerCode.Server
             }
             catch (Exception e)
             {
+                // An answer built before the failure, as for an earlier alert of the message, is
+                // not sent; the failure is.
+                outgoingMessage = null;
                 answerResult = AnswerResult.NOk;
 
                 if (answerText == null)
