@@ -6,6 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Xml;
+using Cylerio.ASE.CommunicationLibrary;
+using Cylerio.ASE.CommunicationLibrary.MessageLibraries;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Configuration;
@@ -142,6 +144,15 @@ namespace BackEnd.Tests
                 facade.GlobalDataManager.AseTaskDataManager.CreateAseTask(new ASETask(0, stored.Id, "ase-primary", "127.0.0.1:" + LocalServers.FreePort(), TaskType.Primary, AseTaskStatus.Initiate));
                 var connection = new MainServer(new IPEndPoint(IPAddress.Loopback, backupPort), "ase-primary", 3000, null);
                 Assert.True(new BackupServerManager(facade).CheckIsBackupServerOnline(AseTaskStatus.Initiate, "taken-over", connection.IpEndPoint, "ase-backup", connection, "ase-primary"));
+                // A status request that reaches a MainServer is answered, not asked back.
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var asked = new MainServer((IPEndPoint)listener.LocalEndpoint, "ase-primary", 3000, null);
+                asked.Connect();
+                var peer = new MessageProcessor(true, 3000) { NetworkStream = listener.AcceptTcpClient().GetStream() };
+                Assert.Null(peer.SendAndWaitForAnswer(MainServerBackupMessageLibrary.CreateStatusRequestMessage("ase-backup", "status-1")).MessageType);
+                asked.Dispose();
+                listener.Stop();
 
                 Assert.True(Finished(facade, "taken-over"));
                 Assert.Equal("ase-backup", facade.GlobalDataManager.AseTaskDataManager.GetTask(stored.Id, TaskType.Primary).ServerName);

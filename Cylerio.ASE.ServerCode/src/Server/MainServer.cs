@@ -255,10 +255,10 @@ namespace Cylerio.ASE.ServerCode.Server
         _lastMessageReceived = e.Item;
         var messageId = e.Item.MessageId;
 
-        // A status request is answered with a status message that reuses the incoming id so the
+        // A status request is answered with a standard answer that reuses the incoming id so the
         // peer can pair them. Other types are only stored as the last message.
         if (e.Item.MessageType == "StatusRequest") {
-          var message = MainServerBackupMessageLibrary.CreateStatusRequestMessage(_serverName, messageId);
+          var message = MainServerBackupMessageLibrary.CreateStatusRequestAnswer(_serverName, messageId);
           _messageProcessor.Send(message);
         }
       }
