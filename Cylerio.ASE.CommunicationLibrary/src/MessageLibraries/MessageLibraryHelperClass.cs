@@ -246,13 +246,13 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
         /// Serializes each item with the given XmlSerializer. A null itemList throws. XmlSerializer
         /// may write its own namespace declarations on each item element.
         /// </summary>
-        public static Message CreateItemListAnswer<T>(string serverId, string messageId, IList<T> itemList, string messageName, XmlSerializer xmlSerializer)
+        public static Message CreateItemListAnswer<T>(string serverId, string messageId, IList<T> itemList, string messageName, XmlSerializer xmlSerializer, AnswerResult answerResult = AnswerResult.Ok, List<string> errorList = null)
         {
             StringWriter stringWriter = new StringWriter();
             XmlWriter xmlWriter = Message.CreateXmlWriter(stringWriter);
             if (xmlWriter != null)
             {
-                StandardAnswerMessage.CreateAnswerHeader(serverId, messageId, messageName, ref xmlWriter);
+                StandardAnswerMessage.CreateAnswerHeader(serverId, messageId, messageName, answerResult, errorList, ref xmlWriter);
                 foreach (T item in itemList)
                 {
                     xmlSerializer.Serialize(xmlWriter, item);

@@ -217,7 +217,7 @@ namespace Cylerio.ASE.CommunicationLibrary.MessageLibraries
             // The apps are serialized in the order of smartphoneList, one SmartphoneApp element
             // each, and can be read back with GetSmartphoneAppData.
             return MessageLibraryHelperClass.CreateItemListAnswer(serverId, messageId, smartphoneList, GetSmartphoneAppListTag,
-               SmartphoneAppSerializer);
+               SmartphoneAppSerializer, answerResult, errorList);
         }
 
         /// <summary>
