@@ -271,8 +271,8 @@ namespace Cylerio.ASE.ServerCode.DataManagers
 						{
 							using (var connection = _dataBaseManager.CreateNewConnection())
 							{
-								// Unlike email and text messages, smartphones are deduplicated per
-								// site by UniqueIdentifier. A device shared by two sites is
+								// As email and text messages, smartphones are deduplicated per
+								// site, by UniqueIdentifier. A device shared by two sites is
 								// counted at both.
 								foreach (var groupKeyValue in groupDictionary)
 								{
