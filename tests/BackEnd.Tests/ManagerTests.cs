@@ -57,6 +57,20 @@ namespace BackEnd.Tests
         private static void CloseOnceSaved(Form form) =>
             Dialogs.Once(() => !Named(form, "textBoxServerName").Enabled, () => Press(form, "buttonClose"));
 
+        private static string ConfigFile => System.IO.Path.Combine(Cylerio.ASE.CommonLibrary.Constants.WorkFolderPath, "config.xml");
+
+        /// <summary>
+        /// Whether the service's config.xml, written last by a save of the settings, is written again since the time and
+        /// whole; it is read so that it keeps no writer out.
+        /// </summary>
+        private static bool Rewritten(DateTime written)
+        {
+            if (System.IO.File.GetLastWriteTimeUtc(ConfigFile) == written)
+                return false;
+            using (var reader = new System.IO.StreamReader(new System.IO.FileStream(ConfigFile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)))
+                return reader.ReadToEnd().TrimEnd().EndsWith("</ConfigurationSettings>");
+        }
+
         private static bool Shows(Form form, string name, object value) => Named(form, name).Text == value.ToString();
 
         private static int Rows(Form form) => ((DataGridView)Named(form, "dataGridView1")).Rows.Count;
@@ -130,7 +144,10 @@ namespace BackEnd.Tests
         {
             var facade = TestDatabase.CreateFacade();
             facade.CreateSmsAccount(new SmsAccount(0, "cm", ProviderType.CM, "", "u", "p", "ASE", 100, 7));
+            // Read once config.xml is rewritten, so neither the test nor the next form reads it while a save writes it.
+            var written = DateTime.MinValue;
             ConfigurationSettings Stored() => facade.GetConfigurationSettings(ConfigurationType.All);
+            bool Saved() => Rewritten(written);
             var steps = new (string Form, Func<Form, bool> IsLoaded, Action<Form> Edit, Func<bool> IsStored)[]
             {
                 ("EditAseServersForm", form => Rows(form) == 1, form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
@@ -141,7 +158,7 @@ namespace BackEnd.Tests
                         Type(address, "127.0.0.1");
                     Type(Named(form, "numericTextBoxASEManagerPort"), "13004");
                     Press(form, "buttonOK");
-                }, () => Stored().GlobalSettings.GuiPort == 13004 && SettingsManager.LoadManagerSettings().AseServerList[0].Port == 13004),
+                }, () => Saved() && Stored().GlobalSettings.GuiPort == 13004 && SettingsManager.LoadManagerSettings().AseServerList[0].Port == 13004),
                 (nameof(DbSettingsForm) + " MessageBoxForm",
                     form => Shows(form, "textBoxServerName", facade.GetConfigurationSettings(ConfigurationType.File).DatabaseConnectionSettings.ServerName), form =>
                 {
@@ -151,32 +168,32 @@ namespace BackEnd.Tests
                     CloseOnceSaved(form);
                 }, () => facade.GetConfigurationSettings(ConfigurationType.File).DatabaseConnectionSettings.ServerName == "localhost"),
                 (nameof(EmailSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().EmailConfigSettings.MaxNumOfTries), form => { Type(Named(form, "numericTextBoxMaxNTries"), "11"); Press(form, "buttonOK"); },
-                    () => Stored().EmailConfigSettings.MaxNumOfTries == 11),
+                    () => Saved() && Stored().EmailConfigSettings.MaxNumOfTries == 11),
                 (nameof(MaintenanceSettingsForm), form => Shows(form, "maskedTextBoxExpirationTimespan", Stored().GlobalSettings.ExpirationTimeSpan.ToString("d\\.hh\\:mm\\:ss")), form => { Type(Named(form, "maskedTextBoxExpirationTimespan"), "8.00:00:00"); Press(form, "buttonOK"); },
-                    () => Stored().GlobalSettings.ExpirationTimeSpan == TimeSpan.FromDays(8)),
+                    () => Saved() && Stored().GlobalSettings.ExpirationTimeSpan == TimeSpan.FromDays(8)),
                 (nameof(NetworkSettingsForm), form => Named(form, "numericTextBoxPort").DataBindings.Count == 1, form =>
                 {
                     ((CheckBox)Named(form, "checkBoxProxyEnabled")).Checked = true;
                     Type(Named(form, "textBoxIPAddress"), "127.0.0.1");
                     Type(Named(form, "numericTextBoxPort"), "3128");
                     Press(form, "buttonOK");
-                }, () => Stored().NetworkSettings.ProxySettings.ProxyEnabled && Stored().NetworkSettings.ProxySettings.ProxyPort == 3128),
+                }, () => Saved() && Stored().NetworkSettings.ProxySettings.ProxyEnabled && Stored().NetworkSettings.ProxySettings.ProxyPort == 3128),
                 (nameof(RedundancySettingsForm), form => Named(form, "comboBoxSmsAccounts").Enabled, form =>
                 {
                     Type(Named(form, "numTextBoxMaxNTriesCheckRows"), "4");
                     ((ComboBox)Named(form, "comboBoxSmsAccounts")).SelectedIndex = 1;
                     Press(form, "buttonOK");
-                }, () => Stored().RedundancySettings.MaxNumberOfTriesCheckRows == 4 && Stored().RedundancySettings.SmsAccountAlias == 7),
+                }, () => Saved() && Stored().RedundancySettings.MaxNumberOfTriesCheckRows == 4 && Stored().RedundancySettings.SmsAccountAlias == 7),
                 (nameof(SmartphoneSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().SmartphoneConfigSettings.MaxNumOfTries), form =>
                 {
                     Type(Named(form, "numericTextBoxMaxNTries"), "12");
                     Type(Named(form, "numericTextBoxSilentPushInterval"), "24");
                     Press(form, "buttonOK");
-                }, () => Stored().SmartphoneConfigSettings.MaxNumOfTries == 12),
+                }, () => Saved() && Stored().SmartphoneConfigSettings.MaxNumOfTries == 12),
                 (nameof(SmsSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().SmsConfigSettings.MaxNumOfTries), form => { Type(Named(form, "numericTextBoxMaxNTries"), "13"); Press(form, "buttonOK"); },
-                    () => Stored().SmsConfigSettings.MaxNumOfTries == 13),
+                    () => Saved() && Stored().SmsConfigSettings.MaxNumOfTries == 13),
                 (nameof(SocialMediaSettingsForm), form => Shows(form, "numericTextBoxMaxNTries", Stored().SocialMediaConfigSettings.MaxNumOfTries), form => { Type(Named(form, "numericTextBoxMaxNTries"), "14"); Press(form, "buttonOK"); },
-                    () => Stored().SocialMediaConfigSettings.MaxNumOfTries == 14),
+                    () => Saved() && Stored().SocialMediaConfigSettings.MaxNumOfTries == 14),
                 (nameof(EditMsServersForm), form => Rows(form) == 0, form => { Press(form, "buttonNew"); Press(form, "buttonOK"); },
                     () => facade.GetMsServers().Count == 1),
             };
@@ -189,6 +206,7 @@ namespace BackEnd.Tests
                 Assert.Equal(steps.Length, settings.Count);
                 foreach (var (item, step) in settings.Zip(steps, (item, step) => (item, step)))
                 {
+                    written = System.IO.File.GetLastWriteTimeUtc(ConfigFile);
                     Assert.Equal(step.Form, string.Join(" ", Dialogs.Answer(item.PerformClick, dialog => EditOnceLoaded(dialog, step.IsLoaded, step.Edit))));
                     Assert.True(Dialogs.WaitFor(step.IsStored, 15), step.Form);
                 }

@@ -191,6 +191,10 @@ namespace BackEnd.Tests
             var read = facade.GetConfigurationSettings(ConfigurationType.All);
             Assert.Equal(new object[] { 320, 4, "GB" }, new object[] { read.SmsConfigSettings.MaxCharsOfSmsMessage, read.SmartphoneConfigSettings.MaxNumberOfFails, read.LanguageSettings.DefaultCountryCode });
             Assert.Equal("ase-test", facade.GetConfigurationSettings(ConfigurationType.File).GlobalSettings.ServerName);
+            // A save while another load reads config.xml leaves the file whole.
+            using (new System.IO.StreamReader(System.IO.Path.Combine(Constants.WorkFolderPath, "config.xml")))
+                facade.UpdateConfigurationSettings(settings);
+            Assert.Equal("ase-test", facade.GetConfigurationSettings(ConfigurationType.File).GlobalSettings.ServerName);
 
             var export = facade.ExportDatabase();
             facade.CreateDatabase();

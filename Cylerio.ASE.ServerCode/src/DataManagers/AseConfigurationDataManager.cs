@@ -556,9 +556,11 @@ namespace Cylerio.ASE.ServerCode.DataManagers
         {
             try
             {
-                // StreamWriter replaces the file's contents as soon as it is opened.
-                using (StreamWriter sw = new StreamWriter(_xmlConfigFilePath))
+                // The file is emptied only once it is open: Mono empties it before it reports that a
+                // reader holds it, where Windows leaves it whole.
+                using (StreamWriter sw = new StreamWriter(new FileStream(_xmlConfigFilePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read)))
                 {
+                    sw.BaseStream.SetLength(0);
                     try
                     {
                         XmlSerializer xS = new XmlSerializer(typeof(ConfigurationSettings));
