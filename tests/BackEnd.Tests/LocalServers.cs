@@ -75,7 +75,7 @@ namespace BackEnd.Tests
 
         public StandInServer(string script, params string[] arguments)
         {
-            var root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
+            var root = Path.GetFullPath(Path.Combine(TestDatabase.Folder, "..", "..", "..", "..", ".."));
             _process = Process.Start(new ProcessStartInfo("python3",
                 $"{Path.Combine(root, "stubs", script)} {Port} {Log} {string.Join(" ", arguments)}") { UseShellExecute = false });
             LocalServers.WaitFor(() =>

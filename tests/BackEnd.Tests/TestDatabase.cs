@@ -14,11 +14,14 @@ namespace BackEnd.Tests
     /// </summary>
     internal static class TestDatabase
     {
+        /// <summary>The tests' build folder, where the service's default e-mail templates are built too.</summary>
+        public static string Folder => Path.GetDirectoryName(typeof(TestDatabase).Assembly.Location);
+
         static TestDatabase()
         {
             // What the code logs goes to trace.log beside the tests, through the program's own listener.
             Trace.AutoFlush = true;
-            Trace.Listeners.Add(new CylerioTextWriterTraceListener(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "trace.log")));
+            Trace.Listeners.Add(new CylerioTextWriterTraceListener(Path.Combine(Folder, "trace.log")));
         }
 
         public static DatabaseConnectionSettings Settings(string password = null)
@@ -53,7 +56,7 @@ namespace BackEnd.Tests
             settings.GlobalSettings.ServerName = serverName;
             settings.GlobalSettings.Version = Cylerio.ASE.CommonLibrary.Constants.CurrentVersion;
             // The service's default e-mail templates are built beside the tests, as beside the service.
-            settings.GlobalSettings.InstallationPath = AppDomain.CurrentDomain.BaseDirectory;
+            settings.GlobalSettings.InstallationPath = Folder;
             configure?.Invoke(settings.GlobalSettings);
             using (var writer = new StreamWriter(Path.Combine(folder, "config.xml")))
                 new System.Xml.Serialization.XmlSerializer(settings.GetType()).Serialize(writer, settings);
